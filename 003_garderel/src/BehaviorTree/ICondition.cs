@@ -1,0 +1,10 @@
+namespace BehaviorTree
+{
+    /// <summary>
+    /// Condition node that a behavior tree checks before going on.
+    /// </summary>
+    public interface ICondition
+    {
+        bool Check();
+    }
+}

@@ -1,0 +1,31 @@
+namespace garderel.vellabex
+{
+public class GuideFinishResponse : Util.ISerializable
+{
+private int _ret;
+public int ret    {
+   get{ return _ret; }
+   set{ _ret=value; }
+}
+public void Write(Util.IStream os){
+  os.WriteInt32(1);
+  os.WriteInt32(ret);
+  os.WriteInt32(0);
+}
+/// <summary>
+/// ret keeps its previous value when tag 1 is absent.
+/// </summary>
+public void Read(Util.IStream os){
+  int k;
+  while((k = os.ReadInt32()) > 0)
+  {
+    switch(k)
+    {
+    case 1:
+      ret = os.ReadInt32();
+      break;
+    }
+  }
+}
+}
+}
