@@ -412,7 +412,7 @@ public struct FEFixed : IComparable<FEFixed>
             r--;
         }
 
-        return (int)(r);
+        return r;
     }
 
     static long RealLerpSin(long inner)
@@ -424,8 +424,8 @@ public struct FEFixed : IComparable<FEFixed>
             // + 1 stays in range.
             long index = (inner << TB12) / TP360;
             long next = index + 1;
-            long lerp = ((sin[next] * ((inner - index * TP360) >> TB12)) + (sin[index] * (next * TP360 >> TB12)));
-            return (lerp << TB12) / TP360;
+            long step = TP360 >> TB12;
+            return sin[index] + (sin[next] - sin[index]) * (inner - index * step) / step;
         }
         // Odd symmetry handles negative angles: sin(-a) = -sin(a).
         return -(RealLerpSin(-inner));

@@ -138,7 +138,7 @@ public struct FEQuaternion
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static FEQuaternion operator *(FEQuaternion p, FEFixed rhs)
         {
-            return new FEQuaternion(p.w * rhs, p.x * rhs, p.y * rhs, p.z * rhs);
+            return new FEQuaternion() { w = p.w * rhs, x = p.x * rhs, y = p.y * rhs, z = p.z * rhs };
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -355,7 +355,7 @@ public struct FEQuaternion
             }
             else
             {
-                s = (2 + kRot.m22 - kRot.m00 - kRot.m11).Sqrt() * 2;
+                s = (FEFixed.One + kRot.m22 - kRot.m00 - kRot.m11).Sqrt() * 2;
                 ret.w = (kRot.m10 - kRot.m01) / s;
                 ret.x = (kRot.m02 + kRot.m20) / s;
                 ret.y = (kRot.m12 + kRot.m21) / s;

@@ -97,7 +97,7 @@ namespace Nav
 
             if (fromTriangle == null || toTriangle == null) return false;
 
-            var last = Search(fromTriangle, to, toTriangle);
+            var last = Search(from, fromTriangle, to, toTriangle);
 
             if (last != null)
             {
@@ -133,7 +133,7 @@ namespace Nav
             return (tri.center - to).magnitude;
         }
        
-        Node Search(NavMesh.Triangle fromTriangle, FEVector2D to, NavMesh.Triangle toTriangle)
+        Node Search(FEVector2D from, NavMesh.Triangle fromTriangle, FEVector2D to, NavMesh.Triangle toTriangle)
         {
             // Bumping the search id invalidates all old node state; it wraps to 1 on overflow
             // because 0 is the value of nodes never touched.
@@ -172,9 +172,9 @@ namespace Nav
 
                     if (beyond == null) continue;
 
-                    // Cost grows by the distance from the midpoint of the entry edge to the
-                    // midpoint of this exit edge.
-                    FEFixed cost = node.costSoFar + m_nav.Distance(node.edge, next, current);
+                    // Cost grows by the distance from the midpoint of the entry edge (from the
+                    // start point in the start triangle) to the midpoint of this exit edge.
+                    FEFixed cost = node.costSoFar + (node.prev < 0 ? (from - (m_nav.GetPos(next) + m_nav.GetPos(current)) / 2).magnitude : m_nav.Distance(node.edge, next, current));
 
                     var successor = GetNode(beyond.id);
 

@@ -40,7 +40,8 @@ namespace Net
         }
         public void WindowsShutImcp()
         {
-            m_client.IOControl(unchecked((int)0x9800000C), new byte[] { 0, 0, 0, 0 }, null);
+            if (OperatingSystem.IsWindows())
+                m_client.IOControl(unchecked((int)0x9800000C), new byte[] { 0, 0, 0, 0 }, null);
             m_client.ReceiveBufferSize = 10 * 1024 * 1024; // 接收缓冲区设置为10m
         }
 

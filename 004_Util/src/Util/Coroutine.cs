@@ -167,6 +167,11 @@ namespace Util
             {
                 return Iterate(e.Current as IEnumerator) || e.MoveNext();
             }
+            else if (e.Current == null)
+            {
+                // yield return null (and the start, before the first step) waits one update.
+                return e.MoveNext();
+            }
             else if (e.Current is IYieldInstruction)
             {
                 var yi = e.Current as IYieldInstruction;

@@ -90,7 +90,7 @@ namespace Util
             get
             {
                 FEFixed ar = Range01() * 360;
-                FEFixed ae = Range01() * 180;
+                FEFixed ae = Range01() * 180 - 90;
                 FEFixed e = FEFixed.Cos(ae);
                 return new FEVector3D(FEFixed.Cos(ar) * e, FEFixed.Sin(ar) * e, FEFixed.Sin(ae));
             }

@@ -48,7 +48,9 @@ namespace mdx
 
         public override byte[] _block_entry(_OffsetTableEntry t, string version)
         {
-            return null;
+            var ms = new System.IO.MemoryStream();
+            block_entry(new Util.RawStream(ms), t, version);
+            return ms.ToArray();
         }
 
         public void block_entry(Util.RawStream os, _OffsetTableEntry t, string version)
@@ -91,7 +93,7 @@ namespace mdx
         // 返回一个索引的长度。
         public override int _len_block_entry(_OffsetTableEntry t)
         {
-            return 8 + t.key_null.Length;
+            return (_version == "2.0" ? 8 : 4) + t.key_null.Length;
         }
 
     }

@@ -35,7 +35,7 @@ public struct OrientedBox {
     /// </summary>
     public OrientedBox(FEVector2D orign, FEVector2D dir, FEFixed length, FEFixed width) {
         this.dir = dir.normalized;
-        center = orign + dir * length / 2;
+        center = orign + this.dir * length / 2;
         halfExtent = new FEVector2D(length, width) / 2;
         m_lines = new List<Line>();
         m_reverseRot = new FEVector2D(this.dir.x, -this.dir.y);
@@ -122,10 +122,10 @@ public struct OrientedBox {
             {
                 m_init = true;
 
-                var p1 = dir.RotateS(new FEVector2D(center.x - halfExtent.x, center.y - halfExtent.y));
-                var p2 = dir.RotateS(new FEVector2D(center.x + halfExtent.x, center.y - halfExtent.y));
-                var p3 = dir.RotateS(new FEVector2D(center.x + halfExtent.x, center.y + halfExtent.y));
-                var p4 = dir.RotateS(new FEVector2D(center.x - halfExtent.x, center.y + halfExtent.y));
+                var p1 = center + dir.RotateS(new FEVector2D(-halfExtent.x, -halfExtent.y));
+                var p2 = center + dir.RotateS(new FEVector2D(halfExtent.x, -halfExtent.y));
+                var p3 = center + dir.RotateS(new FEVector2D(halfExtent.x, halfExtent.y));
+                var p4 = center + dir.RotateS(new FEVector2D(-halfExtent.x, halfExtent.y));
                 
                 m_lines.Clear();
                 m_lines.Add(new Line(p1, p2));

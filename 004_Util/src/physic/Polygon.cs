@@ -51,7 +51,7 @@ public struct Polygon {
 
     /// <summary>
     /// Binary search over the fan of triangles around points[0]. It requires a convex polygon with
-    /// at least three points, wound consistently. Runtime is O(log n).
+    /// at least three points, wound counter-clockwise. Runtime is O(log n).
     /// </summary>
     public bool CollidingPoint(FEVector2D point) {
         //大于2个点
@@ -61,7 +61,7 @@ public struct Polygon {
         while (l < r)
         {
             int mid = (l + r + 1) >> 1;
-            if (FEVector2D.Det(points[mid] - points[0], v) <= 0)
+            if (FEVector2D.Det(points[mid] - points[0], v) >= 0)
                 l = mid;
             else
                 r = mid-1;
@@ -69,6 +69,6 @@ public struct Polygon {
 
         // Final side test against edge l to l+1 of the triangle found by the search. Strict, so
         // points on that edge are outside.
-        return FEVector2D.Det(points[l+1] - points[l], point - points[l]) < 0;
+        return FEVector2D.Det(points[l+1] - points[l], point - points[l]) > 0;
     }
 }

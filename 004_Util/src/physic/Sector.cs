@@ -59,8 +59,8 @@ public struct Sector {
             var half = FEFixed.Cos(angle);
             var s = FEFixed.Sin(angle);
             if (dir.Dot(diff.normalized) > half) return true;//判断这个点是否在扇形角度内
-            var p1 = dir.RotateS(new FEVector2D(half, s));
-            var p2 = dir.RotateS(new FEVector2D(half, -s));
+            var p1 = center + dir.RotateS(new FEVector2D(half, s)) * this.radius;
+            var p2 = center + dir.RotateS(new FEVector2D(half, -s)) * this.radius;
             if (FEVector2D.Det(p1 - center, circle.center - center) > 0)
             {
                 Ray ray = new Ray(center, p1);

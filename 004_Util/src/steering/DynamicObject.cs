@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace steering;
 
 /// <summary>
-/// Neighbour set with an averaged position and heading. Both averages are normalized, so mass is a
-/// direction, not a point.
+/// Neighbour set with an averaged position and heading. mass is the mean position; heading is
+/// normalized to a direction.
 /// </summary>
 public class NeighborGroup
 {
@@ -50,7 +50,7 @@ public class NeighborGroup
                 heading += m_neighbors[i].lastVelocity;
             }
 
-            mass = (mass / groupSize).normalized;
+            mass = mass / groupSize;
             heading = (heading / groupSize).normalized;
         }
     }
@@ -216,7 +216,7 @@ public class DynamicObject
                         {
                             result.predTime = predTime;
                             result.result = ret;
-                            result.obj = target;
+                            result.obj = target1;
                         }
                     }
                 }
@@ -265,7 +265,7 @@ public class DynamicObject
     //固定偏移追击
     public FEVector2D OffsetChase(DynamicObject target, FEVector2D offset)
     {
-        FEVector2D worldOffestTarget = target.m_forward.RotateS(offset);
+        FEVector2D worldOffestTarget = target.position + target.m_forward.RotateS(offset);
         FEVector2D toOffset = worldOffestTarget - position;
         FEFixed time = toOffset.magnitude / (maxSpeed + target.m_speed);
         return Seek(worldOffestTarget + target.m_forward * (maxSpeed * time));
@@ -323,7 +323,7 @@ public class DynamicObject
         for (int i = 0; i < m_caches.Count; i++)
         {
             var cur = m_caches[i] as DynamicObject;
-            if (cur != this && cur.group == group)
+            if (cur != null && cur != this && cur.group == group)
             {
                 FEFixed dis = (position - cur.position).magnitude;
                 if (dis < maxCohesion)
@@ -358,7 +358,7 @@ public class DynamicObject
         for (int i = 0; i < m_caches.Count; i++)
         {
             var cur = m_caches[i] as DynamicObject;
-            if (cur != this && cur.group == group)
+            if (cur != null && cur != this && cur.group == group)
             {
                 FEFixed diatance = (position - cur.position).magnitude;
                 if (diatance < maxCohesion

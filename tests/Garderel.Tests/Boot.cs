@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using Util;
+
+namespace Garderel.Tests
+{
+    /// <summary>
+    /// What the game's boot does before the library is used: a logger and the trig tables from
+    /// StreamingAssets/fix.bin.
+    /// </summary>
+    static class Boot
+    {
+        static readonly object m_lock = new object();
+
+        public static void Init()
+        {
+            lock (m_lock)
+            {
+                if (Logger.Instance == null) new Logger(null, LogLevel.Warn | LogLevel.Error | LogLevel.Fatal);
+                if (FEFixed.sin != null) return;
+                string path = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "fix.bin");
+                using (var fs = File.OpenRead(path))
+                {
+                    FEFixed.__Init(new RawStream(fs));
+                }
+            }
+        }
+    }
+}
