@@ -2,6 +2,10 @@ using System;
 using System.IO;
 using Util;
 
+// The library keeps process-wide state (Logger.Instance, NetHelper.factory, Coroutine.manager, pools), so
+// tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Garderel.Tests
 {
     /// <summary>

@@ -137,9 +137,8 @@ namespace RVO {
 
                     obstacle2 = obstacle1;
 
-                    FEFixed leg1 = (distSq1 - radiusSq).Sqrt();
-                    leftLegDirection = new FEVector2D(relativePosition1.x * leg1 - relativePosition1.y * this.radius_, relativePosition1.x * this.radius_ + relativePosition1.y * leg1) / distSq1;
-                    rightLegDirection = new FEVector2D(relativePosition1.x * leg1 + relativePosition1.y * this.radius_, -relativePosition1.x * this.radius_ + relativePosition1.y * leg1) / distSq1;
+                    leftLegDirection = leftLeg(relativePosition1, distSq1, this.radius_);
+                    rightLegDirection = rightLeg(relativePosition1, distSq1, this.radius_);
                 } else if (s > 1 && distSqLine <= radiusSq) {
                     // The right vertex defines the velocity obstacle.
                     if (!obstacle2.convex_) {
@@ -148,20 +147,17 @@ namespace RVO {
 
                     obstacle1 = obstacle2;
 
-                    FEFixed leg2 = (distSq2 - radiusSq).Sqrt();
-                    leftLegDirection = new FEVector2D(relativePosition2.x * leg2 - relativePosition2.y * this.radius_, relativePosition2.x * this.radius_ + relativePosition2.y * leg2) / distSq2;
-                    rightLegDirection = new FEVector2D(relativePosition2.x * leg2 + relativePosition2.y * this.radius_, -relativePosition2.x * this.radius_ + relativePosition2.y * leg2) / distSq2;
+                    leftLegDirection = leftLeg(relativePosition2, distSq2, this.radius_);
+                    rightLegDirection = rightLeg(relativePosition2, distSq2, this.radius_);
                 } else {
                     if (obstacle1.convex_) {
-                        FEFixed leg1 = (distSq1 - radiusSq).Sqrt();
-                        leftLegDirection = new FEVector2D(relativePosition1.x * leg1 - relativePosition1.y * this.radius_, relativePosition1.x * this.radius_ + relativePosition1.y * leg1) / distSq1;
+                        leftLegDirection = leftLeg(relativePosition1, distSq1, this.radius_);
                     } else {
                         leftLegDirection = -obstacle1.direction_;
                     }
 
                     if (obstacle2.convex_) {
-                        FEFixed leg2 = (distSq2 - radiusSq).Sqrt();
-                        rightLegDirection = new FEVector2D(relativePosition2.x * leg2 + relativePosition2.y * this.radius_, -relativePosition2.x * this.radius_ + relativePosition2.y * leg2) / distSq2;
+                        rightLegDirection = rightLeg(relativePosition2, distSq2, this.radius_);
                     } else {
                         rightLegDirection = obstacle1.direction_;
                     }
@@ -274,12 +270,10 @@ namespace RVO {
                         u = (combinedRadius * invTimeHorizon - wLengthSq.Sqrt()) * unitW;
                     } else {
                         // Project on the legs.
-                        FEFixed leg = (distSq - combinedRadiusSq).Sqrt();
-
                         if (RVOMath.det(relativePosition, w) > 0) {
-                            line.direction = new FEVector2D(relativePosition.x * leg - relativePosition.y * combinedRadius, relativePosition.x * combinedRadius + relativePosition.y * leg) / distSq;
+                            line.direction = leftLeg(relativePosition, distSq, combinedRadius);
                         } else {
-                            line.direction = -new FEVector2D(relativePosition.x * leg + relativePosition.y * combinedRadius, -relativePosition.x * combinedRadius + relativePosition.y * leg) / distSq;
+                            line.direction = -rightLeg(relativePosition, distSq, combinedRadius);
                         }
 
                         FEFixed dotProduct2 = relativeVelocity * line.direction;
@@ -359,6 +353,20 @@ namespace RVO {
 
                 this.obstacleNeighbors_[i] = new KeyValuePair<FEFixed, Obstacle>(distSq, obstacle);
             }
+        }
+
+        /// <summary>
+        /// Unit directions of the two tangents from the origin to the disc of the given radius at
+        /// relativePosition (distSq its squared length, larger than radius squared).
+        /// </summary>
+        private static FEVector2D leftLeg(FEVector2D relativePosition, FEFixed distSq, FEFixed radius) {
+            FEFixed leg = (distSq - radius * radius).Sqrt();
+            return new FEVector2D(relativePosition.x * leg - relativePosition.y * radius, relativePosition.x * radius + relativePosition.y * leg) / distSq;
+        }
+
+        private static FEVector2D rightLeg(FEVector2D relativePosition, FEFixed distSq, FEFixed radius) {
+            FEFixed leg = (distSq - radius * radius).Sqrt();
+            return new FEVector2D(relativePosition.x * leg + relativePosition.y * radius, -relativePosition.x * radius + relativePosition.y * leg) / distSq;
         }
 
         /// <summary>

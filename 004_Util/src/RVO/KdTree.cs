@@ -148,8 +148,8 @@ namespace RVO {
             return node;
         }
 
-        // Signed distance of a point from the line through the edge starting at obstacle (left positive).
-        // Dividing before squaring keeps large maps from overflowing 16.16.
+        // Signed distance (left positive) of a point from the line of the edge starting at
+        // obstacle, given its leftOf value; dividing before squaring avoids 16.16 overflow.
         private static FEFixed signedDistance(Obstacle obstacle, FEFixed leftOfValue) {
             FEFixed length = (obstacle.next_.point_ - obstacle.point_).magnitude;
             return length.IsZero ? FEFixed.Zero : leftOfValue / length;

@@ -15,7 +15,7 @@ namespace garderel
         {
             return m_passedMs;
         }
-        public Refresher(int activeMs, int passedMs): this()
+        public Refresher(int activeMs, int passedMs = 0): this()
         {
             Reset(activeMs, passedMs);
         }
