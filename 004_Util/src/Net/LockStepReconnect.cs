@@ -24,7 +24,7 @@ namespace Net
             }
         }
         public byte[] buffer { get { return m_buffer; } }
-        public int length { get { return (int)m_os.Length; } }
+        public int length { get { return (int)m_os.Position; } }
         public int end { get { return m_end; } }
 
         public override void UnInitialize()

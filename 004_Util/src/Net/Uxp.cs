@@ -282,7 +282,8 @@ namespace Net
         public void Recv(Action<MTU> recv)
         {
             var node = recv_queue.First;
-            while (node != null)
+            // A receiver that closes the link empties recv_queue, which ends the walk.
+            while (node != null && node.List != null)
             {
                 var buffer = node.Value;
                 node = node.Next;
