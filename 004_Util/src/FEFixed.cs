@@ -467,7 +467,7 @@ public struct FEFixed : IComparable<FEFixed>
     public static FEFixed RealTan(FEFixed angle)
     {
         return InnerNew(
-            RealLerpSin(angle.value) /
+            (RealLerpSin(angle.value) << B16) /
             RealLerpSin(angle.value + TP90)
             );
     }
@@ -494,7 +494,7 @@ public struct FEFixed : IComparable<FEFixed>
     public static FEFixed Tan(FEFixed angle)
     {
         return InnerNew(
-            FastSin(angle.value) /
+            (FastSin(angle.value) << B16) /
             FastSin(angle.value + TP90)
             );
     }
@@ -547,12 +547,9 @@ public struct FEFixed : IComparable<FEFixed>
             div = -div;
         }
 
-        // Ratios beyond the last table entry are treated as 90 degrees.
-        if (div > atan[atan.Length - 1])
-            return new FEFixed(90);
-
-        int index = FEMath.BinaryLastSmaller<long>(div, atan);
-        long next = atan[index];
+        // Ratios beyond the last table entry are treated as 90 degrees, then placed in their
+        // quadrant like the others.
+        int index = div > atan[atan.Length - 1] ? atan.Length : FEMath.BinaryLastSmaller<long>(div, atan);
 
         // Each of the 1024 table steps is 90/1024 degrees; index 512 gives 45.
         FEFixed val = new FEFixed(index * 90, 1024);

@@ -116,8 +116,8 @@ namespace Nav
                 FEVector2D dirPos1 = idx1Pos - cur.oo;
                 FEVector2D dirPos2 = idx2Pos - cur.oo;
                 // The funnel opens only once both portal vertices are farther than LIMIT from the
-                // apex.
-                if (dirPos1.sqrMagnitude > LIMIT && dirPos2.sqrMagnitude > LIMIT)
+                // apex and the apex is off the portal's line.
+                if (dirPos1.sqrMagnitude > LIMIT && dirPos2.sqrMagnitude > LIMIT && !FEVector2D.Det(dirPos1, dirPos2).IsZero)
                 {
                     cur.leftIdx = edge.idx1;
                     cur.righIdx = edge.idx2;
