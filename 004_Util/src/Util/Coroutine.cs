@@ -169,7 +169,7 @@ namespace Util
             }
             else if (e.Current == null)
             {
-                // yield return null (and the start, before the first step) waits one update.
+                // At the start and after yield return null, the next update runs the next step.
                 return e.MoveNext();
             }
             else if (e.Current is IYieldInstruction)
