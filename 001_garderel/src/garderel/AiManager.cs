@@ -1,7 +1,5 @@
 using garderel.cfg;
-using garderel.ai;
 using Util;
-using Message;
 using ICSharpCode.SharpZipLib.Zip;
 using System.IO;
 using System;

@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using System.Collections;
-using DeJson;
 using Util;
 using normerel = garderel.cfg;
 using physic;
 using Nav;
-using evralix.network;
-using Message;
 
 namespace garderel
 {
@@ -125,7 +122,7 @@ namespace garderel
 					// Blocks are never merged; each effect adds its own entry with its own trigger
 					// rate.
 					damageBlocks.Add (new _Blocks () {
-						rate = (FEFixed.DIMI).InnerNew(eff.param),
+						rate = FEFixed.DIMI.InnerNew(eff.param),
 						vp = _VP.New(eff.valueType, eff.value)
 					});
 				}
@@ -154,28 +151,28 @@ namespace garderel
 							defense += eff.value;
 							break;
 						case EffectType.CritRate:
-							critRate += (FEFixed.DIMI).InnerNew(eff.value) ;
+							critRate += FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.CritValue:
-							critValue += (FEFixed.DIMI).InnerNew(eff.value) ;
+							critValue += FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.DoggleRate:
-							doggle += (FEFixed.DIMI).InnerNew(eff.value) ;
+							doggle += FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.BloodSuck:
-							bloodSuck += (FEFixed.DIMI).InnerNew(eff.value) ;
+							bloodSuck += FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.Sputter:
-							sputter += (FEFixed.DIMI).InnerNew(eff.value) ;
+							sputter += FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.ReflectDamage:
-							reflectDamage += (FEFixed.DIMI).InnerNew(eff.value) ;
+							reflectDamage += FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.MoveSpeed:
 							cmSpeed += eff.value;
 							break;
 						case EffectType.HitRate:
-							hitRate += (FEFixed.DIMI).InnerNew(eff.value) ;
+							hitRate += FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.AttackSpeed:
 							_attackSpeed.value += eff.value;
@@ -204,36 +201,36 @@ namespace garderel
 							defense += basement.defense * eff.value / 10000;
 							break;
 						case EffectType.CritRate:
-							critRate += (basement.critRate) * (FEFixed.DIMI).InnerNew(eff.value) ;
+							critRate += (basement.critRate) * FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.CritValue:
-							critValue += (basement.critValue) * (FEFixed.DIMI).InnerNew(eff.value) ;
+							critValue += (basement.critValue) * FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.DoggleRate:
-							doggle += (basement.doggle) * (FEFixed.DIMI).InnerNew(eff.value) ;
+							doggle += (basement.doggle) * FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.BloodSuck:
-							bloodSuck += (basement.bloodSuck) * (FEFixed.DIMI).InnerNew(eff.value) ;
+							bloodSuck += (basement.bloodSuck) * FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.Sputter:
-							sputter += (basement.sputter) * (FEFixed.DIMI).InnerNew(eff.value) ;
+							sputter += (basement.sputter) * FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.ReflectDamage:
-							reflectDamage += (basement.reflectDamage) * (FEFixed.DIMI).InnerNew(eff.value) ;
+							reflectDamage += (basement.reflectDamage) * FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.MoveSpeed:
 							cmSpeed += basement.cmSpeed * eff.value / 10000;
 							break;
 						case EffectType.HitRate:
-							hitRate += (basement.hitRate) * (FEFixed.DIMI).InnerNew(eff.value) ;
+							hitRate += (basement.hitRate) * FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.AttackSpeed:
 							// Speed percents build up on the _VP percent part instead of scaling
 							// the current value.
-							_attackSpeed.percent += (FEFixed.DIMI).InnerNew(eff.value) ;
+							_attackSpeed.percent += FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.SkillSpeed:
-							_skillSpeed.percent += (FEFixed.DIMI).InnerNew(eff.value) ;
+							_skillSpeed.percent += FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.HpOverflow:
 							overflow += basement.overflow * eff.value / 10000;

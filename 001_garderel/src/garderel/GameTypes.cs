@@ -157,6 +157,9 @@ namespace garderel{
 		Sky=2,
 		GroundSky=3,
 	}
+	public interface IRunnable {
+		void Run(int deltaMs);
+	}
 	public interface IContextRunnable : Net.IDispatch, IRunnable {
 		bool running { get; }
 		void OnLinkBroken(long playerId);

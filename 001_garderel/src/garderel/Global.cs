@@ -1,6 +1,5 @@
 using System;
 using Util;
-using Message;
 using garderel.cfg;
 using garderel.tab;
 using physic;

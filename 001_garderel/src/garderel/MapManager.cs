@@ -9,8 +9,6 @@ using System.Text;
 using physic;
 using Nav;
 using config;
-using garderel.controller;
-using Message;
 using DeJson;
 
 namespace garderel

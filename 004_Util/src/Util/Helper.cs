@@ -19,6 +19,23 @@ namespace Util
         }
 
         /// <summary>
+        /// True when type, or a base type or interface of it, is the generic definition generic;
+        /// for example List&lt;&gt; against IList&lt;&gt;.
+        /// </summary>
+        public static bool HasImplementedRawGeneric(Type type, Type generic)
+        {
+            foreach (Type face in type.GetInterfaces())
+            {
+                if (face.IsGenericType && face.GetGenericTypeDefinition() == generic) return true;
+            }
+            for (; type != null; type = type.BaseType)
+            {
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == generic) return true;
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Whole seconds since 1970-01-01 UTC.
         /// </summary>
         public static long Clock(DateTime time)

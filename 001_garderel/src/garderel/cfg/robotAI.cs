@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Util;
-using FEFixed;
+using DIMI = FEFixed.DIMI;
 namespace garderel.cfg{
 	/// <summary>
 	/// AI settings for bots, with weights held as DIMI values.
