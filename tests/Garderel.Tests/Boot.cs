@@ -29,5 +29,30 @@ namespace Garderel.Tests
                 }
             }
         }
+
+        public static string Data(string name)
+        {
+            return Path.Combine(AppContext.BaseDirectory, "StreamingAssets", name);
+        }
+
+        /// <summary>
+        /// The config tables from StreamingAssets/tables, as the boot loads them.
+        /// </summary>
+        public static garderel.tab.CSVTableManager Tables()
+        {
+            Init();
+            lock (m_lock)
+            {
+                if (garderel.tab.CSVTableManager.Inst() == null)
+                {
+                    new garderel.tab.CSVTableManager().LoadTextFiles(name =>
+                    {
+                        string path = Data("tables/" + name + ".txt");
+                        return File.Exists(path) ? File.ReadAllBytes(path) : null;
+                    });
+                }
+                return garderel.tab.CSVTableManager.Inst();
+            }
+        }
     }
 }

@@ -25,7 +25,7 @@ namespace config
         /// 反序列化
         /// </summary>
         /// <param name="lines">表头</param>
-        /// <param name="headerline">1(第0行为元数据，第一行为表头)</param>
+        /// <param name="headerline">第一行数据的行号: 2(第0行为元数据，第1行为表头)</param>
         public void UnMarsh(List<List<string>> lines, int headerline)
         {
             var fields = typeof(TValue).GetFields(BindingFlags.Public | BindingFlags.Instance);

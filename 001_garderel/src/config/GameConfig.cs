@@ -9,12 +9,27 @@ using System.Collections.Generic;
 namespace config
 {
     /// <summary>
-    /// Must be assigned before CSVTable.UnMarsh(string, byte[], int) is called, or that call
-    /// throws.
+    /// linesConverter turns a file's bytes into rows of cells for CSVTable.UnMarsh(string, byte[],
+    /// int); it reads tab-separated UTF-8 text unless the host assigns another.
     /// </summary>
     public class CSVHelper
     {
-        public static Func<string, byte[], List<List<string>>> linesConverter;
+        public static Func<string, byte[], List<List<string>>> linesConverter = TabLines;
+
+        /// <summary>
+        /// One row per line and one cell per tab; short rows are kept short.
+        /// </summary>
+        public static List<List<string>> TabLines(string filetype, byte[] bytes)
+        {
+            var text = new System.IO.StreamReader(new System.IO.MemoryStream(bytes), System.Text.Encoding.UTF8);
+            var lines = new List<List<string>>();
+            string line;
+            while ((line = text.ReadLine()) != null)
+            {
+                lines.Add(new List<string>(line.Split(UserDefineFormatParser.FieldSplit)));
+            }
+            return lines;
+        }
     }
 
     public class UserDefineFormatParser
@@ -155,13 +170,13 @@ namespace config
             {
                 var value = lines[column++];
                 if (string.IsNullOrEmpty(value)) return (float)0;
-                return float.Parse(value);
+                return float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (type == typeof(double))
             {
                 var value = lines[column++];
                 if (string.IsNullOrEmpty(value)) return (double)0;
-                return double.Parse(value);
+                return double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (type == typeof(bool))
             {

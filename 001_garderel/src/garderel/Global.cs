@@ -71,8 +71,8 @@ namespace garderel {
 			
 
 		/// <summary>
-		/// Reads only lockStepInterval from the application/fight node. fight and serv are not
-		/// filled here, and a missing node or attribute throws.
+		/// Reads lockStepInterval and fight from the application/fight node and serv from
+		/// application/serv; a missing node or lockStepInterval throws.
 		/// </summary>
 		public static void LoadBinaryZipFile(byte[] bytes)
 		{
@@ -81,6 +81,25 @@ namespace garderel {
 			XMLNode document = parser.Parse(xml);
 			XMLNode node = document.SelectSingleNode("application/fight");
 			lockStepInterval = int.Parse(node.GetAttribute("lockStepInterval"));
+			fight = (Fight)Fill(typeof(Fight), node);
+			serv = (Serv)Fill(typeof(Serv), document.SelectSingleNode("application/serv"));
+		}
+
+		/// <summary>
+		/// Each public field takes the attribute of its name, written as a config table cell
+		/// ("1|2" for an array, "0,3" for a class); fields without one keep their default.
+		/// </summary>
+		static object Fill(Type type, XMLNode node)
+		{
+			var value = Activator.CreateInstance(type);
+			foreach (var field in type.GetFields())
+			{
+				var cell = node.GetAttribute(field.Name);
+				int column = 0;
+				if (cell != null)
+					field.SetValue(value, config.UserDefineFormatParser.ConvertToType(field.FieldType, new[] { cell }, ref column));
+			}
+			return value;
 		}
 	}
 

@@ -217,13 +217,12 @@ namespace garderel
 
         /// <summary>
         /// Packs x into the high 16 bits and y into the low 16, each as round(v * 256) cast to
-        /// short. Values must lie within about ±128. A negative y sign-extends and borrows from x;
-        /// Convert(int) undoes this by casting each half to short. Example: (1, 0.5) gives (256
-        /// &lt;&lt; 16) + 128.
+        /// short. Values must lie within about ±128. Convert(int) undoes this by casting each half
+        /// to short. Example: (1, 0.5) gives (256 &lt;&lt; 16) | 128.
         /// </summary>
         public static int Convert(FEVector2D pos)
         {
-			return ((short)FEFixed.Round((pos.x * S))<<16) + (short)FEFixed.Round((pos.y * S));
+			return ((short)FEFixed.Round((pos.x * S))<<16) | ((short)FEFixed.Round((pos.y * S)) & 0xFFFF);
 		}
         public static FEVector2D Convert(int coord)
 		{

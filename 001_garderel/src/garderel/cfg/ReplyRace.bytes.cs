@@ -4,6 +4,7 @@ using garderel.tab;
 namespace garderel.cfg{
 	//===Table===
 	public class replyRace {
+        [PrimaryKey]
         public int id;
         public string name;
         /// <summary>

@@ -159,6 +159,20 @@ namespace garderel.tab
         }
 
         /// <summary>
+        /// Fills each table from the text read gives for its class name, or leaves it as it is
+        /// when read gives null. The text has a meta row and a header row before the data.
+        /// </summary>
+        public void LoadTextFiles(Func<string, byte[]> read)
+        {
+            for (int i = 0; i < tables.Count; ++i)
+            {
+                var bytes = read(tables[i].GetType().Name);
+                if (bytes != null)
+                    ((Util.ICSVSerializer)tables[i]).UnMarsh(config.CSVHelper.linesConverter("txt", bytes), 2);
+            }
+        }
+
+        /// <summary>
         /// Matches on the text before the first dot against the exact class name. For example,
         /// "skill.bytes" finds the skill table. Returns null when nothing matches.
         /// </summary>
