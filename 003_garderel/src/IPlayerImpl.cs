@@ -77,7 +77,7 @@ namespace garderel
             {
                 GMapPvpLoadNotify loadNotif = new GMapPvpLoadNotify
                 {
-                    act = NotifyAction.NA_NEW,
+                    act = NotifyAction.Sy,
                     gmapdefId = m_room.gmapdef.id
                 };
 
@@ -116,7 +116,7 @@ namespace garderel
             else
             {
                 GMapPvpLoadNotify loadNotif = new GMapPvpLoadNotify();
-                loadNotif.act = NotifyAction.NA_UPDATE;
+                loadNotif.act = NotifyAction.Up;
                 
                 for (int i = 0; i < m_room.players.Length; ++i)
                 {

@@ -9,6 +9,18 @@ namespace garderel.vellabex
 	/// </summary>
 	public class ProtoReg
 	{
+		/// <summary>
+		/// Makes the registry the codec uses, pooling messages through ProtoCacher, and registers
+		/// every message and rpc code in it.
+		/// </summary>
+		public static Net.Protos Setup()
+		{
+			Net.NetHelper.factory = new Net.Protos(new Net.ProtoCacher());
+			Register();
+			rpc.RegRpc.Register();
+			return Net.Protos.manager;
+		}
+
 		public static void Register()
 		{
 			// One try block covers every call. If a Register call throws, every call after it is

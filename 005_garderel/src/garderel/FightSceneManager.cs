@@ -181,7 +181,7 @@ namespace garderel
         public void PveSync(int gmapdefId, List<vellabex.GMapPvpLoadNotify.Pdp> pdps)
         {
             var msg = new vellabex.GMapPvpLoadNotify();
-            msg.act = vellabex.NotifyAction.Add;
+            msg.act = vellabex.NotifyAction.Sy;
             msg.gmapdefId = gmapdefId;
             msg.combatId = 0;
             for (int i = 0; i < pdps.Count; ++i)

@@ -110,8 +110,8 @@ namespace garderel
         {
             switch (prepareNo.act)
             {
-                // AddOrUpdate carries the full room, so the list is rebuilt rather than merged.
-                case NotifyAction.AddOrUpdate:
+                // Sy carries the full room, so the list is rebuilt rather than merged.
+                case NotifyAction.Sy:
                     {
                         pplayers.Clear();
                         switch (prepareNo.state)
@@ -140,8 +140,8 @@ namespace garderel
                         }
                         break;
                     }
-                // Delete only refreshes who has confirmed; the player list itself is kept.
-                case NotifyAction.Delete:
+                // Up only refreshes who has confirmed; the player list itself is kept.
+                case NotifyAction.Up:
                     {
                         for (int i = 0; i < pplayers.Count; ++i)
                         {
@@ -164,7 +164,7 @@ namespace garderel
             m_loadingRefresher.Reset(1000);
             switch (loadNo.act)
             {
-                case NotifyAction.AddOrUpdate:
+                case NotifyAction.Sy:
                     {
                         players.Clear();
                         this.gmapdef = CSingleton<tab.gmapdef>.Inst().Find(loadNo.gmapdefId);
@@ -186,7 +186,7 @@ namespace garderel
                         this.onStateSync.Fire();
                         break;
                     }
-                case NotifyAction.Delete:
+                case NotifyAction.Up:
                     {
                         for (int i = 0; i < loadNo.players.Count; ++i)
                         {

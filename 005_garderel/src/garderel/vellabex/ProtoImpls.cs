@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Net;
 using Util;
 using garderel;
-using UnityEngine;
 
 namespace garderel.vellabex
 {
