@@ -82,9 +82,8 @@ namespace VM
             {//一般是不会走到这里的，主字段应该由生成器直接解析成__GetValue2
                 var binding = BindingFlags.NonPublic | BindingFlags.Public;
                 var field = instance.sysBaseType.GetField(name, binding | (isStatic ? BindingFlags.Static : BindingFlags.Instance));
-                // The reflected field must also implement IFieldDirectVisit; otherwise fld is null
-                // and the call throws.
-                var fld = field as IFieldDirectVisit;
+                // The reflected field is read through a SysField over it.
+                var fld = new SysField(m_declareType.env, field);
                 return fld.__GetValue(instance.sysObj);
             }
         }
@@ -99,7 +98,7 @@ namespace VM
             {//一般是不会走到这里的，主字段应该由生成器直接解析成__GetValue2
                 var binding = BindingFlags.NonPublic | BindingFlags.Public;
                 var field = instance.sysBaseType.GetField(name, binding | (isStatic ? BindingFlags.Static : BindingFlags.Instance));
-                var fld = field as IFieldDirectVisit;
+                var fld = new SysField(m_declareType.env, field);
                 fld.__SetValue(instance.sysObj, value);
             }
         }

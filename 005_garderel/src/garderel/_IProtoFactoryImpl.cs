@@ -5,6 +5,7 @@ namespace garderel
     using Net;
     using Util;
 using VM;
+using Helper = VM.Helper;
     
     
     // must to inherit from class or interface.

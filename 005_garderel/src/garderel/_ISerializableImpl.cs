@@ -3,6 +3,7 @@ namespace garderel
     using System.Reflection;
     using Util;
 using VM;
+using Helper = VM.Helper;
     
     
     // must to inherit from class or interface.

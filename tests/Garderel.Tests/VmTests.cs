@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using VM;
+using Xunit;
+
+namespace Garderel.Tests
+{
+    public class VmTests
+    {
+        readonly Env m_env;
+        readonly object m_counter;
+
+        public VmTests()
+        {
+            Boot.Init();
+            m_env = CuaEntry.Load(CuaEntry.AssemblyType.Interpret, File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "ScriptSample.dll")));
+            m_counter = CuaEntry.GetType("Scripts.Counter");
+        }
+
+        class Recorder : Util.ILogger
+        {
+            public readonly List<string> lines = new List<string>();
+            public void Debug(string msg, Exception e) { lines.Add("D" + msg); }
+            public void Info(string msg, Exception e) { lines.Add("I" + msg); }
+            public void Warn(string msg, Exception e) { lines.Add("W" + msg); }
+            public void Error(string msg, Exception e) { lines.Add("E" + msg); }
+            public void Fatal(string msg, Exception e) { lines.Add("F" + msg); }
+        }
+
+        // J21: a script object made by type name and called by method name, as the UI scripts are.
+        [Fact]
+        public void ScriptObjectsAreMadeAndCalledByName()
+        {
+            Assert.Same(m_counter, CuaEntry.GetType("Scripts.Counter"));
+            Assert.Null(CuaEntry.GetType("Scripts.Nothing"));
+            var inst = (CuaInstance)CuaEntry.CtorInvoke(m_counter);
+            Assert.Same(m_counter, inst.type);
+            Assert.Equal(typeof(object), inst.sysBaseType);
+
+            Assert.Equal(5, CuaEntry.CarefullyCall(m_counter, "Add", inst, new object[] { 5 }));
+            Assert.Equal(12, CuaEntry.CarefullyCall(m_counter, "Add", inst, new object[] { 7 }));
+            var hello = CuaEntry.GetMethod(m_counter, "Hello", new[] { typeof(string), typeof(int) });
+            Assert.Equal("hello 世界 hello 世界", CuaEntry.Invoke(hello, inst, new object[] { "世界", 2 }));
+            Assert.Null(CuaEntry.GetMethod(m_counter, "Hello", new[] { typeof(int) }));
+
+            var add = CuaEntry.CuaMethod((IType)m_counter, "Add", new MethodTypes() { args = new[] { m_env.GetType(typeof(int)) }, gargs = Helper.NullTypes });
+            Assert.Equal(13, m_env.Call(add, inst, 1));
+            Assert.Null(CuaEntry.CuaMethod((IType)m_counter, "Add", new MethodTypes() { args = new[] { m_env.GetType(typeof(long)) } }));
+
+            var before = Util.Logger.Instance;
+            var rec = new Recorder();
+            new Util.Logger(rec);
+            try
+            {
+                Assert.Null(CuaEntry.CarefullyCall(m_counter, "Missing", inst, null));
+                Assert.Null(m_env.Call(null, inst, null));
+                Assert.Equal(new[] { "Wno script method Scripts.Counter.Missing" }, rec.lines);
+            }
+            finally
+            {
+                new Util.Logger(null, Util.LogLevel.Warn | Util.LogLevel.Error | Util.LogLevel.Fatal);
+            }
+            Assert.Throws<NullReferenceException>(() => CuaEntry.CarefullyCall(m_counter, "Log", inst, new object[] { "x" }));
+        }
+
+        // J21: script fields read and written through SysField, values passing as StackObjects.
+        [Fact]
+        public void ScriptFieldsThroughSysFieldAndStackObject()
+        {
+            var inst = (CuaInstance)CuaEntry.CtorInvoke(m_counter);
+            Type type = ((IType)m_counter).type;
+            var count = new SysField(m_env, type.GetField("count"));
+            count.SetValue(inst, 41);
+            Assert.Equal(41, count.GetValue(inst));
+            StackObject slot = count.__GetValue(inst);
+            Assert.Equal(ValueTypes.Int, slot.VT);
+            Assert.Equal(42, CuaEntry.CarefullyCall(m_counter, "Add", inst, new object[] { 1 }));
+
+            var level = new SysField(m_env, type.GetField("level"));
+            StackObject seven = default(StackObject);
+            seven.SetIV(7);
+            level.__SetValue(inst, seven);
+            Assert.Equal((byte)7, level.GetValue(inst));
+            var total = new SysField(m_env, type.GetField("total"));
+            Assert.Equal(ValueTypes.Long, total.__GetValue(inst).VT);
+            var name = new SysField(m_env, type.GetField("name"));
+            Assert.Equal("counter", name.GetValue(inst));
+            name.SetValue(inst, "renamed");
+            Assert.Equal("renamed", name.GetValue(inst.sysObj));
+            Assert.Same(m_env.GetType(typeof(string)), name.fieldType);
+            Assert.Same(m_counter, name.declareType);
+
+            var logger = new SysField(m_env, type.GetField("logger"));
+            var rec = new Recorder();
+            logger.SetValue(inst, rec);
+            CuaEntry.CarefullyCall(m_counter, "Log", inst, new object[] { "from script" });
+            Assert.Equal(new[] { "Ifrom script" }, rec.lines);
+
+            StackObject a = default(StackObject), b = default(StackObject);
+            a.SetValue(uint.MaxValue);
+            Assert.Equal(uint.MaxValue, a.GetValue());
+            b.SetValue(-1L);
+            Assert.False(a == b);
+            b.SetIV(-1);
+            Assert.True(a == b);
+            Assert.True(StackObject.Bgt_Un(a, seven) && a < seven);
+            a.SetValue(DayOfWeek.Friday);
+            Assert.Equal(5, a.GetValue());
+            var point = new FEVector2D(1, 2);
+            a.SetValue(point);
+            Assert.NotSame(a.GetValue(true), a.Clone().GetValue(true));
+            Assert.Equal(point, a.GetValue());
+        }
+    }
+}
