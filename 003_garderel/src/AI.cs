@@ -676,7 +676,7 @@ namespace garderel
 
         public bool Check()
         {
-            return m_actor.AnyExist(PlayerState.DEAD);
+            return m_actor.AnyExist(PlayerState.Dead);
         }
     }
     public class IsStateFreeze : BehaviorTree.ICondition, IBehaviorBinder
@@ -690,9 +690,9 @@ namespace garderel
 
         public bool Check()
         {
-            // Any one of the three states counts as frozen because the flags are combined with
+            // Either state counts as frozen because the flags are combined with
             // bitwise or.
-            return m_actor.AnyExist(PlayerState.FREEZE | PlayerState.ICELESS | PlayerState.SPINLESS);
+            return m_actor.AnyExist(PlayerState.Freeze | PlayerState.Dizz);
         }
     }
     public class IsAttacking : BehaviorTree.ICondition, IBehaviorBinder
@@ -818,7 +818,7 @@ namespace garderel
 
         public bool Check()
         {
-            return m_actor.AnyExist(PlayerState.CHAOS);
+            return m_actor.AnyExist(PlayerState.Chaos);
         }
     }
     public class HasTargetPos : BehaviorTree.ICondition, IBehaviorBinder

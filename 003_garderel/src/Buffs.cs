@@ -88,13 +88,13 @@ namespace garderel
         }
 
         /// <summary>
-        /// Only the head is checked. To keeps at most one 502_30 buff and always inserts it with
+        /// Only the head is checked. To keeps at most one Morph (502) buff and always inserts it with
         /// AddFirst, so if one exists it is first.
         /// </summary>
         public effect GetMorph()
         {
             var node = this.buffs.First;
-            if (node != null && node.Value.eff.value.type == EffectType._502_30)
+            if (node != null && node.Value.eff.value.type == EffectType.Morph)
                 return node.Value.eff;
             return null;
         }
@@ -133,7 +133,7 @@ namespace garderel
             for (int n = 0; n < effectIds.Length; ++n)
             {
                 int id = effectIds[n];
-                if (m_owner.AnyExist(PlayerState.STATE_DEAD))
+                if (m_owner.AnyExist(PlayerState.Dead))
                     return;
 
                 effect eff = CSingleton<tab.effect>.Inst().Find(id);
@@ -149,7 +149,7 @@ namespace garderel
                     // of it later.
                     int timeMs = m_owner.DebuffResist(eff.groupId, eff.duration);
                     Buff newBuf = new Buff(eff, guid, caster) { count = 0, timeMs = 0, lifeMs = timeMs, };
-                    if (eff.value.type == EffectType._502_30)
+                    if (eff.value.type == EffectType.Morph)
                     {
                         for (LinkedListNode<Buff> cur = this.buffs.First; cur != null; cur = cur.Next)
                         {
@@ -354,28 +354,28 @@ namespace garderel
         {
             switch (eff.value.type)
             {
-                case EffectType._101_1:  //后
-                case EffectType._119_1:
-                case EffectType._120_1:
-                case EffectType._121_1:
+                case EffectType.HpMax:  //后
+                case EffectType.HpCur:
+                case EffectType.HpLost:
+                case EffectType.DefenseDamage:
                     int num = eff.value.subType == 0 ? eff.value.sparam[0] : 0;
                     int deno = eff.value.subType == 0 ? 0 : eff.value.sparam[0];
 
                     // The recorder is created before the hp change and checked after it, so this
                     // order must be kept.
                     HpRecordDisplayer recorder = new HpRecordDisplayer(m_owner);
-                    if (eff.value.type == EffectType._101_1)
+                    if (eff.value.type == EffectType.HpMax)
                         this.DeltaHp(0, DH(m_owner.data.hp.max, num, deno), giveto, dot);
-                    if (eff.value.type == EffectType._119_1)
+                    if (eff.value.type == EffectType.HpCur)
                         this.DeltaHp(0, DH(m_owner.data.hp.current, num, deno), giveto, dot);
-                    if (eff.value.type == EffectType._120_1)
+                    if (eff.value.type == EffectType.HpLost)
                         this.DeltaHp(0, DH(m_owner.data.hp.max - m_owner.data.hp.current, num, deno), giveto, dot);
-                    if (eff.value.type == EffectType._121_1)
+                    if (eff.value.type == EffectType.DefenseDamage)
                         this.DeltaHp(0, DH(m_owner.data.defense, num, deno), giveto, dot);
 
                     recorder.Check(m_owner);
                     break;
-                case EffectType._102_1:  //后
+                case EffectType.Shield:  //后
                     // subType 0 passes sparam[0] as the first DeltaShield argument; any other
                     // subType passes it as the second.
                     if (eff.value.subType == 0)
@@ -383,14 +383,14 @@ namespace garderel
                     else
                         m_owner.DeltaShield(0, eff.value.sparam[0]);
                     break;
-                case EffectType._111_1:  //后
+                case EffectType.SkillSpeed:  //后
                     //灵机下降
                     m_owner.entity.DeltaSkillCd(eff.value.subType, eff.value.sparam[0]);
                     break;
                 // Only reached from periodic ticks, because OnlyOnce does not route 305. sparam[0]
                 // is flat and sparam[1] is a ratio of max hp. Example: max hp 8000 with sparam [0,
                 // -500] gives -400.
-                case EffectType._305_1:
+                case EffectType.Dot:
                     HpRecordDisplayer recorder1 = new HpRecordDisplayer(m_owner);
                     int maxHp = m_owner.data.hp.max;
 
@@ -448,7 +448,7 @@ namespace garderel
         {
             this.features.Clear();  //带特殊功能
             this.m_immunes.Clear();
-            BuffTempValue eft = new BuffTempValue { state = PlayerState.STATE_NORMAL };
+            BuffTempValue eft = new BuffTempValue { state = PlayerState.Normal };
             LinkedListNode<Buff> cur = this.buffs.First;
             while (cur != null)
             {
@@ -470,41 +470,41 @@ namespace garderel
                             break;
                         }
                     default:
-                        if (buf.eff.value.type == EffectType._301_1)
+                        if (buf.eff.value.type == EffectType.Dizz)
                         {
-                            eft.state |= PlayerState.STATE_PARALYZE;
+                            eft.state |= PlayerState.Dizz;
                         }
-                        else if (buf.eff.value.type == EffectType._302_1)
+                        else if (buf.eff.value.type == EffectType.Freeze)
                         {
-                            eft.state |= PlayerState.STATE_CHAOS;
+                            eft.state |= PlayerState.Freeze;
                         }
-                        else if (buf.eff.value.type == EffectType._303_1)
+                        else if (buf.eff.value.type == EffectType.Silent)
                         {
-                            eft.state |= PlayerState.STATE_FROZEN;
+                            eft.state |= PlayerState.Silent;
                         }
-                        else if (buf.eff.value.type == EffectType._304_1)
+                        else if (buf.eff.value.type == EffectType.Chaos)
                         {
                             if (buf.giveto != null) //控制
                             {
-                                eft.state |= PlayerState.STATE_CONTROL;
+                                eft.state |= PlayerState.Chaos;
                                 // When several control buffs apply, the last one in list order
                                 // sets the camp.
                                 eft.chaosCamp = buf.giveto.camp;
                             }
                         }
-                        else if (buf.eff.value.type == EffectType._401_1)
+                        else if (buf.eff.value.type == EffectType.Holy)
                         {
-                            eft.state |= PlayerState.STATE_IMMUN_Physic;
+                            eft.state |= PlayerState.Holy;
                         }
-                        else if (buf.eff.value.type == EffectType._403_1)
+                        else if (buf.eff.value.type == EffectType.Sneak)
                         {
-                            eft.state = PlayerState.STATE_INVINCIBLE;
+                            eft.state = PlayerState.Sneak;
                         }
-                        else if (buf.eff.value.type == EffectType._404_1)
+                        else if (buf.eff.value.type == EffectType.Unreal)
                         {
-                            eft.state |= PlayerState.STATE_SLEEPING | PlayerState.STATE_IMMUN_Invalid;
+                            eft.state |= PlayerState.Unreal;
                         }
-                        else if (buf.eff.value.type == EffectType._402_1)
+                        else if (buf.eff.value.type == EffectType.Immune)
                         {
                             // These group ids are what To checks to skip immune effects.
                             for (int n = 0; n < buf.eff.value.sparam.Length; ++n)
@@ -512,13 +512,13 @@ namespace garderel
                                 m_immunes.Add(buf.eff.value.sparam[n]);
                             }
                         }
-                        else if (buf.eff.value.type == EffectType._502_30)
+                        else if (buf.eff.value.type == EffectType.Morph)
                         {
-                            eft.state |= PlayerState.STATE_IMMUN_Normal;
+                            eft.state |= PlayerState.Morph;
                         }
-                        else if (buf.eff.value.type == EffectType._507_1)
+                        else if (buf.eff.value.type == EffectType.Reborn)
                         {
-                            eft.state |= PlayerState.STATE_IMMUN_Recover;
+                            eft.state |= PlayerState.Reborn;
 
                             // The largest sparam[0] among all 507 buffs wins.
                             if (buf.eff.value.sparam[0] > eft.rebornValue)
@@ -566,18 +566,18 @@ namespace garderel
 
             switch (effect.value.type)
             {
-                case EffectType._101_1:
-                case EffectType._102_1:
-                case EffectType._111_1:
-                case EffectType._119_1:
-                case EffectType._120_1:
-                case EffectType._121_1:
+                case EffectType.HpMax:
+                case EffectType.Shield:
+                case EffectType.SkillSpeed:
+                case EffectType.HpCur:
+                case EffectType.HpLost:
+                case EffectType.DefenseDamage:
                     this.DotLike(effect, caster, false);
                     break;
-                case EffectType._114_1:  //附带溅射
+                case EffectType.Sputter:  //附带溅射
                     m_owner.Besputter(caster, effect, damage);
                     break;
-                case EffectType._503_1:  //召唤
+                case EffectType.Summon:  //召唤
                     _Cast2PosResult cp = skiImpl as _Cast2PosResult;
                     // A summon needs the position and direction from a position cast; anything
                     // else, including a null skiImpl, skips it.
@@ -607,42 +607,42 @@ namespace garderel
                     }
 
                     break;
-                case EffectType._504_1:  //闪现
+                case EffectType.FlashInto:  //闪现
                     m_owner.FlashInto(caster as FEDriveAIObj, effect);
                     break;
-                case EffectType._505_1:  //雷电
+                case EffectType.Ligtening:  //雷电
                     m_owner.Lightening(caster, effect);
                     break;
-                case EffectType._506_1:
+                case EffectType.SoulChain:
                     m_owner.Chain(caster, effect, guid);
                     break;
-                case EffectType._508_1:  //堕疾斩
+                case EffectType.LifeCut:  //堕疾斩
                     m_owner.LifeCut(caster, effect);
                     break;
-                case EffectType._510_1:  //牵引
+                case EffectType.Pull:  //牵引
                     m_owner.Pull(caster as FEDriveAIObj, effect);
                     break;
-                case EffectType._511_1:  //吞噬
+                case EffectType.Swallow:  //吞噬
                     m_owner.Swallow(caster as FEDriveAIObj, effect);
                     break;
-                case EffectType._515_1:  //爆炸
+                case EffectType.PhysicKillExplode:  //爆炸
                     m_owner.PhysicKillExplode(caster as FEDriveAIObj, effect);
                     break;
-                case EffectType._501_1:  //净化
+                case EffectType.Dispel:  //净化
                     this.Dispel(effect.value.sparam);
                     break;
 
-                case EffectType._509_1:  //嘲讽
+                case EffectType.Jeer:  //嘲讽
                     m_owner.Jeer(effect);
                     break;
-                case EffectType._512_1:  //劫取
+                case EffectType.Robbery:  //劫取
                     m_owner.Robbery(effect);
                     break;
 
-                case EffectType._513_1:  //冲锋
+                case EffectType.Rush:  //冲锋
                     m_owner.Rush(effect);
                     break;
-                case EffectType._514_1:  //传送回城
+                case EffectType.Back2City:  //传送回城
                     m_owner.Back2City(effect);
                     break;
             }

@@ -3,9 +3,7 @@ using garderel.tab;
 using garderel.cfg;
 
 using Util;
-using Math = Util.Math;
 
-using UVector2 = Util.Vector2;
 
 using garderel.vellabex;
 
@@ -44,7 +42,7 @@ namespace garderel {
 			var hpCmp = mon1.data.hp.current.CompareTo(mon2.data.hp.current);
 			// The bastion with more hp wins; equal hp is a draw, and the order of players does not
 			// matter because the camp is checked.
-			if (hpCmp == 0) { m_result = CombatResult.Draw; } else if (hpCmp > 0) { m_result = mon1.camp == Camp.Player1 ? CombatResult.Player1Win : CombatResult.Player2Win; } else { m_result = mon1.camp == Camp.Player1 ? CombatResult.Player2Win : CombatResult.Player1Win; }
+			if (hpCmp == 0) { m_result = CombatResult.Draw; } else if (hpCmp > 0) { m_result = mon1.camp == Camp.Blue ? CombatResult.Blue : CombatResult.Red; } else { m_result = mon1.camp == Camp.Blue ? CombatResult.Red : CombatResult.Blue; }
 			base.StopFight();
 		}
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Util;
 using garderel.cfg;
+using garderel.simulate;
 using Trigger = garderel.cfg.skill.Trigger;
 
 namespace garderel
@@ -97,7 +98,7 @@ namespace garderel
                 {
                     m_phyTargetId = value;
                     // 目标改变
-                    TriggerPassive(Trigger._0102_TargetChanged);
+                    TriggerPassive(Trigger.PhysicTargetChanged);
                 }
             }
         }
@@ -182,7 +183,7 @@ namespace garderel
         }
         // 是否死亡
         public bool die {
-            get { return AnyExist(PlayerState.Die); }
+            get { return AnyExist(PlayerState.Dead); }
         }
 
         protected PathDef m_pathDef = new PathDef();
@@ -215,15 +216,15 @@ namespace garderel
         }
         public FEFixed GetAttr(EffectType attr) { return m_data.GetAttr(attr); }
         /// <summary>
-        /// If the write leaves current hp at or below zero, the state is replaced wholesale by Die.
+        /// If the write leaves current hp at or below zero, the state is replaced wholesale by Dead.
         /// All other flags are dropped, including Reborn.
         /// </summary>
         public void SetAttr(EffectType attr, FEFixed value) {
             m_data.SetAttr(attr, value);
             if (m_data.hp.current <= 0) {
-                m_state = PlayerState.Die;
+                m_state = PlayerState.Dead;
             }
-            ClientNotify.obj.Fire(this, state == PlayerState.Die ? ClientDisplay.Die : ClientDisplay.Update);
+            ClientNotify.obj.Fire(this, state == PlayerState.Dead ? ClientDisplay.Die : ClientDisplay.Update);
         }
         /// <summary>
         /// AllExist needs every bit in the mask to be set. AnyExist needs at least one. AllNotExist
@@ -257,7 +258,7 @@ namespace garderel
                 m_moveType = value;
                 finder.NotifyMove();
                 ClientNotify.obj.Fire(this,
-                    moveType == MoveType.Move ? ClientDisplay.Run : ClientDisplay.Idle);
+                    moveType == MoveType.Move ? ClientDisplay.ObjMoving : ClientDisplay.ObjStand);
             }
         }
         protected MoveType m_moveType;
@@ -388,7 +389,7 @@ namespace garderel
             while (itr!=null && number>0) {
                 FEDriveAIObj me = itr.Value;
                 itr = itr.Next;
-                if (me!=this && IAttacker.ValidAttack(effect.targetType,skill.Type.physic, caster, me) &&
+                if (me!=this && IAttacker.ValidAttack(effect.targetType,skill.Type.Dec, caster, me) &&
                     (p-me.GetPosition()).sqrMagnitude<d*d) {
                     number--;
                     int ljje = effect.value.sparam[0];
@@ -404,7 +405,7 @@ namespace garderel
         /// </summary>
         internal void Lightening(IAttacker caster, effect eff) {
             m_tmps.Clear();
-            room.FindChainEIds(skill.Type.physic, m_tmps, caster, this, eff, eff.value.sparam.Length - 2);
+            room.FindChainEIds(skill.Type.Dec, m_tmps, caster, this, eff, eff.value.sparam.Length - 2);
             if(ClientNotify.onSkillCast!=null)
                 ClientNotify.onSkillCast.ChainHit(eff, m_tmps.ConvertAll(it => it.eId));
             int[] sparam = new int[1];
@@ -420,7 +421,7 @@ namespace garderel
             int time = eff.value.sparam[1];
             int cancel = eff.value.sparam[2];
             int disp = eff.value.sparam[3];
-            room.FindChainEIds(skill.Type.mind, m_tmps, caster, this, eff, disp);
+            room.FindChainEIds(skill.Type.Dec, m_tmps, caster, this, eff, disp);
             if (ClientNotify.onSkillCast != null)
                 ClientNotify.onSkillCast.ChainHit(eff, m_tmps.ConvertAll(it => it.eId));
             int[] sparam = new int[eff.value.sparam.Length-4];
@@ -468,7 +469,7 @@ namespace garderel
                 m_tmps.Clear();
                 var itr = room.objs.First;
                 while (itr != null) {
-                    if (itr.Value != this && itr.Value.m_chainValue.guid == m_chainValue.guid && itr.Value.AllNotExist(PlayerState.Die)) {
+                    if (itr.Value != this && itr.Value.m_chainValue.guid == m_chainValue.guid && itr.Value.AllNotExist(PlayerState.Dead)) {
                         m_tmps.Add(itr.Value);
                     }
                     itr = itr.Next;
@@ -564,9 +565,9 @@ namespace garderel
         internal void Swallow(FEDriveAIObj caster, effect effect) {
             // 被吞噬 死亡
             buff.Clear();
-            // Swallowing replaces all state with Swallowed|Die. Any Reborn flag is dropped, so the
+            // Swallowing replaces all state with DeadNow|Dead. Any Reborn flag is dropped, so the
             // lifetime check clears the unit instead of reviving it.
-            m_state = PlayerState.Swallowed | PlayerState.Die;
+            m_state = PlayerState.DeadNow | PlayerState.Dead;
             
             DieAfter(caster);
             // Setting this after DieAfter overrides its grace time, so removal happens on the next
@@ -596,7 +597,7 @@ namespace garderel
             // 在这之前还活着
             ObjAttacked(caster, CSingleton<tab.skill>.Inst().Find(effect.value.sparam[0]), 
                 true, -1, null,-1);
-            if(AnyExist(PlayerState.Die)) {
+            if(AnyExist(PlayerState.Dead)) {
                 caster.ActuallyCast(null, CSingleton<tab.skill>.Inst().Find(effect.value.sparam[1]));
             }
         }
@@ -633,14 +634,14 @@ namespace garderel
                 m_hate = caster.eId;
             }
             // Skills marked nomiss skip both rolls. Otherwise the attack misses on a failed
-            // hit-rate roll or on a successful dodge roll, and only the BeAttacked 0303 trigger
+            // hit-rate roll or on a successful dodge roll, and only the Doggle trigger
             // fires.
             if (!skillCfg.nomiss && 
                 ( room.rand.Range01() >= caster.m_data.hitRate || room.rand.Range01() < m_data.doggle )) {
                 // 闪避
                 if (ClientNotify.onSkillCast != null) ClientNotify.onSkillCast.GetHurt(caster.eId, eId, 
                         AttackResultType.Miss, 0);
-                TriggerPassive(Trigger._0303_BeAttacked);
+                TriggerPassive(Trigger.Doggle);
             } else
                 ObjAttacked(caster, skillCfg, isPhysic, effIndex, skiImpl, chain);
         }
@@ -699,7 +700,7 @@ namespace garderel
                 } else {
                     DeltaHp(-finalDamage, caster, 0, false);
                     // 吸血
-                    if (isPhysic&&!(caster.type==Obj3DType.npc)) {
+                    if (isPhysic&&!(caster.type==Obj3DType.Npc)) {
                         int cure = FEFixed.CeilToInt( caster.m_data.bloodSuck * finalDamage );
                         // 反弹
                         int reflect = FEFixed.RoundToInt(m_data.reflectDamage * finalDamage);
@@ -719,18 +720,18 @@ namespace garderel
             }
             recorder.Check(caster);
             
-            if(crit)caster.TriggerPassive(Trigger._0302_Crit);
+            if(crit)caster.TriggerPassive(Trigger.CritHit);
             // 攻击触发物理技能
             if (isPhysic) {
                 // 受击
-                TriggerPassive(Trigger._0202_BeAttacked);
-                caster.TriggerPassive( Trigger._0201_Attack);
+                TriggerPassive(Trigger.PhysicGetHit);
+                caster.TriggerPassive( Trigger.PhysicHit);
                 caster.TriggerHitBufSpec(this);
             }
             // Kill fires for any hit that leaves this unit dead, even one where the buffs did the
             // killing.
-            if(AnyExist(PlayerState.Die)) {
-                caster.TriggerPassive(Trigger._0203_Kill);
+            if(AnyExist(PlayerState.Dead)) {
+                caster.TriggerPassive(Trigger.Kill);
             }
         }
 
@@ -787,7 +788,7 @@ namespace garderel
                 skill skiCfg = ski.skiCfg;
                 // 施法前摇与后摇状态在决定施法判断更加准确
                 if (ski.Prepared() && skiCfg.isPassive() && skiCfg.trigger.type == type &&
-                    AllNotExist(PlayerState.Swallowed) && func(ski)) {
+                    AllNotExist(PlayerState.DeadNow) && func(ski)) {
                     ActuallyCast(ski, ski.skiCfg);
                 }
             }
@@ -796,36 +797,36 @@ namespace garderel
         public virtual void TriggerPassive(Trigger type) {
             CheckPassive(type, ski => {
                 switch (type) {
-                    case Trigger._0005: return true;
-                    case Trigger._0203_Kill: return true;
-                    case Trigger._0201_Attack: return true;
-                    case Trigger._0202_BeAttacked: return true;
-                    case Trigger._0302_Crit: return true;
-                    case Trigger._0501: return true;
-                    case Trigger._0601: return true;
-                    case Trigger.onBorn: return true;
+                    case Trigger.Auto: return true;
+                    case Trigger.Kill: return true;
+                    case Trigger.PhysicHit: return true;
+                    case Trigger.PhysicGetHit: return true;
+                    case Trigger.CritHit: return true;
+                    case Trigger.Die: return true;
+                    case Trigger.Dieing: return true;
+                    case Trigger.Born: return true;
                     // Hp ratio is in ten-thousandths. For example, current 3000 of 10000 is 3000,
-                    // compared with the trigger's value[0]. 0801 fires above the threshold and
-                    // 0802 fires below it.
-                    case Trigger._0801: return m_data.hp.current * 10000/m_data.hp.max > ski.skiCfg.trigger.value[0];
-                    case Trigger._0802: return m_data.hp.current * 10000/m_data.hp.max < ski.skiCfg.trigger.value[0];
+                    // compared with the trigger's value[0]. HpG fires above the threshold and
+                    // HpL fires below it.
+                    case Trigger.HpG: return m_data.hp.current * 10000/m_data.hp.max > ski.skiCfg.trigger.value[0];
+                    case Trigger.HpL: return m_data.hp.current * 10000/m_data.hp.max < ski.skiCfg.trigger.value[0];
                     // HpAccum decides on accumulated damage, so this trigger can stay silent on a
                     // given hit.
-                    case Trigger._1001_HP_Delta: return ski.HpAccum(ski.skiCfg.trigger.value[0]);
-                    case Trigger._0102_TargetChanged: return true;
-                    case Trigger._0303_BeAttacked: return true;
+                    case Trigger.HpAccum: return ski.HpAccum(ski.skiCfg.trigger.value[0]);
+                    case Trigger.PhysicTargetChanged: return true;
+                    case Trigger.Doggle: return true;
                 }
                 return false;
             });
         }
         internal void TriggerGetBufSpec(int groupId) {
-            CheckPassive(Trigger._2101, ski => {
+            CheckPassive(Trigger.GetBufSpec, ski => {
                 return Array.IndexOf(ski.skiCfg.trigger.value, groupId) >= 0;
             });
         }
         // 物理系 带BUF对象
         internal void TriggerHitBufSpec(FEDriveAIObj target) {
-            CheckPassive(Trigger._2201, ski => {
+            CheckPassive(Trigger.HitBufSpec, ski => {
                 return target.buff.AnyExist(ski.skiCfg.trigger.value);
             });
         }
@@ -868,14 +869,14 @@ namespace garderel
             if (room.timeMs >= m_chainValue.endAtMs) {
                 m_chainValue.Clear(this);
             }
-            TriggerPassive(Trigger._0005);
+            TriggerPassive(Trigger.Auto);
             if (m_bnode.Evaluate()) {
                 m_bnode.Update(deltaMs);
             }
-            // Swallowed forces removal regardless of remaining lifetime.
-            if (m_lifeMs > 0 || AnyExist(PlayerState.Swallowed)) {
+            // DeadNow (set by Swallow) forces removal regardless of remaining lifetime.
+            if (m_lifeMs > 0 || AnyExist(PlayerState.DeadNow)) {
                 m_lifeMs -= deltaMs;
-                if (m_lifeMs <= 0 || AnyExist(PlayerState.Swallowed)) {
+                if (m_lifeMs <= 0 || AnyExist(PlayerState.DeadNow)) {
                     // Reborn takes precedence over clearing once lifetime ends.
                     if (AnyExist(PlayerState.Reborn)) {
                         Reborn();
@@ -907,8 +908,8 @@ namespace garderel
                 {
                     switch (extraSkiDefs[i].type)
                     {
-                        case SkillType.Physic: extra.skiIds.Add(extraSkiDefs[i].mId); break;
-                        case SkillType.mind: extra.talentIds.Add(extraSkiDefs[i].mId); break;
+                        case SkillType.Skill: extra.skiIds.Add(extraSkiDefs[i].mId); break;
+                        case SkillType.Talent: extra.talentIds.Add(extraSkiDefs[i].mId); break;
                         case SkillType.Glory: extra.gloryIds.Add(extraSkiDefs[i].mId); break;
                     }
                 }
@@ -926,7 +927,7 @@ namespace garderel
                     break;
             }
             // 怪物挂载场景天赋
-            if (type == Obj3DType.monster) {
+            if (type == Obj3DType.Monster) {
                 if (cfg.sceneTalent && room.mapCfg.talentId > 0)
                 {
                     extra.talentIds.Add(room.mapCfg.talentId);
@@ -986,8 +987,8 @@ namespace garderel
             if (m_script!=null)
                 m_script.Start();
             // 出生被动技能
-            TriggerPassive(Trigger.onBorn);
-            TriggerPassive(Trigger._0801);
+            TriggerPassive(Trigger.Born);
+            TriggerPassive(Trigger.HpG);
         }
         public override void UnInitialize() {
             m_glories.Clear();
@@ -1009,7 +1010,7 @@ namespace garderel
         {
             FEDriveAIObj target = room.objs.Get(m_phyTargetId);
             // A missing or dead target ends the fight state.
-            if (target == null || target.AnyExist(PlayerState.Die)) {
+            if (target == null || target.AnyExist(PlayerState.Dead)) {
                 m_fight = false;
             }
             else {
@@ -1018,7 +1019,7 @@ namespace garderel
                 // The switch is on the target id's type. Monsters are hit with the physical skill
                 // once it is ready, and npcs are interacted with.
                 switch (targetId.type) {
-                    case Obj3DType.monster: {
+                    case Obj3DType.Monster: {
                             // 选择物理技能攻击
                             if (entity.PhysicPrepared() ) {
                                 // 主角运动能力
@@ -1035,7 +1036,7 @@ namespace garderel
                             }
                             break;
                         }
-                    case Obj3DType.npc: {
+                    case Obj3DType.Npc: {
                             (target as FENpc).ClickNpc(this);
                             break;
                         }
@@ -1045,7 +1046,7 @@ namespace garderel
 
         void ActuallyCast(FESkill ski, skill skiCfg) {
             // 转换技能目标
-            if (skiCfg.target.spec == skill.SpecifyType.random) {
+            if (skiCfg.target.spec == skill.SpecifyType.Random) {
                 // A random spec swaps in one of sparam[1..] as the real skill, and index 0 is
                 // never picked.
                 int i = room.rand.Range(1, skiCfg.target.sparam.Length);
@@ -1054,15 +1055,15 @@ namespace garderel
             // spectype==none 实际上不推荐才去 应该用空射线查询指定位置给 方向整体发射技能
             FEDriveAIObj specTarget = null;
             switch ( skiCfg.target.spec ) {
-                case skill.SpecifyType.me: specTarget = this; break;
-                case skill.SpecifyType.target: {
+                case skill.SpecifyType.Me: specTarget = this; break;
+                case skill.SpecifyType.CurrTarget: {
                         specTarget = room.Find(m_phyTargetId);
                         if(specTarget == null) {
                             return;
                         }
                         break;
                     }
-                case skill.SpecifyType.hateTarget: {
+                case skill.SpecifyType.HateTarget: {
                         specTarget = room.Find(m_hate);
                         if(specTarget==null) {
                             return;
@@ -1071,18 +1072,18 @@ namespace garderel
                     }
             }
 
-            if (skiCfg.target.scope == skill.ScopeType.target) {
+            if (skiCfg.target.scope == skill.ScopeType.Point) {
                 m_tmps.Clear();
                 // sparam[0] is the selection rule. 5 is the specified target, 6 is the specified
                 // target under hp limits, and 0–4 and 7 are area scans.
                 int iGeneralRule = skiCfg.target.sparam[0];  // 普通规则
                 // 指定目标
                 if (iGeneralRule == 5) {
-                    if (specTarget.AllNotExist(PlayerState.Die))
+                    if (specTarget.AllNotExist(PlayerState.Dead))
                         m_tmps.Add(specTarget);
                 } else if (iGeneralRule == 6) {
                     // 指定目标 满足血量条件
-                    if (specTarget.AllNotExist(PlayerState.Die)) {
+                    if (specTarget.AllNotExist(PlayerState.Dead)) {
                         // Rule 6 needs the target to be some other unit, with max hp below
                         // sparam[1] and current hp below sparam[2]. Both are absolute values.
                         int maxHpLimit = skiCfg.target.sparam[1];
@@ -1170,7 +1171,7 @@ namespace garderel
         public bool InRange() {
             FEDriveAIObj target = room.objs.Get(m_phyTargetId);
             FEFixed dist = (target.GetPosition()- GetPosition()).magnitude;
-            if (target.type==Obj3DType.npc) {
+            if (target.type==Obj3DType.Npc) {
                 // Interaction range for npcs is a fixed 1 unit plus both sizes.
                 return dist < FEFixed.One + target.entity.logicSize + entity.logicSize; // 交互距离是指定值
             }
@@ -1181,7 +1182,7 @@ namespace garderel
         bool CheckPhysicReachable(FEDriveAIObj target, FEVector2D p) {
             // Allies always pass. Enemies pass only when neither invulnerable flag is set, and the
             // physical skill must also accept the target.
-            if (target != null && (camp == target.camp || ( target.AllNotExist(PlayerState.Unbeatable | PlayerState.SuperUnbeatable))) && IAttacker.ValidAttack(entity.physic.skiCfg, this, target)) {
+            if (target != null && (camp == target.camp || ( target.AllNotExist(PlayerState.Sneak | PlayerState.Unreal))) && IAttacker.ValidAttack(entity.physic.skiCfg, this, target)) {
                 FEFixed viewDist = entity.viewDistance + entity.logicSize + target.entity.logicSize;
                 return (target.GetPosition() - p).magnitude < viewDist;
             }
@@ -1242,7 +1243,7 @@ namespace garderel
                     itr = itr.Next;
                     if (monster != null && !monster.isTower)
                     {
-                        if (monster.AllNotExist(PlayerState.Die)) {
+                        if (monster.AllNotExist(PlayerState.Dead)) {
                             if (monster.camp == camp)
                                 continue;
                             FEFixed curDist = (pos - monster.GetPosition()).sqrMagnitude;
@@ -1303,15 +1304,15 @@ namespace garderel
             if (ski.skiCfg.id != 1 && ski.Prepared() && !ski.skiCfg.isPassive() ) {
                 EntityId select = new EntityId();
                 switch (ski.skiCfg.target.spec) {
-                    case skill.SpecifyType.me: select = eId; break;
-                    case skill.SpecifyType.target: select = m_phyTargetId; break;
-                    case skill.SpecifyType.hateTarget: select = m_hate; break;
+                    case skill.SpecifyType.Me: select = eId; break;
+                    case skill.SpecifyType.CurrTarget: select = m_phyTargetId; break;
+                    case skill.SpecifyType.HateTarget: select = m_hate; break;
                 }
                 // 范围查询
                 FEFixed dist = FEFixed.New(ski.distance, 100);
                 FEDriveAIObj target = room.Find(select);
                 // Range is sparam-free: ski.distance in centimetres, compared squared.
-                if (target!=null && target.AllNotExist(PlayerState.Die) && (target.GetPosition() - GetPosition()).sqrMagnitude < dist*dist) {
+                if (target!=null && target.AllNotExist(PlayerState.Dead) && (target.GetPosition() - GetPosition()).sqrMagnitude < dist*dist) {
                     m_ski = ski;
                     return select;
                 }
@@ -1380,7 +1381,7 @@ namespace garderel
         // 骑乘骑手 被动
         public void Ride(EntityId eId) {
             // check 能否对目标交互
-            if(AllNotExist(PlayerState.Die | PlayerState.Stun | PlayerState.Freeze | PlayerState.Silence)) {
+            if(AllNotExist(PlayerState.Dead | PlayerState.Dizz | PlayerState.Freeze | PlayerState.Silent)) {
                 var finder = room.objs.Find(it => it.eId == eId);
                 FENpc npc = finder as FENpc;
                 if (npc != null) {
@@ -1445,7 +1446,7 @@ namespace garderel
         public FEDriveAIObj GetPhysicTarget() {
             if ((bool)m_phyTargetId) {
                 FEDriveAIObj target = room.Find(m_phyTargetId);
-                return target != null && target.AllNotExist(PlayerState.Die) ? target : null;
+                return target != null && target.AllNotExist(PlayerState.Dead) ? target : null;
             } else
                 return null;
         }
@@ -1477,7 +1478,7 @@ namespace garderel
             while (itr!=null) {
                 FEDriveAIObj temp = itr.Value;
                 itr = itr.Next;
-                if ((camp == temp.camp || ( temp.AllNotExist(PlayerState.Unbeatable | PlayerState.SuperUnbeatable) )) && IAttacker.ValidAttack(skiCfg, this, temp)) {
+                if ((camp == temp.camp || ( temp.AllNotExist(PlayerState.Sneak | PlayerState.Unreal) )) && IAttacker.ValidAttack(skiCfg, this, temp)) {
                     FEFixed dist = (temp.GetPosition() - worldPos).magnitude;
                     // 距离自动按照逻辑体积 逻辑体积是半径
                     if (dist >= distance + entity.logicSize + temp.entity.logicSize) {
@@ -1502,7 +1503,7 @@ namespace garderel
                 itr = itr.Next;
                 // The first match in room order is returned, not the closest. A false from pred
                 // just skips that unit.
-                if (temp.AllNotExist(PlayerState.Unbeatable | PlayerState.SuperUnbeatable) && temp.zone ==this.zone && ( temp.GetPosition() - position ).sqrMagnitude < sqrDistance && pred(temp)) {
+                if (temp.AllNotExist(PlayerState.Sneak | PlayerState.Unreal) && temp.zone ==this.zone && ( temp.GetPosition() - position ).sqrMagnitude < sqrDistance && pred(temp)) {
                     return temp;
                 }
             }
@@ -1518,7 +1519,7 @@ namespace garderel
                 find.Cast();
             }
 
-            if (skiCfg.target.spec == skill.SpecifyType.random) {
+            if (skiCfg.target.spec == skill.SpecifyType.Random) {
                 int i = room.rand.Range(1, skiCfg.target.sparam.Length);
                 skiCfg = CSingleton<tab.skill>.Inst().Find(skiCfg.target.sparam[i]);
             }
@@ -1558,7 +1559,7 @@ namespace garderel
                 }
                 ActuallyCast(find, skiCfg);
             // 攻击点位选择
-            if (skiCfg.target.spec == skill.SpecifyType.random) {
+            if (skiCfg.target.spec == skill.SpecifyType.Random) {
                 int i = room.rand.Range(1, skiCfg.target.sparam.Length);
                 skiCfg = CSingleton<tab.skill>.Inst().Find(skiCfg.target.sparam[i]);
             }
@@ -1663,10 +1664,10 @@ namespace garderel
             // The clone spawns just outside the collision of this unit on a random side.
             pos += room.rand.onUnitCircle * (entity._collSize + m_main._collSize + FEFixed.Th1);
             switch (type) {
-                case Obj3DType.monster:
+                case Obj3DType.Monster:
                     clone = room.AddMonster(camp, m_attr, new CreateInfo(this, dieWithOwner, pos, dir, true, zone), lifeMs);
                     break;
-                case Obj3DType.npc:
+                case Obj3DType.Npc:
                     clone = room.AddNpc(camp, m_attr, new CreateInfo(this, dieWithOwner, pos, dir, true, zone), lifeMs);
                     break;
             }
@@ -1711,7 +1712,7 @@ namespace garderel
             m_state = temp.state;
             m_rebornValue = temp.rebornValue;
             m_chaosCamp = temp.chaosCamp;
-            if (Check(m_state, old, PlayerState.Fear) || AnyExist(PlayerState.Die | PlayerState.Freeze | PlayerState.Silence)) {
+            if (Check(m_state, old, PlayerState.Fear) || AnyExist(PlayerState.Dead | PlayerState.Freeze | PlayerState.Silent)) {
                 Interrupt();
             }
             effect morphEff = buff.GetMorph();
@@ -1738,29 +1739,29 @@ namespace garderel
         private void BuffTalent(_effValue up) {
             switch (up.type)
             {
-                case EffectType.cure:
+                case EffectType.CureAlter:
                     spec.cure += FEFixed.DIMI.InnerNew(up.sparam[0]);
                     break;// 法力恢复增幅
-                case EffectType.shieldPenetrate:
+                case EffectType.ShieldPenetrate:
                     spec.shieldPenetrate += FEFixed.DIMI.InnerNew(up.sparam[0]);
                     break;// 护盾穿透
-                case EffectType.defensePenetrate:
+                case EffectType.DefensePenetrate:
                     spec.defensePenetrate += _VP.New(up.subType, up.sparam[0]);
                     break;// 防御穿透
-                case EffectType.summonLifeTime:
+                case EffectType.SummonLifeTime:
                     spec.summonLifeTime += FEFixed.DIMI.InnerNew(up.sparam[0]);
                     break;// 召唤单位生命时间
-                case EffectType.introduceSkill:// 为对象插入技能
+                case EffectType.SummonAttrAppend:// 为对象插入技能
                     SkillType sType = (SkillType)up.subType;
-                    // Only skill types from Physic to Glory are inserted.
-                    if (sType < SkillType.Physic || sType > SkillType.Glory) break;
+                    // Only skill types from Skill to Glory are inserted.
+                    if (sType < SkillType.Skill || sType > SkillType.Glory) break;
                     spec.skidefs.Add(new attrTemplate._skidef { type = (SkillType)up.subType, 
-                        mId = up.sparam[0],unlock =  0, display = attrTemplate.Display.invisible });
+                        mId = up.sparam[0],unlock =  0, display = attrTemplate.Display.Hide });
                     break;
-                case EffectType.weakAttack:
+                case EffectType.WeakAttack:
                     spec.weakAttack.Add(up);
                     break;// 对弱点目标伤害提供
-                case EffectType.skillDamageValue:// 技能伤害增幅
+                case EffectType.SkillDamageConst:// 技能伤害增幅
                     var ski = spec.skis.Find(it => it.skiId == up.sparam[1]);
                     if (ski == null)
                     {
@@ -1771,7 +1772,7 @@ namespace garderel
                     // stacking.
                     ski.damage += _VP.New(up.subType, up.sparam[0]);
                     break;
-                case EffectType.skillColCD:// 技能公共CD增
+                case EffectType.SkillCD:// 技能公共CD增
                     var ski1 = spec.skis.Find(it => it.skiId == up.sparam[1]);
                     if (ski1 == null)
                     {
@@ -1780,7 +1781,7 @@ namespace garderel
                     }
                     ski1.cd += _VP.New(up.subType, up.sparam[0]);
                     break;
-                case EffectType.skillDistance:// 技能施法范围增加
+                case EffectType.SkillDistance:// 技能施法范围增加
                     var ski2 = spec.skis.Find(it => it.skiId == up.sparam[1]);
                     if (ski2 == null)
                     {
@@ -1789,7 +1790,7 @@ namespace garderel
                     }
                     ski2.distance += _VP.New(up.subType, up.sparam[0]);
                     break;
-                case EffectType.SubstituteSkill:
+                case EffectType.SkillReplace:
                     // A replacement whose id matches an existing source or target redirects that
                     // chain to the new target.
                     var find = spec.replaces.Find(it => it.src == up.sparam[0] || it.tgt == up.sparam[0]);
@@ -1812,7 +1813,7 @@ namespace garderel
             FEFixed stregnth = FEFixed.New(target.m_data.hp.current, target.m_data.hp.max);
             for (int i = 0; i < spec.weakAttack.Count; ++i) {
                 var attack = spec.weakAttack[i];
-                if(attack.type == EffectType.weakAttack &&
+                if(attack.type == EffectType.WeakAttack &&
                     target.entity.Satisfy((GroundFly)attack.sparam[2], (Prof)attack.sparam[3], (RangeType)attack.sparam[4])) {
                     // 血量高于某个 伤害增幅
                     switch (attack.subType) {
@@ -1836,8 +1837,8 @@ namespace garderel
         }
 
         public void DeltaHp(int deltaHp, IAttacker killer, int attackType, bool dot) {
-            // Greatness blocks all hp loss.
-            if ((state & PlayerState.Greatness) == PlayerState.Greatness && deltaHp < 0) {
+            // Holy blocks all hp loss.
+            if ((state & PlayerState.Holy) == PlayerState.Holy && deltaHp < 0) {
                 deltaHp = 0;
             }
             // Units already at zero hp ignore further changes.
@@ -1854,7 +1855,7 @@ namespace garderel
                 RecordHurt(deltaHp);
 
                 // 受损
-                TriggerPassive(Trigger._1001_HP_Delta);
+                TriggerPassive(Trigger.HpAccum);
             } else {
                 // 溢出转盾
                 if (m_data.overflow > 0) {
@@ -1870,7 +1871,7 @@ namespace garderel
 
             if (!(m_data.hp.current + deltaHp > 0)) {
                 // Fires before hp is applied, so passives can still act while the unit is alive.
-                TriggerPassive(Trigger._0601); // 血量归零
+                TriggerPassive(Trigger.Dieing); // 血量归零
             }
 
             int old = m_data.hp.current;
@@ -1892,14 +1893,14 @@ namespace garderel
 
             now = m_data.hp.current;
             if (now<= 0) {
-                TriggerPassive(Trigger._0501); // 死亡
+                TriggerPassive(Trigger.Die); // 死亡
             }
 
             if (m_data.hp.current <= 0) {
                 buff.Clear();
                 // 重生安排 保留Reborn值
                 bool isReborn = AnyExist(PlayerState.Reborn);
-                m_state = PlayerState.Die;
+                m_state = PlayerState.Dead;
                 if(isReborn) {
                     m_state |= PlayerState.Reborn;
                 }
@@ -1908,8 +1909,8 @@ namespace garderel
             } else
             {
                 if(now!=old) {
-                    TriggerPassive(Trigger._0801);
-                    TriggerPassive(Trigger._0802);
+                    TriggerPassive(Trigger.HpG);
+                    TriggerPassive(Trigger.HpL);
                 }
             }
 

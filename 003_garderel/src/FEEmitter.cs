@@ -2,7 +2,6 @@ using garderel.cfg;
 using garderel.vellabex;
 
 using Util;
-using Math = Util.Math;
 
 namespace garderel {
 	public class FEEmitter : AutoRelease {

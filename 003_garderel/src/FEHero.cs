@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using garderel.cfg;
+using garderel.simulate;
 
 namespace garderel {
 	public class FEHero : FEMonster {
@@ -102,7 +103,7 @@ namespace garderel {
 					m_state = (PlayerState)0;
 					m_data = Data.Convert(m_main.BaseEntity);
 					Recaculate();
-					TriggerPassive(skill.Trigger.ConditionReborn);
+					TriggerPassive(skill.Trigger.Reborn);
 					// Requests queued while dead are discarded so the hero respawns idle in the
 					// fall-back state.
 					m_waitSkis.Clear();
@@ -143,12 +144,12 @@ namespace garderel {
 			m_attr.lv++;
 			// Rebuilding stats would restore a dead hero, so the death state and zero hp are put
 			// back afterwards.
-			var was = AnyExist(PlayerState.xDeath);
+			var was = AnyExist(PlayerState.Dead);
 			m_main.Initialize(m_attr);
 			m_data = Data.Convert(m_main.BaseEntity);
 			Recaculate();
 			if (was) {
-				m_state = PlayerState.xDeath;
+				m_state = PlayerState.Dead;
 				m_data.hp.current = 0;
 			}
 			ClientNotify.obj.Fire(this, ClientDisplay.Update);

@@ -60,7 +60,7 @@ namespace garderel {
 
 		internal void BastionLvUp(int lvUp) {
 			// Only upgrades apply; equal or lower levels and dead bastions are ignored.
-			if (lvUp <= m_attr.lv || AnyExist(PlayerState.xDeath)) { return; }
+			if (lvUp <= m_attr.lv || AnyExist(PlayerState.Dead)) { return; }
 			m_attr.lv = lvUp;
 			m_main.Initialize(m_attr);
 			Recaculate();

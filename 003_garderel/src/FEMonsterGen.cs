@@ -1,4 +1,3 @@
-using UVector2 = Util.Vector2;
 using garderel.cfg;
 
 namespace garderel {

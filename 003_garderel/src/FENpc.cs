@@ -2,7 +2,6 @@ using System;
 using garderel.cfg;
 
 using Util;
-using Math = Util.Math;
 
 namespace garderel {
 	public class FENpc : FEDriveAIObj {
@@ -44,7 +43,7 @@ namespace garderel {
 					}
 					break;
 
-				case NpcFuncType.Ride:
+				case NpcFuncType.Carrier:
 					{
 						// A ride NPC takes only one rider at a time.
 						if (GetRider() == null) {

@@ -32,15 +32,15 @@ namespace garderel
     	/// <summary>
     	/// An empty card cannot be locked.
     	/// </summary>
-    	public bool locked { get { return m_locked; } internal set { if(type == CardType.EMPTY) return; m_locked = value; } }
+    	public bool locked { get { return m_locked; } internal set { if(type == CardType.None) return; m_locked = value; } }
     	public Card(int sn) { m_sn = sn; }
 
-        internal void Reset(CardType type, int value, int cost, bool locked = false)
+        internal void Reset(CardType type, int value, int cost = 0, bool locked = false)
         {
             // Cost starts at its maximum. The timeout, round and seed are reset, so the card reads
             // as unopened.
             this.m_type = type; this.m_value = value; this.m_cost = new RangeValue(cost, cost); this.m_locked = locked; this.m_disactiveAt = 0;
-            if(type == CardType.EVENT)
+            if(type == CardType.REvent)
             {
                 m_eventCfg = CSingleton<garderel.tab.revent>.Inst().Find(value);
             }
@@ -49,7 +49,7 @@ namespace garderel
         }
         internal void Clear()
         {
-            this.m_type = CardType.EMPTY;
+            this.m_type = CardType.None;
         }
 
         public void Open(IFEBattle room, FEPlayerPlace me)
@@ -65,7 +65,7 @@ namespace garderel
 
         public void Close(IFEBattle room, FEPlayerPlace me, int option)
         {
-            if(this.type != CardType.EVENT) return;
+            if(this.type != CardType.REvent) return;
             // Choices at or after expiry are ignored. An unopened card has disactiveAt 0 and never
             // expires here.
             if((this.disactiveAt > 0) && (room.timeMs >= this.disactiveAt)) return;
@@ -102,13 +102,13 @@ namespace garderel
                 ClientNotify.reventDrop.Fire(me, this, iti.dp);
                 switch((DropType)iti.dp.type)
                 {
-                case DropType.ITEM: // 奖励物品
-                    this.Reset(CardType.EQUIPMENT, iti.dp.id, 0, true);
+                case DropType.Itm: // 奖励物品
+                    this.Reset(CardType.Equipment, iti.dp.id, 0, true);
                     break;
-                case DropType.TALENT: // 奖励天赋
-                    this.Reset(CardType.TALENT, iti.dp.id, 0, true);
+                case DropType.Tal: // 奖励天赋
+                    this.Reset(CardType.Talent, iti.dp.id, 0, true);
                     break;
-                case DropType.RESOURCE: // 奖励货币
+                case DropType.Res: // 奖励货币
                     switch(iti.dp.id)
                     {
                     // Resource id 98 pays coin and 99 pays exp. The cost and the payout net into
@@ -125,7 +125,7 @@ namespace garderel
         }
         public void Update(IFEBattle room, FEPlayerPlace me)
         {
-            if(m_type == CardType.EVENT)
+            if(m_type == CardType.REvent)
             {
                 // Expired event cards are cleared and removed. Other card types are never timed
                 // out here.
@@ -150,7 +150,7 @@ namespace garderel
                 if(m_round > evIts.maxT) continue;
                 evTmps.Add(evIts);
             }
-            if(me.room.gmapdef.type != vellabex.MapDefine.Type.NONE)
+            if(me.room.gmapdef.type != Global.Guide)
             {
                 // 战斗模式 随机性需要可被回放，前提需要使用被录像的随机种子
                 var instRand = new Util.FastRandom(m_seed);
@@ -213,11 +213,11 @@ namespace garderel
                 var _round = ((FEBattlePvpMulti)room).mapCfg.rounds[m_round];
                 switch((DropType)_round.know.type)
                 {
-                case DropType.ITEM: // 奖励物品
+                case DropType.Itm: // 奖励物品
                     break;
-                case DropType.TALENT: // 奖励天赋
+                case DropType.Tal: // 奖励天赋
                     break;
-                case DropType.RESOURCE: // 奖励货币
+                case DropType.Res: // 奖励货币
                     switch(_round.know.id)
                     {
                     // Id 98 grants coin and id 99 grants exp. Item and talent types grant nothing

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using garderel.cfg;
 using garderel.tab;
-using garderel.obj;
 using garderel.vellabex;
 using garderel.simulate;
 
@@ -47,7 +46,7 @@ namespace garderel
         public abstract void OpenEvent(int idx);
         public abstract void CloseEvent(int idx, int opt);
         public abstract void Surrender();
-        public override Obj3DType type { get { return Obj3DType.PLAYER; } }
+        public override Obj3DType type { get { return Obj3DType.Player; } }
         public override int mId { get { return 0; } }
         public override Camp __camp { get { return this.camp; } }
         public override FEVector2D GetPosition() { return FEVector2D.zero; }
@@ -65,7 +64,7 @@ namespace garderel
 
         public void Initialize(IFEBattle room)
         {
-            base.Initialize(room, this.playerId);
+            base.Initialize(room, this.playerId, -1);
             m_playerImpl.Initialize(room);
         }
         /// <summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using garderel.cfg;
 using garderel.vellabex;
 using Util;
+using garderel.simulate;
 
 namespace garderel
 {
@@ -43,7 +44,7 @@ namespace garderel
 
         private void RaxCollect(obj obj)
         {
-            if (obj != null && obj.type == objType.robot)
+            if (obj != null && obj.type == obj._RAX)
             {
                 List<obj> objs;
                 if (!m_raxObjs.TryGetValue(obj.quality, out objs))
@@ -75,7 +76,7 @@ namespace garderel
                 for (int i = 0; i < objs.Count; i++)
                 {
                     obj obj = objs[i];
-                    if (obj.type == objType.robot)
+                    if (obj.type == obj._RAX)
                     {
                         robotAI._quality qua = System.Array.Find(m_robotPlayer.robotAI.qualitys, it => it.quality == obj.quality);
                         int star = room.rand.Range(qua.starBegin, qua.starEnd + 1);
@@ -94,8 +95,8 @@ namespace garderel
             {
                 m_cards[i] = new Card(i);
             }
-            coords = room.smap.raxes[camp == Camp.A ? 0 : 1];
-            m_bastion = room.AddBastion(camp, new AttrInfo(m_bastionCfg.tower) { lv = room.mapCfg.rounds[0].bastionLv }, new CreateInfo(this, false, coords.tower.pos, coords.tower.dir));
+            coords = room.smap.raxes[camp == Camp.Blue ? 0 : 1];
+            m_bastion = room.AddBastion(camp, new AttrInfo(m_bastionCfg.tower) { lv = room.mapCfg.rounds[0].bastionLv }, new CreateInfo(this, false, coords.tower.pos, coords.tower.dir, false, 0), 0);
             WaveJJ(0);
         }
 
@@ -135,7 +136,8 @@ namespace garderel
             List<jiban> jibanCfgs = CSingleton<tab.jiban>.Inst().RecordList;
             for (int i = 0; i < jibanCfgs.Count; i++)
             {
-                jiban j = jibanCfgs[i], r;
+                jiban j = jibanCfgs[i];
+                FERax r;
                 int count = 0;
                 if (j.cond.op == '<')
                 {
@@ -173,20 +175,20 @@ namespace garderel
         }
         private void NewJiban(jiban r)
         {
-            if (r.skidef.type == SkillType.PASSIVE)
+            if (r.skidef.type == SkillType.SkiLive)
             {
                 skiLive ski = CSingleton<tab.skiLive>.Inst().Find(r.skidef.mId);
                 skiLives.Add(ski);
                 _VP vp = _VP.New(ski.eff.subType, ski.eff.sparam[0]);
                 switch (ski.eff.type)
                 {
-                    case LiveEffectType.HEROCOIN:
+                    case LiveEffectType.Coin:
                         liveData.coin += vp;
                         break;
-                    case LiveEffectType.INTEREST:
+                    case LiveEffectType.Interest:
                         liveData.interest += vp;
                         break;
-                    case LiveEffectType.COSTOFF:
+                    case LiveEffectType.RaxBuy:
                         int costR = ski.eff.sparam[1];
                         _VP old;
                         liveData.costOff.TryGetValue(costR, out old);
@@ -199,7 +201,7 @@ namespace garderel
         }
         private void RecaculateCost(Card card)
         {
-            if (card.type == CardType.TYPE_OBJ)
+            if (card.type == CardType.Rax)
             {
                 if (card.costMax>0)
                 {
@@ -229,36 +231,36 @@ namespace garderel
             for (int i = m_cards.Length - 1; i >= 0; i--)
             {
                 Card card = m_cards[i];
-                if (card.type == CardType.TYPE_NONE || !card.locked)
+                if (card.type == CardType.None || !card.locked)
                 {
                     if (jj && rcfg.revent.Length > 0 && once)
                     {
                         once = false;
                         int rand = room.rand.Select(rcfg.revent, it => it.weight);
-                        m_cards[i].Reset(CardType.BATTLE_EVENT, rcfg.revent[rand].pool);
+                        m_cards[i].Reset(CardType.REvent, rcfg.revent[rand].pool);
                     }
                     else if (tmpFixes.Count > 0)
                     {
                         map._fix fix = tmpFixes.Dequeue();
                         switch (fix.ctype)
                         {
-                            case CardType.TYPE_OBJ:
-                                if (room.gmapdef.type == map.battleType.Misc)
+                            case CardType.Rax:
+                                if (room.gmapdef.type == Global.Guide)
                                 {
                                     obj objCfg = CSingleton<tab.obj>.Inst().Find(fix.param);
                                     attrTemplate atCfg = CSingleton<tab.attrTemplate>.Inst().Find(objCfg.attrId);
-                                    m_cards[i].Reset(CardType.TYPE_OBJ, objCfg.id, atCfg.lvs[0].buy);
+                                    m_cards[i].Reset(CardType.Rax, objCfg.id, atCfg.lvs[0].buy);
                                 }
                                 else
                                 {
                                     GenCardFix(m_cards[i], fix.param);
                                 }
                                 break;
-                            case CardType.TYPE_SKI:
-                                m_cards[i].Reset(CardType.TYPE_SKI, fix.param);
+                            case CardType.Ski:
+                                m_cards[i].Reset(CardType.Ski, fix.param);
                                 break;
-                            case CardType.BATTLE_EVENT:
-                                m_cards[i].Reset(CardType.BATTLE_EVENT, fix.param);
+                            case CardType.REvent:
+                                m_cards[i].Reset(CardType.REvent, fix.param);
                                 break;
                         }
                     }
@@ -279,7 +281,7 @@ namespace garderel
                 List<obj> objs = m_raxObjs[quality];
                 obj objCfg = objs[room.rand.Next(objs.Count)];
                 attrTemplate atCfg = CSingleton<tab.attrTemplate>.Inst().Find(objCfg.attrId);
-                card.Reset(CardType.TYPE_OBJ, objCfg.id, atCfg.lvs[0].buy);
+                card.Reset(CardType.Rax, objCfg.id, atCfg.lvs[0].buy);
             }
             else
             {
@@ -287,14 +289,14 @@ namespace garderel
                 int randsoldier = room.rand.Select(round.soldiers, it => it.weight);
                 obj objCfg = CSingleton<tab.obj>.Inst().Find(round.soldiers[randsoldier].id);
                 attrTemplate atCfg = CSingleton<tab.attrTemplate>.Inst().Find(objCfg.attrId);
-                card.Reset(CardType.TYPE_OBJ, objCfg.id, atCfg.lvs[0].buy);
+                card.Reset(CardType.Rax, objCfg.id, atCfg.lvs[0].buy);
             }
         }
         public override void RaxPlace(int idx, int coord)//上阵
         {
             if (idx < 0 || idx >= m_cards.Length) return;
             Card card = m_cards[idx];
-            if (card.type != CardType.TYPE_OBJ) return;
+            if (card.type != CardType.Rax) return;
             if (coin < card.cost) return;
             FERax rax = room.raxes.Find(it => it.owner == this && it.coord == coord);
             if (rax != null)
@@ -386,7 +388,7 @@ namespace garderel
             if (m_coin < atCfg.lvs[0].buy) return;
             MapManager.Tran tran = System.Array.Find(room.smap.trans, it => it.id == m_bastionCfg.coord);
             m_coin -= atCfg.lvs[0].buy;
-            m_hero = room.AddHero(camp, new AttrInfo(hero.mId) { skin = objCfg.skinIds[hero.skinIdx], talent = 0, lv = 1 }, new CreateInfo(this, false, tran.pos, tran.dir));
+            m_hero = room.AddHero(camp, new AttrInfo(hero.mId) { skin = objCfg.skinIds[hero.skinIdx], talent = 0, lv = 1 }, new CreateInfo(this, false, tran.pos, tran.dir, false, 0), 0);
         }
         public override void BuyHeroLv()
         {
@@ -396,12 +398,12 @@ namespace garderel
         {
             if (idx < 0 || idx >= m_cards.Length) return;
             Card card = m_cards[idx];
-            if (card.type != CardType.TYPE_SKI || this.IsAttacking()) return;
+            if (card.type != CardType.Ski || this.IsAttacking()) return;
             skill ski = CSingleton<tab.skill>.Inst().Find(card.value);
             if (ski.isPassive()) return;
             card.Clear();
             ClientNotify.card.Fire(this, card, ClientDisplay.Rmv);
-            if (ski.target.spec == skill.SpecifyType.EVENTOPT)
+            if (ski.target.spec == skill.SpecifyType.SkillManual)
             {
                 ski = CSingleton<tab.skill>.Inst().Find(skiOpt);
             }
@@ -418,7 +420,7 @@ namespace garderel
         {
             if (idx < 0 || idx >= m_cards.Length) return;
             Card card = m_cards[idx];
-            if (card.type != CardType.BATTLE_EVENT || card.disactiveAt > 0) return;
+            if (card.type != CardType.REvent || card.disactiveAt > 0) return;
             if (m_coin >= card.cost)
             {
                 m_coin -= card.cost;
@@ -443,7 +445,7 @@ namespace garderel
         }
         public int GetSkin(CardType type, int mId)
         {
-            if (type == CardType.TYPE_OBJ)
+            if (type == CardType.Rax)
             {
                 obj objCfg = CSingleton<tab.obj>.Inst().Find(mId);
                 ProtoSoldier pd = pdp.soldiers.Find(it => it.mId == objCfg.id);
@@ -480,7 +482,7 @@ namespace garderel
             {
                 FEDriveAIObj entity = curr.Value;
                 curr = curr.Next;
-                if (camp != entity.camp && !entity.AllNotExist(PlayerState.AreaN4096)) continue;
+                if (camp != entity.camp && !entity.AllNotExist(PlayerState.Reborn)) continue;
                 if (!IAttacker.ValidAttack(skiCfg, this, entity)) continue;
                 FEVector2D deta = entity.GetPosition() - pos;
                 FEFixed dist = deta.sqrMagnitude;

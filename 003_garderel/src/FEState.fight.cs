@@ -41,7 +41,7 @@ namespace garderel {
 			room.LogicUpdate(deltaMs);
 			for (int i = 0; i < room.players.Length; i++) {
 				var pla = room.players[i];
-				if (pla.bastion.AnyExist(PlayerState.xDeath)) {
+				if (pla.bastion.AnyExist(PlayerState.Dead)) {
 					room.ChangeState<FEFinishState>().Initialize(room);
 					break;
 				}

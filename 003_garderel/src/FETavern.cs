@@ -25,7 +25,7 @@ namespace garderel
             // used.
             var iWeek = player.room.dayOfWeek % player.room.mapCfg.heroFreeIds.Length;
             var freeId = player.room.mapCfg.heroFreeIds[iWeek]; // hero_free
-            var free = CSingleton<heroFree>.Inst().Find(freeId);
+            var free = CSingleton<garderel.tab.heroFree>.Inst().Find(freeId);
 
             var ret = new List<Hero>(player.pdp.soldiers.Count + free.heroIds.Length);
             // 基础英雄
@@ -40,7 +40,7 @@ namespace garderel
             for (var i = 0; i < player.pdp.soldiers.Count; ++i)
             {
                 var hero = player.pdp.soldiers[i];
-                var mCfg = CSingleton<obj>.Inst().Find(hero.mId);
+                var mCfg = CSingleton<garderel.tab.obj>.Inst().Find(hero.mId);
                 if (mCfg.type != 2) continue; // 不是英雄的都不能进天官赐福
                 var heropos = ret.FindIndex(it => it.mId == hero.mId); // 也可能有英雄的重复
                 // A hero the player owns replaces the free entry so that the player's skinIdx is
@@ -52,7 +52,7 @@ namespace garderel
             }
 
             // shuffle
-            if (player.room.gmapdef.type != MapCfg.Type.SKIRMISH)
+            if (player.room.gmapdef.type != Global.Machine)
             {
                 // The seed is room seed plus uId, so the same player in the same room always gets
                 // the same order.

@@ -1,4 +1,5 @@
 using System; 
+using garderel.simulate;
 
 namespace garderel
 {

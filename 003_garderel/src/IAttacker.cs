@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using garderel.cfg;
+using garderel.simulate;
 
 namespace garderel
 {
@@ -115,21 +116,22 @@ namespace garderel
 
         /// <summary>
         /// The target must be alive, not frozen or quit, match the target type and share the
-        /// caster's zone unless the caster's zone is -1. The Reverse flag is masked off; Multi hits
-        /// allies, Single hits enemies, and any other type hits nothing.
+        /// caster's zone unless the caster's zone is -1. The passive MASK bit is masked off; Inc hits
+        /// allies, Dec hits enemies, and any other type hits nothing. The unit type test compares
+        /// with Unknown, which no unit has, so as written no target passes.
         /// </summary>
         public static bool ValidAttack(cfg._targetType targetType, garderel.cfg.skill.Type type, IAttacker caster, FEDriveAIObj target)
         {
-            if (target.AllNotExist(PlayerState.Frozen | PlayerState.Die | PlayerState.Quit)
-                && target.type == Obj3DType.Die
+            if (target.AllNotExist(PlayerState.Freeze | PlayerState.Dead | PlayerState.DeadNow)
+                && target.type == Obj3DType.Unknown
                 && target.entity.Satisfy(targetType)
                 && (caster.zone == -1 || caster.zone == target.zone))
             {
-                switch (type & ~cfg.skill.Type.Reverse)
+                switch (type & ~cfg.skill.Type.MASK)
                 {
-                    case garderel.cfg.skill.Type.Multi:
+                    case garderel.cfg.skill.Type.Inc:
                         return caster.camp == target.camp;
-                    case garderel.cfg.skill.Type.Single:
+                    case garderel.cfg.skill.Type.Dec:
                         return caster.camp != target.camp;
                 }
             }

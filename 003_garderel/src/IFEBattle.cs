@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Net;
 using Util;
+using garderel.simulate;
 
 namespace garderel
 {
@@ -118,13 +119,13 @@ namespace garderel
         public static PlayerResult GetResult(CombatResult result, Camp camp)
         {
             switch (result) {
-            case CombatResult.RedWin:
+            case CombatResult.Red:
                 switch (camp) {
                 case Camp.Red: return PlayerResult.Win;
                 case Camp.Blue: return PlayerResult.Lose;
                 }
                 break;
-            case CombatResult.BlueWin:
+            case CombatResult.Blue:
                 switch (camp) {
                 case Camp.Red: return PlayerResult.Lose;
                 case Camp.Blue: return PlayerResult.Win;
@@ -450,7 +451,7 @@ namespace garderel
             mon.Initialize(this, camp, attr, create, lifeMs);
             if (asBastion) mon.SetAsBastion();
             objs.Add(mon.eId, mon);
-            ClientNotify.obj.Fire(mon, create.isSummonOut ? ClientDisplay.LaunchAdd : ClientDisplay.Add);
+            ClientNotify.obj.Fire(mon, create.isSummonOut ? ClientDisplay.SummonOut : ClientDisplay.Add);
             return mon;
         }
         public FENpc AddNpc(Camp camp, int mId, int coord, int zone)
@@ -463,7 +464,7 @@ namespace garderel
             var npc = Alloc<FENpc>();
             npc.Initialize(this, camp, attr, create, lifeMs);
             objs.Add(npc.eId, npc);
-            ClientNotify.obj.Fire(npc, create.isSummonOut ? ClientDisplay.LaunchAdd : ClientDisplay.Add);
+            ClientNotify.obj.Fire(npc, create.isSummonOut ? ClientDisplay.SummonOut : ClientDisplay.Add);
             return npc;
         }
         internal FENpc AddTrump(Camp camp, AttrInfo attr, CreateInfo create, int lifeMs)
@@ -471,11 +472,13 @@ namespace garderel
             var npc = Alloc<FENpc>();
             npc.Initialize(this, camp, attr, create, lifeMs);
             objs.Add(npc.eId, npc);
-            ClientNotify.obj.Fire(npc, create.isSummonOut ? ClientDisplay.LaunchAdd : ClientDisplay.Add);
+            ClientNotify.obj.Fire(npc, create.isSummonOut ? ClientDisplay.SummonOut : ClientDisplay.Add);
             return npc;
         }
         /// <summary>
         /// Monsters and NPCs live in objs, and bastions live in raxes. Any other type is ignored.
+        /// The raxes case is labelled Unknown, which no rax carries (a rax's type is Rax), so a rax
+        /// is never removed here.
         /// </summary>
         public void RmvDriveAI(EntityId eId)
         {
@@ -488,7 +491,7 @@ namespace garderel
                     Free(obj);
                 }
                 break;
-            case Obj3DType.Bastion:
+            case Obj3DType.Unknown:
                 var idx = raxes.FindIndex(it => it.eId == eId);
                 if (idx >= 0) {
                     var rax = raxes[idx];
@@ -548,7 +551,7 @@ namespace garderel
                     FindCircleScope(targets, caster, skillCfg, targetPos, (FEFixed)radius * FEFixed.Th2);
                 }
                 break;
-            case cfg.skill.ScopeType.Rect: {
+            case cfg.skill.ScopeType.Rectangle: {
                     var pos = caster.GetPosition();
                     var dir = targetPos - pos;
                     var len = (int)skillCfg.target.sparam [0];

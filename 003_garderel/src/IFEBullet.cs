@@ -3,6 +3,7 @@ namespace garderel
     using garderel.cfg;
     using System.Collections.Generic;
     using Util;
+    using garderel.simulate;
     /// <summary>
     /// Base class for projectiles. Initialize resets all per-flight fields.
     /// </summary>
@@ -72,10 +73,10 @@ namespace garderel
             // Only these two scope types create a hit shape.
             switch ((int)skiCfg.target.scope)
             {
-                case (int)skill.ScopeType.CIRCLE_ANY_POSITION:
+                case (int)skill.ScopeType.Circle:
                     m_bow = new CircleBOW(targetPos, 0, m_delta);
                     break;
-                case (int)skill.ScopeType.RECTANGLE_ANY_POSITION:
+                case (int)skill.ScopeType.Rectangle:
                     int width = skiCfg.target.sparam[1];
                     FEVector2D ownerPos = caster.GetPosition();
                     FEVector2D direction = targetPos - ownerPos;

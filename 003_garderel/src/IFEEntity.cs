@@ -144,26 +144,26 @@ namespace garderel
         {
             switch(type)
             {
-            case SkillType.NORMAL:
+            case SkillType.Skill:
                 if(!tmpSkis.Exists(it => it.skiId == mId))
                 {
                     tmpSkis.Add(new _SKI { skiId = mId, aoyi = aoyi });
                 }
                 break;
-            case SkillType.TALENT:
+            case SkillType.Talent:
                 talentIds.Add(mId);
                 break;
-            case SkillType.GLORY:
+            case SkillType.Glory:
                 gloryIds.Add(mId);
                 break;
             // A jiban resolves to the skill definition it wraps. A jiban that points to another
             // jiban is ignored, so the recursion is one level deep.
-            case SkillType.JIBAN:
+            case SkillType.Jiban:
                 var place = owner.root as FEPlayerPlace;
                 if(place != null)
                 {
                     var jibanInst = place.jibans.Find(it => it.id == mId);
-                    if(jibanInst != null && jibanInst.skidef.type != SkillType.JIBAN)
+                    if(jibanInst != null && jibanInst.skidef.type != SkillType.Jiban)
                     {
                         ParseSkiDef(jibanInst.skidef.type, jibanInst.skidef.mId, false);
                     }
@@ -228,7 +228,7 @@ namespace garderel
             }
             for(int i = 0; i < owner.extra.skiIds.Count; ++i)
             {
-                ParseSkiDef(SkillType.NORMAL, owner.extra.skiIds[i], false);
+                ParseSkiDef(SkillType.Skill, owner.extra.skiIds[i], false);
             }
             // 荣耀
             owner.glory.Clear();

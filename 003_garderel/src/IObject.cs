@@ -1,4 +1,5 @@
 using Util;
+using garderel.simulate;
 
 namespace garderel
 {

@@ -59,7 +59,7 @@ namespace garderel {
         }
         
         private Nav.NavMesh.Triangle NewTriangle(FEVector2D p) {
-            if (m_actor.entity.gfly == GroundFly.Fly && m_triangle != null) {
+            if (m_actor.entity.gfly == GroundFly.Sky && m_triangle != null) {
                 Nav.NavMesh.Edge edge;
                 // Each Det tests on which side of a triangle edge p lies. A negative value means p
                 // crossed that edge, so the neighbouring triangle sharing it, with the edge's
@@ -88,7 +88,7 @@ namespace garderel {
 
         public bool ValidPos(FEDriveAIObj src, FEVector2D newPos) {
             // Flying units that track a triangle must also stay on the navmesh.
-            if (m_actor.entity.gfly == GroundFly.Fly && m_triangle != null) {
+            if (m_actor.entity.gfly == GroundFly.Sky && m_triangle != null) {
                 var newTriangle = m_actor.room.FindTriangle(newPos);
                 if (newTriangle == null) {
                     return false;
@@ -115,7 +115,7 @@ namespace garderel {
         }
 
         public void PushNeighbor() {
-            if (m_actor.entity.gfly == GroundFly.Fly) {
+            if (m_actor.entity.gfly == GroundFly.Sky) {
                 // Flying units re-find their triangle after any teleport or position change before
                 // pushing.
                 m_triangle = m_actor.room.FindTriangle(m_actor.GetPosition());

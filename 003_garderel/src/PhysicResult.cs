@@ -3,6 +3,7 @@ namespace garderel
     using System.Collections.Generic;
     using Util;
     using garderel.cfg;
+    using garderel.simulate;
 
     /// <summary>
     /// A cast aimed at a position. It also serves as the skiImpl that gives summons their position
@@ -32,11 +33,11 @@ namespace garderel
 
         public void Call(IAttacker owner)
         {
-            // For FIXED, sparam[0] is the gap between follow-up casts and each later entry is a
+            // For Physic2Ski, sparam[0] is the gap between follow-up casts and each later entry is a
             // skill id cast at the same spot. Example: hitLife 300 with sparam [200, a, b, c]
             // schedules a, b, c at 300, 500 and 700. The target list is still empty when this
             // notification is sent.
-            if (skiCfg.target.scope == skill.ScopeType.FIXED)
+            if (skiCfg.target.scope == skill.ScopeType.Physic2Ski)
             {
                 if (ClientNotify.onSkillCast != null)
                 {

@@ -1,5 +1,6 @@
 using garderel.cfg;
 using System.Collections.Generic;
+using garderel.simulate;
 
 namespace garderel
 {

@@ -47,38 +47,38 @@ namespace garderel{
             // sparam[0] is always the amount. Some types read more entries from sparam.
             var val = eff.sparam[0];
             switch (eff.type) {
-            case EffectType.HP: oo.hp += val; break;
-            case EffectType.SHIELD: oo.shield += val; break;
-            case EffectType.ATTACK: oo.attack += val; break;
-            case EffectType.DEFENSE: oo.defense += val; break;
-            case EffectType.CRIT_RATE: oo.critRate += val; break;
-            case EffectType.CRIT_VALUE: oo.critValue += val; break;
-            case EffectType.DOGGLE: oo.doggle += val; break;
-            case EffectType.BLOOD_SUCK: oo.bloodSuck += val; break;
-            case EffectType.REFLECT: oo.reflectDamage += val; break;
-            case EffectType.MOVE_SPEED: oo.cmSpeed += val; break;
-            case EffectType.HIT_RATE: oo.hitRate += val; break;
-            case EffectType.ATTACK_SPEED: oo.attackSpeed += val; break;
-            case EffectType.SKILL_SPEED: oo.skillSpeed += val; break;
-            case EffectType.OANGRY: oo.overflow += val; break;
-            case EffectType.DEBUFF_RESIST:
+            case EffectType.HpMax: oo.hp += val; break;
+            case EffectType.Shield: oo.shield += val; break;
+            case EffectType.Attack: oo.attack += val; break;
+            case EffectType.Defense: oo.defense += val; break;
+            case EffectType.CritRate: oo.critRate += val; break;
+            case EffectType.CritValue: oo.critValue += val; break;
+            case EffectType.DoggleRate: oo.doggle += val; break;
+            case EffectType.BloodSuck: oo.bloodSuck += val; break;
+            case EffectType.ReflectDamage: oo.reflectDamage += val; break;
+            case EffectType.MoveSpeed: oo.cmSpeed += val; break;
+            case EffectType.HitRate: oo.hitRate += val; break;
+            case EffectType.AttackSpeed: oo.attackSpeed += val; break;
+            case EffectType.SkillSpeed: oo.skillSpeed += val; break;
+            case EffectType.HpOverflow: oo.overflow += val; break;
+            case EffectType.DebuffResist:
                 // Resists merge by type, so two buffs with the same sparam[1] add together.
                 var oR = oo.debuffResists.Find(it => it.type == eff.sparam[1]);
                 if (oR == null) oo.debuffResists.Add(oR = new TypeValue { type = eff.sparam[1] });
                 oR.value += val;
                 break;
 
-            case EffectType.DAMAGE_BLOCK: // XX%概率反弹XX点伤害
+            case EffectType.DamageBlock: // XX%概率反弹XX点伤害
                 // Blocks are never merged, so every effect adds its own entry.
                 oo.damageBlocks.Add(new TypeValue { type = eff.sparam[1], value = val });
                 break;
 
-            case EffectType.FINAL_REDUCE_AS_TARGET: //受到的大于80＆以上伤害减少700点！
+            case EffectType.FinalReduceAsTarget: //受到的大于80＆以上伤害减少700点！
                 // sparam[1..3] are packed into one key by AttributeValue.Code.
                 oo.finalReduceAsTarget.Add(new TypeValue { type = AttributeValue.Code(eff.sparam[1], eff.sparam[2], eff.sparam[3]), value = val });
                 break;
 
-            case EffectType.FINAL_REDUCE_AS_CASTER: // 造成的大于800＆以上伤害减少40点
+            case EffectType.FinalReduceAsCaster: // 造成的大于800＆以上伤害减少40点
                 oo.finalReduceAsCaster.Add(new TypeValue { type = AttributeValue.Code(eff.sparam[1], eff.sparam[2], eff.sparam[3]), value = val });
                 break;
             }
@@ -152,11 +152,11 @@ namespace garderel{
             // base percent without being applied here.
             now.attackSpeed = new _VP {
                 value = av._attackSpeed.value + tv.value.attackSpeed,
-                percent = av._attackSpeed.percent + FEFixed.New(tv.percent.attackSpeed)
+                percent = av._attackSpeed.percent + FEFixed.DIMI.InnerNew(tv.percent.attackSpeed)
             };
             now.skillSpeed = new _VP {
                 value = av._skillSpeed.value + tv.value.skillSpeed,
-                percent = av._skillSpeed.percent + FEFixed.New(tv.percent.skillSpeed)
+                percent = av._skillSpeed.percent + FEFixed.DIMI.InnerNew(tv.percent.skillSpeed)
             };
 
             RecacResist(now.debufResists, av.debufResists, tv.value.debuffResists, tv.percent.debuffResists);
@@ -182,7 +182,7 @@ namespace garderel{
             for (int i = 0; i < percent.Count; i++) {
                 var it = result.Find(e => e.type == percent[i].type);
                 if (it == null) result.Add(it = new AttributeValue._Resist { type = percent[i].type });
-                it.vp.percent += FEFixed.New(percent[i].value);
+                it.vp.percent += FEFixed.DIMI.InnerNew(percent[i].value);
             }
         }
         /// <summary>
@@ -200,7 +200,7 @@ namespace garderel{
             }
             for (int i = 0; i < percent.Count; i++) {
                 var it = percent[i];
-                result.Add(new AttributeValue._Blocks { rate = it.rate, vp = new _VP { percent = FEFixed.New(it.value) } });
+                result.Add(new AttributeValue._Blocks { rate = it.rate, vp = new _VP { percent = FEFixed.DIMI.InnerNew(it.value) } });
             }
         }
         private void RecacFinalReduce(List<AttributeValue._FinalReduce> result, List<AttributeValue._FinalReduce> blocks, List<TypeValue> value, List<TypeValue> percent) {
@@ -249,41 +249,41 @@ namespace garderel{
 
         public FEFixed GetAttr(EffectType attr) {
             switch (attr) {
-            case EffectType.HP:
+            case EffectType.HpMax:
                 // For HP, reading returns max but writing sets current.
                 return hp.max;
 
-            case EffectType.HP_CURRENT:
+            case EffectType.HpCur:
                 return hp.current;
 
-            case EffectType.SHIELD:
+            case EffectType.Shield:
                 return shield;
 
-            case EffectType.ATTACK:
+            case EffectType.Attack:
                 return attack;
 
-            case EffectType.DEFENSE:
+            case EffectType.Defense:
                 return defense;
 
-            case EffectType.CRIT_RATE:
+            case EffectType.CritRate:
                 return critRate;
 
-            case EffectType.CRIT_VALUE:
+            case EffectType.CritValue:
                 return critValue;
 
-            case EffectType.DOGGLE:
+            case EffectType.DoggleRate:
                 return doggle;
 
-            case EffectType.BLOOD_SUCK:
+            case EffectType.BloodSuck:
                 return bloodSuck;
 
-            case EffectType.REFLECT:
+            case EffectType.ReflectDamage:
                 return reflectDamage;
 
-            case EffectType.MOVE_SPEED:
+            case EffectType.MoveSpeed:
                 return cmSpeed;
 
-            case EffectType.HIT_RATE:
+            case EffectType.HitRate:
                 return hitRate;
 
             default:
@@ -293,7 +293,7 @@ namespace garderel{
 
         public void SetAttr(EffectType attrType, FEFixed value) {
             switch (attrType) {
-            case EffectType.HP:
+            case EffectType.HpMax:
                 // Writing HP truncates toward zero and clamps current HP to the range 0 to max.
                 hp.current = (int)value;
                 if (hp.current < 0)
@@ -304,44 +304,44 @@ namespace garderel{
                 }
                 break;
 
-            case EffectType.SHIELD:
+            case EffectType.Shield:
                 // Integer stats are rounded, while rate stats keep full fixed-point precision.
                 shield = value.RoundToInt();
                 break;
 
-            case EffectType.ATTACK:
+            case EffectType.Attack:
                 attack = value.RoundToInt();
                 break;
 
-            case EffectType.DEFENSE:
+            case EffectType.Defense:
                 defense = value.RoundToInt();
                 break;
 
-            case EffectType.CRIT_RATE:
+            case EffectType.CritRate:
                 critRate = value;
                 break;
 
-            case EffectType.CRIT_VALUE:
+            case EffectType.CritValue:
                 critValue = value;
                 break;
 
-            case EffectType.DOGGLE:
+            case EffectType.DoggleRate:
                 doggle = value;
                 break;
 
-            case EffectType.BLOOD_SUCK:
+            case EffectType.BloodSuck:
                 bloodSuck = value;
                 break;
 
-            case EffectType.REFLECT:
+            case EffectType.ReflectDamage:
                 reflectDamage = value;
                 break;
 
-            case EffectType.MOVE_SPEED:
+            case EffectType.MoveSpeed:
                 cmSpeed = value.RoundToInt();
                 break;
 
-            case EffectType.HIT_RATE:
+            case EffectType.HitRate:
                 hitRate = value;
                 break;
             }

@@ -8,9 +8,10 @@ using Util;
 
 public class Assetbunder : MonoBehaviour
 {
-    private const string PathA = @"D:\UnityProject\A\";
-    private const string PathB = @"D:\UnityProject\B\";
-    private const string PathR = @"D:\UnityProject\result\";
+    // The folders: A the last release, B the new build, R the patches; settings of the tool.
+    public static string PathA = @"D:\UnityProject\A\";
+    public static string PathB = @"D:\UnityProject\B\";
+    public static string PathR = @"D:\UnityProject\result\";
     private const string ZipPostfix = ".zip";
     private const string AssetPostfix = ".assetInfo";
     private string m_assetName;
@@ -57,7 +58,7 @@ public class Assetbunder : MonoBehaviour
             zipoutput.Flush();
         }
         fs.Close();
-        AssetMetaManifest manifest = new AssetMetaManifest(name + AssetPostfix);
+        AssetMetaManifest manifest = new AssetMetaManifest(name);
         manifest.hashs.AddRange(subresult);
         PersistentAssetInfo(manifest);
         return manifest;
@@ -65,7 +66,7 @@ public class Assetbunder : MonoBehaviour
 
     private void PersistentAssetInfo(AssetMetaManifest asset)
     {
-        MemoryStream ms = new MemoryStream(Zip.dangers_4M);
+        MemoryStream ms = new MemoryStream(Zip.dangers_4M, 0, Zip.dangers_4M.Length, true, true);
 
         asset.Write(ms);
         FileStream fs = File.OpenWrite(PathR+ asset.name + AssetPostfix);
@@ -89,6 +90,7 @@ public class Assetbunder : MonoBehaviour
                 // matches, while the fresh "v2_3" has "3" there and is passed over.
                 if (arr[1] == rightVersion) {
                     AssetMetaManifest other = new AssetMetaManifest(otherMainfestName);
+                    other.Read(new MemoryStream(File.ReadAllBytes(otherManifesttSTR[i])));
                     Merge(manifest, other);
                     File.Delete(PathR + otherMainfestName + ZipPostfix);
                     File.Delete(PathR + otherMainfestName + AssetPostfix);

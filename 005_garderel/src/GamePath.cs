@@ -140,7 +140,7 @@ public class GamePath
 	public static byte[] StreamingAssetsReadSync(string path)
 	{
 		string assetPath = Application.streamingAssetsPath + "/" + path;
-		if (Application.platform == RuntimePlatform.WindowsEditor && Application.platform == RuntimePlatform.OSXEditor)
+		if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor)
 		{
 			return File.ReadAllBytes(assetPath);
 		}

@@ -172,7 +172,7 @@ public class OutlinePostEffect : MonoBehaviour
         }
         else
         {
-            Graphics.Blit(renderTexture, destination);
+            Graphics.Blit(source, destination);
         }
     }
 }

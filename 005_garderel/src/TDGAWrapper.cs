@@ -1,4 +1,3 @@
-using HtmlAgilityPack;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -23,6 +23,8 @@ namespace garderel{
 		Rax=1,
 		Ski=2,
 		REvent=3,
+		Equipment=4,
+		Talent=5,
 	}
 	public enum ChatChannelType {
 		Unknown=0,
@@ -80,6 +82,7 @@ namespace garderel{
 		Obj=2,
 		Ski=3,
 		Tal=4,
+		Res=5,
 	}
 	public struct EffAttr {
 		public EffectType type;
@@ -219,6 +222,7 @@ namespace garderel{
 		Dizz=8,
 		Freeze=16,
 		Holy=32,
+		Fear=64,
 		Speed=512,
 		Sneak=1024,
 		Unreal=2048,

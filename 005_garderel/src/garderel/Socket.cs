@@ -58,17 +58,17 @@ namespace garderel
         }
 
         /// <summary>
-        /// Any socket value not listed, and camera2D without an area, resolves to body.
+        /// Any socket value not listed, and Area2d without an area, resolves to body.
         /// </summary>
         public Transform GetSocket(cfg.effect._socket socket, Transform area2d = null)
         {
             switch (socket)
             {
-                case cfg.effect._socket.head: return head;
-                case cfg.effect._socket.foot: return foot;
-                case cfg.effect._socket.body: return body;
-                case cfg.effect._socket.attack: return attack;
-                case cfg.effect._socket.camera2D: return area2d ? area2d : body;
+                case cfg.effect._socket.Head: return head;
+                case cfg.effect._socket.Foot: return foot;
+                case cfg.effect._socket.Body: return body;
+                case cfg.effect._socket.Attack: return attack;
+                case cfg.effect._socket.Area2d: return area2d ? area2d : body;
             }
 
             return body;

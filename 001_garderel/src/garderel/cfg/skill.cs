@@ -37,6 +37,7 @@ namespace garderel.cfg
             Doggle = 12,
             GetBufSpec = 21,
             HitBufSpec = 22,
+            Reborn = 23,
         }
 
         public enum SpecifyType
@@ -45,6 +46,7 @@ namespace garderel.cfg
             CurrTarget = 2,
             HateTarget = 3,
             SkillManual = 4,
+            Random = 5,
         }
 
         public enum ScopeType

@@ -1,0 +1,65 @@
+// Stand-in for Unity's WWW (UnityEngine.dll): file URLs are read from disk, others go through
+// HttpClient (a POST when there is data); a coroutine that yields it waits until isDone.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWW : IEnumerator, IDisposable
+    {
+        static readonly HttpClient m_http = new HttpClient() { Timeout = TimeSpan.FromSeconds(30) };
+        readonly Task m_task;
+
+        public WWW(string url) : this(url, null) { }
+
+        public WWW(string url, byte[] postData)
+        {
+            this.url = url;
+            m_task = Task.Run(async () =>
+            {
+                try
+                {
+                    if (url.StartsWith("file://")) bytes = System.IO.File.ReadAllBytes(new Uri(url).LocalPath);
+                    else
+                    {
+                        var response = postData == null ? await m_http.GetAsync(url) : await m_http.PostAsync(url, new ByteArrayContent(postData));
+                        var headers = new Dictionary<string, string>();
+                        foreach (var h in response.Headers) headers[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+                        foreach (var h in response.Content.Headers) headers[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+                        responseHeaders = headers;
+                        bytes = await response.Content.ReadAsByteArrayAsync();
+                        if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                    }
+                }
+                catch (Exception e)
+                {
+                    error = e.Message;
+                }
+            });
+        }
+
+        public string url { get; private set; }
+        public bool isDone { get { return m_task.IsCompleted; } }
+        public byte[] bytes { get; private set; }
+        public string text { get { return bytes == null ? null : System.Text.Encoding.UTF8.GetString(bytes); } }
+        public string error { get; private set; }
+        public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
+        public float progress { get { return isDone ? 1 : 0; } }
+
+        /// <summary>
+        /// Nothing plays here: a clip with no samples.
+        /// </summary>
+        public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
+        {
+            return AudioClip.Create(url, 0, 1, 16000, false);
+        }
+
+        public object Current { get { return null; } }
+        public bool MoveNext() { return !isDone; }
+        public void Reset() { }
+        public void Dispose() { }
+    }
+}
