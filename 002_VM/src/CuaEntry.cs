@@ -29,10 +29,11 @@ namespace VM
         }
 
         /// <summary>
-        /// The script type of that full name, or null.
+        /// The script type of that full name, or null (also when no script assembly is loaded).
         /// </summary>
         public static object GetType(string name)
         {
+            if (env == null) return null;
             var type = env.script.GetType(name);
             return type == null ? null : env.GetType(type);
         }

@@ -117,13 +117,11 @@ namespace garderel
         /// <summary>
         /// The target must be alive, not frozen or quit, match the target type and share the
         /// caster's zone unless the caster's zone is -1. The passive MASK bit is masked off; Inc hits
-        /// allies, Dec hits enemies, and any other type hits nothing. The unit type test compares
-        /// with Unknown, which no unit has, so as written no target passes.
+        /// allies, Dec hits enemies, and any other type hits nothing.
         /// </summary>
         public static bool ValidAttack(cfg._targetType targetType, garderel.cfg.skill.Type type, IAttacker caster, FEDriveAIObj target)
         {
             if (target.AllNotExist(PlayerState.Freeze | PlayerState.Dead | PlayerState.DeadNow)
-                && target.type == Obj3DType.Unknown
                 && target.entity.Satisfy(targetType)
                 && (caster.zone == -1 || caster.zone == target.zone))
             {

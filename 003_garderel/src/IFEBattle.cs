@@ -476,9 +476,7 @@ namespace garderel
             return npc;
         }
         /// <summary>
-        /// Monsters and NPCs live in objs, and bastions live in raxes. Any other type is ignored.
-        /// The raxes case is labelled Unknown, which no rax carries (a rax's type is Rax), so a rax
-        /// is never removed here.
+        /// Monsters and NPCs live in objs, and raxes live in raxes. Any other type is ignored.
         /// </summary>
         public void RmvDriveAI(EntityId eId)
         {
@@ -491,7 +489,7 @@ namespace garderel
                     Free(obj);
                 }
                 break;
-            case Obj3DType.Unknown:
+            case Obj3DType.Rax:
                 var idx = raxes.FindIndex(it => it.eId == eId);
                 if (idx >= 0) {
                     var rax = raxes[idx];

@@ -1,4 +1,3 @@
-using CuaVM;
 using Util;
 using UnityEngine;
 using Object = UnityEngine.Object;

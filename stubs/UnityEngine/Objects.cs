@@ -45,6 +45,7 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
+        public int layer { get; set; }
         public bool activeSelf { get { return m_active; } }
         public bool activeInHierarchy { get { return m_active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 

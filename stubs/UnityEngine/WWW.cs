@@ -46,6 +46,11 @@ namespace UnityEngine
         public byte[] bytes { get; private set; }
         public string text { get { return bytes == null ? null : System.Text.Encoding.UTF8.GetString(bytes); } }
         public string error { get; private set; }
+
+        /// <summary>
+        /// A blank texture standing for the downloaded image.
+        /// </summary>
+        public Texture2D texture { get { return bytes == null ? null : new Texture2D(1, 1) { name = url }; } }
         public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
         public float progress { get { return isDone ? 1 : 0; } }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using garderel;
-using Cua;
 
 namespace garderel.ui
 {

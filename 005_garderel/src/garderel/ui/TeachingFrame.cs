@@ -1,7 +1,6 @@
 using Util;
 using UnityEngine;
 using UnityEngine.UI;
-using Util.Ngui;
 
 namespace garderel.ui
 {
