@@ -54,5 +54,20 @@ namespace Garderel.Tests
                 return garderel.tab.CSVTableManager.Inst();
             }
         }
+
+        /// <summary>
+        /// Maps from binMap.zip and behaviour trees from binAi.zip, loaded once as the boot loads them.
+        /// </summary>
+        public static void MapsAndAi()
+        {
+            Tables();
+            lock (m_lock)
+            {
+                if (garderel.MapManager.Inst() == null || garderel.MapManager.Inst().GetMap("pvp1") == null)
+                    (garderel.MapManager.Inst() ?? new garderel.MapManager()).LoadBinaryZipFile(File.ReadAllBytes(Data(garderel.Global.binMap)), new CfgSerializer());
+                if (garderel.AIManager.Inst() == null)
+                    new garderel.AIManager().LoadBinaryZipFile(File.ReadAllBytes(Data(garderel.Global.binAI)), new CfgSerializer());
+            }
+        }
     }
 }

@@ -227,8 +227,8 @@ namespace Garderel.Tests
         [Fact]
         public void MapNavAndSplineFromZip()
         {
-            var maps = MapManager.Inst() ?? new MapManager();
-            maps.LoadBinaryZipFile(File.ReadAllBytes(Boot.Data(Global.binMap)), new CfgSerializer());
+            Boot.MapsAndAi();
+            var maps = MapManager.Inst();
             var map = maps.GetMap(garderel.tab.map.Inst().Find(garderel.tab.gmapdef.Inst().Find(1).mapId).res);
             Assert.Equal((FEFixed)40, map.size.x);
             Assert.Equal(new[] { 11, 12 }, map.trans.Select(t => t.id));
@@ -254,8 +254,8 @@ namespace Garderel.Tests
         [Fact]
         public void BehaviourTreesAndGlobalParams()
         {
-            var ai = AIManager.Inst() ?? new AIManager();
-            ai.LoadBinaryZipFile(File.ReadAllBytes(Boot.Data(Global.binAI)), new CfgSerializer());
+            Boot.MapsAndAi();
+            var ai = AIManager.Inst();
             foreach (var o in garderel.tab.obj.Inst().RecordList)
                 Assert.Equal("PrioritySelector", ai.Find(o.ai.move).type);
             var soldier = ai.Find("soldier");
