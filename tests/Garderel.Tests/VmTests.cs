@@ -112,5 +112,74 @@ namespace Garderel.Tests
             Assert.NotSame(a.GetValue(true), a.Clone().GetValue(true));
             Assert.Equal(point, a.GetValue());
         }
+
+        class Host
+        {
+            public Util.ILogger logger;
+            public Net.IProto handler;
+            public Net.IProtoFactory factory;
+            public Util.ICfgSerializer rows;
+            public garderel.AIScriptManager.Impl brain;
+        }
+
+        object Script(string name) { return CuaEntry.CtorInvoke(CuaEntry.GetType("Scripts." + name)); }
+
+        object Field(object inst, string name)
+        {
+            return new SysField(m_env, ((CuaInstance)inst).type.type.GetField(name)).GetValue(inst);
+        }
+
+        // J22: after CrossBridgeImpl.Reg, script objects set into host fields of host interface
+        // types reach the host as those interfaces through their bridges, and answer.
+        [Fact]
+        public void ScriptsReachHostCodeThroughBridges()
+        {
+            garderel.CrossBridgeImpl.Reg();
+            var host = new Host();
+            Action<string, object> set = (field, inst) => new SysField(m_env, typeof(Host).GetField(field)).SetValue(host, inst);
+            object journal = Script("Journal"), handler = Script("Handler"), factory = Script("Factory"), rows = Script("Rows"), brain = Script("Brain"), half = Script("HalfJournal");
+            set("logger", journal);
+            set("handler", handler);
+            set("factory", factory);
+            set("rows", rows);
+            set("brain", brain);
+            Assert.Equal("_ILoggerImpl", host.logger.GetType().Name);
+            Assert.Equal("_ImplImpl", host.brain.GetType().Name);
+
+            host.logger.Info("hello", null);
+            host.logger.Error("through the explicit member", null);
+            Assert.Equal(new[] { "I:hello", "E:through the explicit member" }, (List<string>)Field(journal, "lines"));
+
+            host.handler.Process();
+            host.handler.Process();
+            Assert.Equal(2, Field(handler, "processed"));
+
+            var ms = new MemoryStream();
+            host.factory.Encode(7, new Util.CodeStream(ms));
+            ms.Position = 0;
+            Assert.Equal("7", host.factory.Decode(new Util.CodeStream(ms)));
+            Assert.Equal("proto 5", host.factory.Alloc(5));
+            garderel.CrossBridgeImpl.Reg(typeof(Net.IProtoFactory), "Alloc", it => "<" + it + ">");
+            Assert.Equal("<proto 6>", host.factory.Alloc(6));
+            host.factory.Free("x");
+            Assert.Equal(new object[] { "x" }, (List<object>)Field(factory, "freed"));
+
+            Assert.Equal("[3]", host.rows.JsonWrite(3));
+            ms = new MemoryStream();
+            host.rows.Write(41, new Util.RawStream(ms));
+            ms.Position = 0;
+            Assert.Equal(41L, host.rows.Read(typeof(long), new Util.RawStream(ms)));
+
+            Assert.Equal("Looper", host.brain.CreateObjAI(null, "soldier").GetType().Name);
+            Assert.Null(host.brain.CreateObjAI(null, "none"));
+            host.brain.CreateRobotAI(null, null, 2);
+            Assert.Equal(new[] { "obj soldier", "obj none", "robot 2" }, (List<string>)Field(brain, "asked"));
+
+            // A member the script lacks does nothing and gives nothing, as the bridges' null methods do.
+            set("logger", half);
+            host.logger.Info("kept", null);
+            host.logger.Warn("lost", null);
+            Assert.Equal(new[] { "I:kept" }, (List<string>)Field(half, "lines"));
+        }
     }
 }
