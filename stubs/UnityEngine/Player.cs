@@ -19,17 +19,20 @@ namespace UnityEngine
 
         /// <summary>
         /// Settings the engine would take from the build: where the data lies and the screen size.
+        /// The environment variables GARDEREL_STREAMING_ASSETS and GARDEREL_PERSISTENT_DATA
+        /// override the two data folders.
         /// </summary>
         public static string dataPath = AppContext.BaseDirectory;
-        public static string streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Garderel");
+        public static string streamingAssetsPath = Environment.GetEnvironmentVariable("GARDEREL_STREAMING_ASSETS") ?? Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        public static string persistentDataPath = Environment.GetEnvironmentVariable("GARDEREL_PERSISTENT_DATA") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Garderel");
         public static int screenWidth = 1280, screenHeight = 720;
 
         public static bool quitting { get; internal set; }
         public static int frameCount { get; private set; }
 
         /// <summary>
-        /// Plays frames of frameMs each until Application.Quit, or maxFrames when that is above 0.
+        /// Plays frames of frameMs each until Application.Quit, or maxFrames when that is above 0;
+        /// then every behaviour gets OnApplicationQuit.
         /// </summary>
         public static void Run(int maxFrames, int frameMs)
         {
@@ -41,6 +44,7 @@ namespace UnityEngine
                 int rest = frameMs - (int)(clock.ElapsedMilliseconds - start);
                 if (rest > 0) System.Threading.Thread.Sleep(rest);
             }
+            foreach (var mb in m_behaviours.ToArray()) Send(mb, "OnApplicationQuit");
         }
 
         /// <summary>

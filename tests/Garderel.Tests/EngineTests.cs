@@ -97,6 +97,46 @@ namespace Garderel.Tests
             Assert.Null(GamePath.StreamingAssetsReadSync("missing.xml"));
         }
 
+        class Recorder : Util.ILogger
+        {
+            public readonly List<string> errors = new List<string>();
+            public void Debug(string msg, Exception e) { }
+            public void Info(string msg, Exception e) { }
+            public void Warn(string msg, Exception e) { }
+            public void Error(string msg, Exception e) { errors.Add(msg); }
+            public void Fatal(string msg, Exception e) { }
+        }
+
+        // J41: CrashCaught turns a logged error and an unhandled exception into a report with the
+        // device's details; plain logs and warnings are not reported.
+        [Fact]
+        public void CrashesBecomeReports()
+        {
+            var rec = new Recorder();
+            new Util.Logger(rec);
+            try
+            {
+                CrashCaught.Register((GameManager)Activator.CreateInstance(typeof(GameManager)));
+                UnityEngine.Debug.Log("fine");
+                UnityEngine.Debug.LogWarning("careful");
+                UnityEngine.Debug.LogError("bad state");
+                Exception thrown;
+                try { throw new InvalidOperationException("boom"); } catch (Exception e) { thrown = e; }
+                typeof(CrashCaught).GetMethod("_OnUncaughtExceptionHandler", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { null, new UnhandledExceptionEventArgs(thrown, false) });
+                typeof(CrashCaught).GetMethod("Unregister", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                UnityEngine.Debug.LogError("after");
+            }
+            finally
+            {
+                new Util.Logger(null, Util.LogLevel.Warn | Util.LogLevel.Error | Util.LogLevel.Fatal);
+            }
+            Assert.Equal(2, rec.errors.Count);
+            Assert.Contains("processorCount :" + Environment.ProcessorCount, rec.errors[0]);
+            Assert.Contains("--exception reason: bad state", rec.errors[0]);
+            Assert.Contains("uncaught [True] exception : InvalidOperationException", rec.errors[1]);
+            Assert.Contains("EngineTests.CrashesBecomeReports ()", rec.errors[1]);
+        }
+
         // J41: the analytics wrapper's calls reach the analytics stand-in.
         [Fact]
         public void AnalyticsCallsReachTheStandIn()
