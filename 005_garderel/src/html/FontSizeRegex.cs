@@ -38,4 +38,45 @@ namespace html {
 			return sb.Insert(0, "<size=" + fontSize + ">").Append("</size>");
 		}
 	}
+
+	/// <summary>
+	/// "&lt;color=#RRGGBB[AA]&gt;…&lt;/color&gt;": the colour goes to the style, the inner text is
+	/// returned.
+	/// </summary>
+	public class ColorRegex : IRichRegex
+	{
+		public string Parse(Match match, TextContent old)
+		{
+			int end = match.Value.IndexOf('>');
+			old.color = HTColor.Parse(match.Value.Substring(7, end - 7));
+			return match.Groups[1].Value;
+		}
+	}
+
+	public class BoldRegex : IRichRegex
+	{
+		public string Parse(Match match, TextContent old)
+		{
+			old.style |= HTFontStyle.Bold;
+			return match.Groups[1].Value;
+		}
+	}
+
+	public class ItalicRegex : IRichRegex
+	{
+		public string Parse(Match match, TextContent old)
+		{
+			old.style |= HTFontStyle.Italic;
+			return match.Groups[1].Value;
+		}
+	}
+
+	public class UnderlineRegex : IRichRegex
+	{
+		public string Parse(Match match, TextContent old)
+		{
+			old.style |= HTFontStyle.Underline;
+			return match.Groups[1].Value;
+		}
+	}
 }

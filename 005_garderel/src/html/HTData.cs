@@ -45,4 +45,47 @@ namespace html
         VTop,
         VBottom,
     }
+
+    /// <summary>
+    /// A colour of four bytes. Parse takes "#RRGGBB" or "#RRGGBBAA" (the '#' may be left out); six
+    /// digits give an opaque colour.
+    /// </summary>
+    public struct HTColor
+    {
+        public byte r, g, b, a;
+
+        public static readonly HTColor white = new HTColor() { r = 255, g = 255, b = 255, a = 255 };
+
+        public static HTColor Parse(string text)
+        {
+            string hex = text.TrimStart('#');
+            uint v = System.Convert.ToUInt32(hex, 16);
+            if (hex.Length <= 6)
+            {
+                v = (v << 8) | 0xff;
+            }
+            return new HTColor() { r = (byte)(v >> 24), g = (byte)(v >> 16), b = (byte)(v >> 8), a = (byte)v };
+        }
+    }
+
+    /// <summary>
+    /// A point or a size. It is a value, so a copy can move on without moving the original.
+    /// </summary>
+    public struct HTVec2D
+    {
+        public float x, y;
+    }
+
+    public struct HTRect
+    {
+        public float x, y, width, height;
+
+        public HTRect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+    }
 }

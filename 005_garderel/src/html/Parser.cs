@@ -235,6 +235,7 @@ namespace html {
 					// inherited size.
 					def.size = Convert(no.GetAttributeValue("size", string.Empty));
 					tmp = no.GetAttributeValue("color", string.Empty);
+					def.color = !string.IsNullOrEmpty(tmp) ? HTColor.Parse(tmp) : def.color;
 					break;
 				case "color":
 					tmp = no.GetAttributeValue("color", string.Empty);
@@ -281,7 +282,8 @@ namespace html {
 			string hori = no.GetAttributeValue("ALIGN", string.Empty);
 			string vert = no.GetAttributeValue("VALIGN", string.Empty);
 			// Alignment is reset on every spin or p tag, so a tag with no ALIGN or VALIGN clears
-			// any inherited alignment.
+			// any inherited alignment. Horizontal goes in the low 16 bits and vertical in the high
+			// 16, as AnchorMask packs them.
 			def.align = 0;
 			if (!string.IsNullOrEmpty(hori))
 			{
@@ -308,14 +310,14 @@ namespace html {
 				switch (vert.ToUpperInvariant())
 				{
 					case "TOP":
-						def.align |= (uint)HTVertAlign.Top;
+						def.align |= (uint)HTVertAlign.VTop << 16;
 						break;
 					case "BOTTOM":
-						def.align |= (uint)HTVertAlign.Bottom;
+						def.align |= (uint)HTVertAlign.VBottom << 16;
 						break;
 					case "MIDDLE":
 					default:
-						def.align |= (uint)HTVertAlign.Middle;
+						def.align |= (uint)HTVertAlign.VCenter << 16;
 						break;
 				}
 			}
