@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Language;
 
 // 聊天录音面板
 [RequireComponent(typeof(RectTransform))]

@@ -23,27 +23,9 @@ public class GameManager : MonoBehaviour
         Step("game path " + GamePath.name + " " + GamePath.version);
         GamePath.Parse(new XMLParser().Parse(Encoding.UTF8.GetString(GamePath.StreamingAssetsReadSync("GamePath.xml"))).SelectSingleNode("application"));
 
-        using (var fix = new MemoryStream(GamePath.StreamingAssetsReadSync(Global.fix)))
-        {
-            FEFixed.__Init(new RawStream(fix));
-        }
-        Step("trig tables");
-        garderel.vellabex.ProtoReg.Setup();
-        Step("messages");
+        LoadData();
         CrossBridgeImpl.Reg();
         LoadScripts();
-
-        var tables = new garderel.tab.CSVTableManager();
-        tables.LoadTextFiles(name =>
-        {
-            var path = Path.Combine(Application.streamingAssetsPath, "tables", name + ".txt");
-            return File.Exists(path) ? File.ReadAllBytes(path) : null;
-        });
-        Step("config tables: " + tables.tables.FindAll(it => it.count > 0).Count + " with rows");
-        new MapManager().LoadBinaryZipFile(GamePath.StreamingAssetsReadSync(Global.binMap), new CfgSerializer());
-        new AIManager().LoadBinaryZipFile(GamePath.StreamingAssetsReadSync(Global.binAI), new CfgSerializer());
-        Global.LoadBinaryZipFile(GamePath.StreamingAssetsReadSync(Global.globalParam));
-        Step("maps, behaviour trees, global params");
 
         new TimerManager();
         new GuiManager();
@@ -59,7 +41,6 @@ public class GameManager : MonoBehaviour
         new ControllerManager();
         new PlayerAvatarManager().StartGame();
         new LSAGManager();
-        AIScriptManager.factory = new AIScriptManager.NativeImpl();
         Step("managers");
 
         var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
@@ -68,6 +49,34 @@ public class GameManager : MonoBehaviour
         ControllerManager.Inst().StartGame();
         StateManager.Inst().Change(StateType.Login, 0);
         Step("login");
+    }
+
+    /// <summary>
+    /// What the game and its server stand-in read from StreamingAssets: trig tables, messages,
+    /// config tables, maps, behaviour trees and global params.
+    /// </summary>
+    public static void LoadData()
+    {
+        using (var fix = new MemoryStream(GamePath.StreamingAssetsReadSync(Global.fix)))
+        {
+            FEFixed.__Init(new RawStream(fix));
+        }
+        Step("trig tables");
+        garderel.vellabex.ProtoReg.Setup();
+        Step("messages");
+
+        var tables = new garderel.tab.CSVTableManager();
+        tables.LoadTextFiles(name =>
+        {
+            var path = Path.Combine(Application.streamingAssetsPath, "tables", name + ".txt");
+            return File.Exists(path) ? File.ReadAllBytes(path) : null;
+        });
+        Step("config tables: " + tables.tables.FindAll(it => it.count > 0).Count + " with rows");
+        new MapManager().LoadBinaryZipFile(GamePath.StreamingAssetsReadSync(Global.binMap), new CfgSerializer());
+        new AIManager().LoadBinaryZipFile(GamePath.StreamingAssetsReadSync(Global.binAI), new CfgSerializer());
+        Global.LoadBinaryZipFile(GamePath.StreamingAssetsReadSync(Global.globalParam));
+        Step("maps, behaviour trees, global params");
+        AIScriptManager.factory = new AIScriptManager.NativeImpl();
     }
 
     /// <summary>

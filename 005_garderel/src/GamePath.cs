@@ -87,6 +87,7 @@ public class GamePath
 		public string logicURL;
 		public string updateURL;
 		public string crashURL;
+		public string ttsURL;
 		public string csjAdCode;
 
 		public bool debugMode;
@@ -214,6 +215,7 @@ public class GamePath
 		debug.logicURL = xnDebug.GetAttribute("url");
         debug.updateURL = xnDebug.GetAttribute("update");
         debug.crashURL = xnDebug.GetAttribute("crash");
+        debug.ttsURL = xnDebug.GetAttribute("tts");
         debug.csjAdCode = xnDebug.GetAttribute("csjAd");
 
         // bool.Parse throws on anything but "true" or "false" in any letter case.

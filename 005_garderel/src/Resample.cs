@@ -34,8 +34,8 @@ public class Resample
             {
                 // Each output sample averages every interleaved value in its window, so all
                 // channels are mixed.
-                long begin = (n * srcSampleRate / sampleRate) * srcChannels;
-                long end = ((n + 1) * srcSampleRate / sampleRate) * srcChannels;
+                long begin = (srcOffset + n * srcSampleRate / sampleRate) * srcChannels;
+                long end = (srcOffset + (n + 1) * srcSampleRate / sampleRate) * srcChannels;
                 long sum = 0;
                 for (long s = begin; s < end; s++)
                 {
@@ -52,7 +52,7 @@ public class Resample
             for (long n = 0; n < samples; n++)
             {
                 // Picks the nearest earlier frame and keeps its first channel only.
-                long t = (n * srcSampleRate / sampleRate) * srcChannels ;
+                long t = (srcOffset + n * srcSampleRate / sampleRate) * srcChannels ;
                 buffer[n] = (short)(data[t] * short.MaxValue);
             }
         }

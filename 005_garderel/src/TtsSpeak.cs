@@ -98,7 +98,7 @@ public class TtsSpeak : Singleton<TtsSpeak>, IPluginLib
 						sb.Append(kv.Key).Append('=').Append(kv.Value);
 					}
                     
-                    string service = "http://203.0.113.10:59125/process?";
+                    string service = GamePath.debug.ttsURL;
 
 					using (WWW www = new WWW(service + sb.ToString()))
 					{

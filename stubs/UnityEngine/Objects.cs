@@ -251,5 +251,22 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
+        /// <summary>
+        /// The rectangle around the position, in screen pixels (the layout is not computed here).
+        /// </summary>
+        public Rect rect { get; set; }
+    }
+
+    public static class RectTransformUtility
+    {
+        /// <summary>
+        /// Whether the point lies in the rectangle placed at the transform's position; UI is taken as a
+        /// screen overlay, so the camera is not used.
+        /// </summary>
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            float x = screenPoint.x - rect.position.x - rect.rect.x, y = screenPoint.y - rect.position.y - rect.rect.y;
+            return x >= 0 && x <= rect.rect.width && y >= 0 && y <= rect.rect.height;
+        }
     }
 }

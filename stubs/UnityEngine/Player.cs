@@ -27,6 +27,11 @@ namespace UnityEngine
         public static string persistentDataPath = Environment.GetEnvironmentVariable("GARDEREL_PERSISTENT_DATA") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Garderel");
         public static int screenWidth = 1280, screenHeight = 720;
 
+        /// <summary>
+        /// What the microphone hears, mono samples in [-1, 1]; null: this machine has no microphone.
+        /// </summary>
+        public static float[] microphone;
+
         public static bool quitting { get; internal set; }
         public static int frameCount { get; private set; }
 

@@ -250,11 +250,27 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// No recording device.
+    /// The recording device is Player.microphone: without samples there, no device. A recording hears
+    /// those samples at once, taken at the frequency asked, up to the clip's length.
     /// </summary>
     public static class Microphone
     {
-        public static string[] devices { get { return new string[0]; } }
+        static AudioClip m_clip;
+        static int m_position;
+
+        public static string[] devices { get { return Player.microphone == null ? new string[0] : new[] { "Player.microphone" }; } }
+
+        public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
+        {
+            m_clip = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
+            m_position = Math.Min(Player.microphone.Length, m_clip.samples);
+            m_clip.SetData(Player.microphone, 0);
+            return m_clip;
+        }
+
+        public static bool IsRecording(string deviceName) { return m_clip != null; }
+        public static int GetPosition(string deviceName) { return m_clip == null ? 0 : m_position; }
+        public static void End(string deviceName) { m_clip = null; }
     }
 
     /// <summary>

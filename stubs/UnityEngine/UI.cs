@@ -46,6 +46,7 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
         public Vector2 delta { get; set; }
+        public Camera pressEventCamera { get; set; }
     }
 
     public interface IEventSystemHandler { }

@@ -55,11 +55,25 @@ namespace UnityEngine
         public float progress { get { return isDone ? 1 : 0; } }
 
         /// <summary>
-        /// Nothing plays here: a clip with no samples.
+        /// The samples of a downloaded 16-bit PCM WAV (its fmt and data chunks); nothing plays here.
+        /// Anything else gives a clip with no samples.
         /// </summary>
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
         {
-            return AudioClip.Create(url, 0, 1, 16000, false);
+            int channels = 1, frequency = 16000, at = 12;
+            var samples = new float[0];
+            while (bytes != null && at + 8 <= bytes.Length)
+            {
+                string chunk = System.Text.Encoding.ASCII.GetString(bytes, at, 4);
+                int size = Math.Min(BitConverter.ToInt32(bytes, at + 4), bytes.Length - at - 8);
+                if (size < 0) break;
+                if (chunk == "fmt ") { channels = BitConverter.ToInt16(bytes, at + 10); frequency = BitConverter.ToInt32(bytes, at + 12); }
+                if (chunk == "data") { samples = new float[size / 2]; for (int i = 0; i < samples.Length; ++i) samples[i] = BitConverter.ToInt16(bytes, at + 8 + i * 2) / 32768f; }
+                at += 8 + size + (size & 1);
+            }
+            var clip = AudioClip.Create(url, samples.Length / channels, channels, frequency, false);
+            clip.SetData(samples, 0);
+            return clip;
         }
 
         public object Current { get { return null; } }
