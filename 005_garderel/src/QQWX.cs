@@ -65,7 +65,7 @@ public class QQWX : Singleton<QQWX>, IPluginLib
         // 为 WX 监听器用：
         private void WXLoginResult(string id)
         {
-            onLogin.Fire(AccountType.WX, id);
+            onLogin.Fire(AccountType.WEIXIN, id);
         }
 
         private void GetQQInfoResult(string info)
@@ -80,7 +80,7 @@ public class QQWX : Singleton<QQWX>, IPluginLib
             {
                 type = AccountType.QQ,
                 name = qqInfo.nickname,
-                sex = qqInfo.gender == "男" ? Gender.Boy : (qqInfo.gender == "女" ? Gender.Girl : Gender.UnKnown),
+                sex = qqInfo.gender == "男" ? Gender.MALE : (qqInfo.gender == "女" ? Gender.FEMALE : Gender.UNKNOW),
                 year = y,
                 province = qqInfo.province,
                 city = qqInfo.city,
@@ -94,9 +94,9 @@ public class QQWX : Singleton<QQWX>, IPluginLib
             wxinfo.nickname = Decode(wxinfo.nickname);
             onGetInfo.Fire(new UserInfo
             {
-                type = AccountType.WX,
+                type = AccountType.WEIXIN,
                 name = wxinfo.nickname,
-                sex = wxinfo.sex == "1" ? Gender.Boy : (wxinfo.sex == "2" ? Gender.Girl : Gender.UnKnown),
+                sex = wxinfo.sex == "1" ? Gender.MALE : (wxinfo.sex == "2" ? Gender.FEMALE : Gender.UNKNOW),
                 year = 0,
                 province = wxinfo.province,
                 city = wxinfo.city,

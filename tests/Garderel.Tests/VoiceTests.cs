@@ -60,7 +60,7 @@ namespace Garderel.Tests
         public void RecordedClipIsEncodedDecodedAndPlayed()
         {
             var speech = Speech();
-            Player.microphone = Tone(16000, 24000);
+            UnityEngine.Player.microphone = Tone(16000, 24000);
             try
             {
                 var button = Button(new Talk());
@@ -85,7 +85,7 @@ namespace Garderel.Tests
             }
             finally
             {
-                Player.microphone = null;
+                UnityEngine.Player.microphone = null;
                 speech.UnInitialize();
             }
         }

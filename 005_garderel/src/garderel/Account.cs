@@ -1,6 +1,5 @@
 using garderel.tab;
 using System;
-using Msg.C2G;
 using config;
 using UnityEngine;
 

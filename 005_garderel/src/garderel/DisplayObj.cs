@@ -3,6 +3,7 @@ using garderel.cfg;
 using garderel.vellabex;
 using UnityEngine;
 using Util;
+using garderel.simulate;
 
 namespace garderel
 {
@@ -27,7 +28,7 @@ namespace garderel
         {
             garderel.cfg.obj obj = CSingleton<garderel.tab.obj>.Instance.Find(soldier.mId);
             // skinIdx indexes the config's skin list and must be in range.
-            this.Change(new EntityId(Obj3DType.ST_MATERIAL, soldier.mId), obj.skinIds[soldier.skinIdx], 1f);
+            this.Change(new EntityId(Obj3DType.Unknown, soldier.mId), obj.skinIds[soldier.skinIdx], 1f);
         }
 
         public void Change(int resId, float scale = 1f)

@@ -4,7 +4,7 @@ using config;
 using garderel;
 using garderel.tab;
 using UnityEngine;
-using CVProto;
+using garderel.simulate;
 
 namespace garderel
 {
@@ -97,7 +97,7 @@ namespace garderel
             m_isTower = monster!=null && monster.isTower;
             // Grade must be set before base.Initialize, since StuffRestore in the base reads it to
             // choose between target tracking and a forced fog reveal.
-            m_grade = m_isTower ? cfg.obj.FOWGrade.Tower : cfg.obj.FOWGrade.Normal;
+            m_grade = m_isTower ? cfg.obj.FOWGrade.Bastion : cfg.obj.FOWGrade.Normal;
             base.Initialize(o, isSummonOut, speedUpPlayVideo);
         }
 
@@ -155,10 +155,10 @@ namespace garderel
             m_shield = GameObjPool.Inst().CreateObjSync(GamePath.asset.fx.battle, CSingleton<effectResId>.Inst().Find(102037).res);
             ClientNotify.obj.Add(OnClientDisplay);
             ClientNotify.bastion.Add(OnBastion);
-            // NewEntity builds the model and PropertyChanged then applies shield, level and state
+            // Morph builds the model and Update then applies shield, level and state
             // visuals; the shield object must exist before these calls.
-            OnClientDisplay(o, ClientDisplay.NewEntity);
-            OnClientDisplay(o, ClientDisplay.PropertyChanged);
+            OnClientDisplay(o, ClientDisplay.Morph);
+            OnClientDisplay(o, ClientDisplay.Update);
 
             value.buff.listeners.Add(m_buffDisplayer);
             value.glory.listeners.Add(m_gloryDisplayer);
@@ -173,8 +173,11 @@ namespace garderel
 
             if (m_isTower)
             {
-                m_animation = m_obj.transform.Find("dun").GetComponent<Animation>();
-                m_animation.Play(dun[dun.Length-1]);
+                // The shield is the tower model's "dun" child; a model without one (the engine
+                // stand-in's blank placeholders) shows no shield.
+                var dunObj = m_obj.transform.Find("dun");
+                m_animation = dunObj ? dunObj.GetComponent<Animation>() : null;
+                if (m_animation) m_animation.Play(dun[dun.Length-1]);
             }
             // Only units of the local player's camp reveal fog, so only they are registered as
             // vision sources.
@@ -261,7 +264,7 @@ namespace garderel
                 // Clamped so more destroyed sub-towers than there are animations still plays the
                 // last one; for example 7 destroyed gives index 4.
                 int dunIndex = Mathf.Clamp(bastion.destroyTowers.Count, 0, dun.Length - 1);
-                m_animation.Play(dun[dunIndex]);
+                if (m_animation) m_animation.Play(dun[dunIndex]);
             }
         }
         protected void OnClientDisplay(IObject o, ClientDisplay display)
@@ -275,18 +278,18 @@ namespace garderel
 
             switch (display)
             {
-                case ClientDisplay.NewEntity:
+                case ClientDisplay.Morph:
                     m_skinAnim.Stop();
                     // The shield is unparented before CreateObj replaces the model, then
                     // re-attached to the new body socket.
                     m_shield.transform.parent = null;
                     this.m_data = this.value.data;
-                    this.m_state = PlayerState.None;
+                    this.m_state = PlayerState.Normal;
                     this.CreateObj(this.value.entity.info.skin, 0);
                     m_shield.transform.Show(socket.body);
                     DisplayAnim();
                     break;
-                case ClientDisplay.PropertyChanged:
+                case ClientDisplay.Update:
                     {
                         m_shield.transform.ShowHide(value.data.shield > 0, false);
                         if (m_oldLv != value.attr.lv)
@@ -297,7 +300,7 @@ namespace garderel
 
                         // Each Check compares the logic state with the last applied state under a
                         // mask; m_state is updated after each so later checks see the new value.
-                        if (FEDriveAIObj.Check(value.state, m_state, ~PlayerState.InterceptingAny))
+                        if (FEDriveAIObj.Check(value.state, m_state, ~(PlayerState.Sneak | PlayerState.Unreal)))
                         {
                             m_state = value.state;
                             DisplayAnim();
@@ -339,17 +342,17 @@ namespace garderel
                         }
                     }
                     break;
-                case ClientDisplay.StartMove:
+                case ClientDisplay.ObjMoving:
                     m_moveType = MoveType.Move;
                     m_isWait = value.IsWait();
                     DisplayAnim();
                     break;
-                case ClientDisplay.StopMove:
+                case ClientDisplay.ObjStand:
                     m_moveType = MoveType.Stand;
                     m_isWait = false;
                     DisplayAnim();
                     break;
-                case ClientDisplay.Jump:
+                case ClientDisplay.SetPosition:
                     {
                         FEVector2D pos = value.GetPosition();
                         FEVector2D dir = value.GetDirection();
@@ -357,7 +360,7 @@ namespace garderel
                         this.transform.rotation = Quaternion.LookRotation(new Vector3((float)dir.x, 0, (float)dir.y), Vector3.up);
                     }
                     break;
-                case ClientDisplay.Dead:
+                case ClientDisplay.Die:
                     {
                         if (m_bloodObj)
                         {
@@ -392,7 +395,7 @@ namespace garderel
             m_passedTime += deltaMs;
             base.OnDisplayUpdate(deltaMs, speedUpPlayVideo);
 
-            // Waiting can change while moving without a new StartMove, so move and idle are
+            // Waiting can change while moving without a new ObjMoving, so move and idle are
             // re-chosen each frame.
             if (m_moveType == MoveType.Move && m_isWait != value.IsWait())
             {
@@ -536,10 +539,10 @@ namespace garderel
         {
             if (value.AnyExist(PlayerState.Dead))
             {
-                // Dead takes priority over petrify, and petrify over move or idle.
+                // Dead takes priority over freeze (petrify), and freeze over move or idle.
                 m_skinAnim.Play(dead, 1f);
             }
-            else if (value.AnyExist(PlayerState.Petrify))
+            else if (value.AnyExist(PlayerState.Freeze))
             {
                 m_skinAnim.FreezeAnimation();
             }

@@ -1,6 +1,5 @@
-using taecg.tools;
 using UnityEngine;
-using CVProto;
+using garderel.simulate;
 
 namespace garderel
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using garderel.simulate;
 
 namespace garderel
 {
@@ -341,17 +342,17 @@ namespace garderel
             switch (display)
             {
                 case ClientDisplay.Add:
-                case ClientDisplay.CreatePlayerAi:
-                    // Only Talisman, DriverIntelligence and Rax get an on-screen unit; other
+                case ClientDisplay.SummonOut:
+                    // Only monsters, NPCs and raxes get an on-screen unit; other
                     // object types are ignored here.
                     switch (value.type)
                     {
-                        case Obj3DType.Talisman:
-                        case Obj3DType.DriverIntelligence:
+                        case Obj3DType.Monster:
+                        case Obj3DType.Npc:
                             var it0 = new DriveAIObj();
-                            // The flag marks the unit as the player's own AI only when it came
-                            // from CreatePlayerAi.
-                            it0.Initialize(value, display == ClientDisplay.CreatePlayerAi, speedUpPlayVideo);
+                            // The flag marks the unit as summoned (summon effect instead of born
+                            // effect) only when it came from SummonOut.
+                            it0.Initialize(value, display == ClientDisplay.SummonOut, speedUpPlayVideo);
                             objs.Add(it0);
                             break;
                         case Obj3DType.Rax:
@@ -497,7 +498,7 @@ namespace garderel
                         }
 
                         // The effect is placed halfway between the two units.
-                        fxCtrl.PlayAutoDestroy((next.socket.body.position + curr.transform.position) * 0.5f, garderel.Util.TimeType.Time);
+                        fxCtrl.PlayAutoDestroy((next.socket.body.position + curr.transform.position) * 0.5f, Util.TimeType.Time);
                         fxCtrl.transform.localScale = Vector3.one;
                     }
 
@@ -513,7 +514,7 @@ namespace garderel
             var obj = objs.Find(it => it.entityId == target.eId);
 
             FXControl fxPassGate1 = FXControl.Create(GamePath.asset.fx.battle, CSingleton<tab.effectResId>.Inst().Find(102034).res, true);
-            fxPassGate1.PlayAutoDestroy(obj.transform.position, garderel.Util.TimeType.SyncTime);
+            fxPassGate1.PlayAutoDestroy(obj.transform.position, Util.TimeType.SyncTime);
             fxPassGate1.transform.localScale = Vector3.one;
 
             var pos = target.GetPosition();
@@ -524,7 +525,7 @@ namespace garderel
             obj.transform.rotation = Quaternion.LookRotation(new Vector3((float)dir.x, 0, (float)dir.y), Vector3.up);
 
             FXControl fxPassGate2 = FXControl.Create(GamePath.asset.fx.battle, CSingleton<tab.effectResId>.Inst().Find(102034).res, true);
-            fxPassGate2.PlayAutoDestroy(obj.transform.position, garderel.Util.TimeType.SyncTime);
+            fxPassGate2.PlayAutoDestroy(obj.transform.position, Util.TimeType.SyncTime);
             fxPassGate2.transform.localScale = Vector3.one;
         }
 
@@ -596,7 +597,7 @@ namespace garderel
                         // distance * 1000 / (speed * 0.01); for example, 5 units at speed 1000
                         // gives 500 ms.
                         float delta = dis * 1000 / (skiCfg.flyDisplay.speed * 0.01f);
-                        yield return WaitSeconds.Delay(delta * 0.001f, garderel.Util.TimeType.SyncTime);
+                        yield return WaitSeconds.Delay(delta * 0.001f, Util.TimeType.SyncTime);
                     }
 
                     for (int i = 0; i < lasers.Count; ++i)
@@ -622,7 +623,7 @@ namespace garderel
                     {
                         var dis = (target.transform.position - start).magnitude;
                         float delta = dis * 1000 / (skiCfg.flyDisplay.speed * 0.01f);
-                        yield return WaitSeconds.Delay(delta * 0.001f, garderel.Util.TimeType.SyncTime);
+                        yield return WaitSeconds.Delay(delta * 0.001f, Util.TimeType.SyncTime);
                     }
 
                     for (int i = 0; i < flys.Count; ++i)
@@ -656,7 +657,7 @@ namespace garderel
                 var dis = (end - ani_start).magnitude;
                 float delta = dis * 1000 / (skiCfg.flyDisplay.speed * 0.01f);
 
-                yield return WaitSeconds.Delay(delta * 0.001f, garderel.Util.TimeType.SyncTime);
+                yield return WaitSeconds.Delay(delta * 0.001f, Util.TimeType.SyncTime);
                 skillFly.UnInitialize();
             }
         }
@@ -668,14 +669,14 @@ namespace garderel
             {
                 switch (skillCfg.target.scope)
                 {
-                    case cfg.skill.ScopeType.Position:
-                    case cfg.skill.ScopeType.PositionLocked:
+                    case cfg.skill.ScopeType.Circle:
+                    case cfg.skill.ScopeType.Physic2Ski:
                         var fx = FXControl.Create(GamePath.asset.fx.battle, skillCfg.hitFx, true);
                         fx.duration = skillCfg.hitLife.lifeMs * 0.001f;
-                        fx.PlayAutoDestroy(vHitPos, garderel.Util.TimeType.SyncTime);
+                        fx.PlayAutoDestroy(vHitPos, Util.TimeType.SyncTime);
                         break;
-                    case cfg.skill.ScopeType.TargetLocked:
-                    case cfg.skill.ScopeType.Random:
+                    case cfg.skill.ScopeType.Rectangle:
+                    case cfg.skill.ScopeType.Fan:
                         var drive = caster as FEDriveAIObj;
                         if (drive != null)
                         {
@@ -683,11 +684,11 @@ namespace garderel
                             Vector3 startpos = new Vector3((float)pos.x, 0, (float)pos.y);
                             // For a flying caster the effect starts 1 unit above the ground and is
                             // aimed at the hit position.
-                            if (drive.entity.gfly == GroundFly.Flying)
+                            if (drive.entity.gfly == GroundFly.Sky)
                                 startpos.y = 1f;
                             var fx0 = FXControl.Create(GamePath.asset.fx.battle, skillCfg.hitFx, true);
                             fx0.duration = skillCfg.hitLife.lifeMs * 0.001f;
-                            fx0.PlayAutoDestroy(startpos, garderel.Util.TimeType.SyncTime);
+                            fx0.PlayAutoDestroy(startpos, Util.TimeType.SyncTime);
                             fx0.transform.rotation = Quaternion.LookRotation(vHitPos - startpos, Vector3.up);
                         }
                         break;
@@ -733,7 +734,7 @@ namespace garderel
                     {
                         FXControl fxCtrl = FXControl.Create(GamePath.asset.fx.battle, skillCfg.hurtFx.fx, true);
                         fxCtrl.duration = skillCfg.hurtFx.lifeMs * 0.001f;
-                        fxCtrl.PlayAutoDestroy(obj.socket.body.position, garderel.Util.TimeType.SyncTime);
+                        fxCtrl.PlayAutoDestroy(obj.socket.body.position, Util.TimeType.SyncTime);
                     }
                 }
             }

@@ -1,7 +1,6 @@
 using config;
 using garderel.tab;
 using UnityEngine;
-using CVProto;
 
 namespace garderel
 {
@@ -39,7 +38,7 @@ namespace garderel
 
             // Mirrors the registration in StuffRestore: only enemy non-towers were added as
             // targets.
-            if (m_value.__camp != FightSceneManager.Me().__camp && cfg.obj.FOWGrade.Tower != grade)
+            if (m_value.__camp != FightSceneManager.Me().__camp && cfg.obj.FOWGrade.Bastion != grade)
             {
                 FightSceneManager.God().RmvTarget(this);
             }
@@ -64,7 +63,7 @@ namespace garderel
             m_view = ViewState.None;
             if (m_value.__camp != FightSceneManager.Me().__camp)
             {
-                if (cfg.obj.FOWGrade.Tower != grade)
+                if (cfg.obj.FOWGrade.Bastion != grade)
                 {
                     FightSceneManager.God().AddTarget(this);
                     SetView(FightSceneManager.God().CheckView(this));

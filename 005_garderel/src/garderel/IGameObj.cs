@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using config;
 using Util;
+using garderel.simulate;
 
 namespace garderel
 {
@@ -101,17 +102,17 @@ namespace garderel
             string res = string.Empty;
             switch (objRes.type)
             {
-                case cfg.objRes.ResType.pet: res = GamePath.asset.pet.path + objRes.name.ToLower(); break;
-                case cfg.objRes.ResType.monster: res = GamePath.asset.monster.path + objRes.name.ToLower(); break;
+                case cfg.objRes.ResType.Hero: res = GamePath.asset.pet.path + objRes.name.ToLower(); break;
+                case cfg.objRes.ResType.Monster: res = GamePath.asset.monster.path + objRes.name.ToLower(); break;
                 // Build resources with id below 80 are looked up by des instead of name.
-                case cfg.objRes.ResType.build: res = GamePath.GetQuestion(resId < 80 ? objRes.des : objRes.name); break;
+                case cfg.objRes.ResType.Alphabet: res = GamePath.GetQuestion(resId < 80 ? objRes.des : objRes.name); break;
             }
             m_obj = GameObjPool.Instance.CreateObjSync(res, objRes.name, true);
             m_obj.transform.Show(transform);
-            m_obj.transform.localPosition = new Vector3(0, gfly == GroundFly.ground ? 0f : YFly, 0);
+            m_obj.transform.localPosition = new Vector3(0, gfly == GroundFly.Ground ? 0f : YFly, 0);
             // A scale of zero or less means use the table scale; for example, 0 with a table scale
             // of 1.5 gives 1.5 on every axis.
-            m_obj.transform.localScale = Vector3.one * (scale > 0 ? scale : (float)objRes.scale);
+            m_obj.transform.localScale = Vector3.one * (scale > 0 ? scale : (float)(FEFixed)objRes.scale);
 
             m_skinAnim.Initialize(m_obj.transform, LoadClips(res, objRes.name, objRes.anims), AnimationCullingType.BasedOnRenderers);
             // Stopped before Idle so the idle animation starts clean on a reused pooled model.

@@ -82,15 +82,43 @@ namespace garderel
             }
         }
 
+        int m_langId = -1;
+
+        /// <summary>
+        /// Loads the school list of langId once, from the file that GamePath.manifest.lsag names
+        /// for that language in localPath; any other language, or a missing file, leaves it as it
+        /// is.
+        /// </summary>
         public void Switch(int langId)
         {
+            var meta = GamePath.manifest.lsag;
+            if (langId == m_langId || meta == null || meta.langId != langId)
+                return;
+            string fullPath = Path.Combine(localPath, meta.file);
+            if (!File.Exists(fullPath))
+                return;
+            remoteInfos.Clear();
+            LoadRemote(remoteInfos, new MemoryStream(File.ReadAllBytes(fullPath)));
+            m_langId = langId;
         }
 
+        /// <summary>
+        /// Parses every local area zip that is up to date (Normal) and not parsed yet; the others
+        /// wait for ReadBooks(lsag). Walks backwards, since GetState drops records of missing files.
+        /// </summary>
         public void ReadBooks()
         {
-            for (int i = 0; i < localInfos.hashs.Count; ++i)
+            for (int i = localInfos.hashs.Count - 1; i >= 0; --i)
             {
-                _ = localInfos.hashs[i];
+                string areaZip = localInfos.hashs[i].name;
+                var key = LSAG.Parse(areaZip);
+                if (GetState(key) != State.Normal)
+                    continue;
+                bool parsed = false;
+                foreach (var it in totals.Keys)
+                    parsed |= it.school == key.school && it.area == key.area;
+                if (!parsed)
+                    ParseBooks(areaZip);
             }
         }
 
@@ -158,7 +186,8 @@ namespace garderel
                         md5 = remoteArea.md5,
                         size = remoteArea.size
                     },
-                    localFile,
+                    // The frame writes where it is told; ParseBooks reads from localPath.
+                    Path.Combine(localPath, localFile),
                     new Action(()=> {
                         // Meta is set to the remote md5 and size and saved before parsing, so the
                         // next GetState reports Normal.

@@ -5,7 +5,6 @@ using UnityEngine;
 using garderel;
 using garderel.tab;
 using garderel.cfg;
-using garderel.kv;
 using garderel.vellabex;
 using Util;
 
@@ -253,7 +252,7 @@ namespace garderel
             {
                 return;
             }
-            if (reason == Net.ReasonType.NRT_Normal)
+            if (reason == Net.ReasonType.Norm)
             {
                 return;
             }

@@ -172,9 +172,9 @@ namespace garderel
         {
             switch (reason)
             {
-                case ReasonType.TIMEOUT: m_closeWhenExcept(0); break;
-                case ReasonType.SESSION_COLSE: m_closeWhenExcept(101); break;
-                case ReasonType.PEER_COLSE: m_closeWhenExcept(102); break;
+                case ReasonType.Timeout: m_closeWhenExcept(0); break;
+                case ReasonType.ActiveClose: m_closeWhenExcept(101); break;
+                case ReasonType.Error: m_closeWhenExcept(102); break;
             }
         }
 

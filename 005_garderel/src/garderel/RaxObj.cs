@@ -34,9 +34,9 @@ namespace garderel
 
         protected override void OnLeaveView()
         {
-            // Only GRADE1 buildings leave a saved marker when they leave view; the marker is
+            // Only Building-grade buildings leave a saved marker when they leave view; the marker is
             // created once and then reused.
-            if (grade == cfg.obj.FOWGrade.GRADE1)
+            if (grade == cfg.obj.FOWGrade.Building)
             {
                 if (m_saveObj == null)
                 {
@@ -60,8 +60,9 @@ namespace garderel
         {
             {
                 var c = CSingleton<tab.obj>.Inst().Find(value.mId);
-                // GRADE2 is treated as GRADE1, so grade is never GRADE2.
-                m_grade = c.fow.grade != cfg.obj.FOWGrade.GRADE2 ? c.fow.grade : cfg.obj.FOWGrade.GRADE1;
+                // A second building grade was treated as the first; FOWGrade has only one
+                // (Building), so the configured grade is kept.
+                m_grade = c.fow.grade;
             }
             base.Initialize(value, isSummonOut, speedUpPlayVideo);
         }
@@ -99,7 +100,7 @@ namespace garderel
                 m_sprite3D = m_lv.transform.GetComponentInChildren<html.Sprite3D>();
             }
             ClientNotify.obj.Add(OnClientDisplay);
-            OnClientDisplay(attachValue, ClientDisplay.DISPLAY_BASE);
+            OnClientDisplay(attachValue, ClientDisplay.Update);
         }
 
         public override void OnDisplayUpdate(int deltaMs, bool speedUpPlayVideo)

@@ -57,6 +57,11 @@ namespace garderel
         }
 
         /// <summary>
+        /// The document that LoadFromMemory parsed last; a failed parse keeps the one before.
+        /// </summary>
+        public static XMLNode soundXml { get; private set; }
+
+        /// <summary>
         /// 从内存配置文件中加载
         /// </summary>
         public static void LoadFromMemory(byte[] bytes)
@@ -65,7 +70,7 @@ namespace garderel
             try
             {
                 var SoundXML = Encoding.UTF8.GetString(bytes);
-                new XMLParser().Parse(SoundXML);
+                soundXml = new XMLParser().Parse(SoundXML);
             }
             catch (Exception e)
             {

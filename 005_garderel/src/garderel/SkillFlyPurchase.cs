@@ -1,6 +1,7 @@
 using UnityEngine;
 using garderel.cfg;
 using Util;
+using garderel.simulate;
 
 namespace garderel
 {

@@ -1,5 +1,6 @@
 using garderel.cfg;
 using Util;
+using garderel.simulate;
 
 namespace garderel
 {

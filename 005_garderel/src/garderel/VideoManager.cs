@@ -1,6 +1,4 @@
 using System;
-using Cua;
-using MessageSerializer;
 using Util;
 using System.Collections.Generic;
 using System.IO;

@@ -46,7 +46,10 @@ namespace garderel
                 action();
             }
             else
+            {
                 yield return null;
+                action();
+            }
         }
     }
 }

@@ -12,6 +12,7 @@ public class BundleManager : Singleton<BundleManager>
     public T LoadSync<T>(string path, string name) where T : UnityEngine.Object
     {
         if (typeof(T) == typeof(GameObject)) return (T)(UnityEngine.Object)new GameObject(name);
+        if (typeof(T) == typeof(Material)) return (T)(UnityEngine.Object)new Material(Shader.Find(name));
         var asset = (T)Activator.CreateInstance(typeof(T), true);
         asset.name = name;
         return asset;
@@ -27,6 +28,7 @@ public class GameObjPool : Singleton<GameObjPool>
     public GameObject CreateObjSync(string ab, string name, bool active = true)
     {
         var go = BundleManager.Inst().LoadSync<GameObject>(ab, name);
+        go.AddComponent<_PoolMarker>();
         go.SetActive(active);
         return go;
     }

@@ -5,9 +5,9 @@ namespace garderel.archive
     /// </summary>
     public class Archive
     {
-        [Util.PrimaryKeyAttribute]
-        public long playerId;
-        public byte[] zipData;
+        [SQLite.PrimaryKey]
+        public long playerId { get; set; }
+        public byte[] zipData { get; set; }
     }
 
     /// <summary>
@@ -15,14 +15,14 @@ namespace garderel.archive
     /// </summary>
     public class Player
     {
-        [Util.PrimaryKeyAttribute]
-        public int key;
+        [SQLite.PrimaryKey]
+        public int key { get; set; }
 
-        public int channel;
-        public string account;
-        public string password;
+        public int channel { get; set; }
+        public string account { get; set; }
+        public string password { get; set; }
 
-        public long playerId;
+        public long playerId { get; set; }
     }
 
     /// <summary>
@@ -41,21 +41,21 @@ namespace garderel.archive
     }
 
     /// <summary>
-    /// Keyed by the English text, so a word can be ignored only once. key returns the same field.
+    /// Keyed by the English text, so a word can be ignored only once. key returns the same property.
     /// </summary>
     public class KnowledgeIngore : IV<string>
     {
-        [Util.PrimaryKeyAttribute]
-        public string english;
+        [SQLite.PrimaryKey]
+        public string english { get; set; }
 
         public string key { get { return english; } }
     }
 
     public class KnowledgeWrongs : IV<string>
     {
-        [Util.PrimaryKeyAttribute]
-        public string english;
-        public string chinese;
+        [SQLite.PrimaryKey]
+        public string english { get; set; }
+        public string chinese { get; set; }
 
         public string key { get { return english; } }
 
@@ -75,17 +75,17 @@ namespace garderel.archive
 
     public class KnowledgeRandom : IV<string>
     {
-        [Util.PrimaryKeyAttribute]
-        public string english;
-        public string chinese;
+        [SQLite.PrimaryKey]
+        public string english { get; set; }
+        public string chinese { get; set; }
 
         /// <summary>
         /// F leaves right and total at 0, and T drops them, so a score such as 3 of 5 is lost in a
         /// round trip through Knowledge.
         /// </summary>
-        public int right;
+        public int right { get; set; }
 
-        public int total;
+        public int total { get; set; }
 
         public string key { get { return english; } }
 
@@ -102,9 +102,9 @@ namespace garderel.archive
 
     public class KnowledgeEnglish : IV<string>
     {
-        [Util.PrimaryKeyAttribute]
-        public string english;
-        public string chinese;
+        [SQLite.PrimaryKey]
+        public string english { get; set; }
+        public string chinese { get; set; }
 
         public string key { get { return english; } }
 
@@ -121,9 +121,9 @@ namespace garderel.archive
 
     public class KnowledgeChinese : IV<string>
     {
-        [Util.PrimaryKeyAttribute]
-        public string english;
-        public string chinese;
+        [SQLite.PrimaryKey]
+        public string english { get; set; }
+        public string chinese { get; set; }
 
         public string key { get { return english; } }
 
@@ -140,9 +140,9 @@ namespace garderel.archive
 
     public class KnowledgeSpell : IV<string>
     {
-        [Util.PrimaryKeyAttribute]
-        public string english;
-        public string chinese;
+        [SQLite.PrimaryKey]
+        public string english { get; set; }
+        public string chinese { get; set; }
 
         public string key { get { return english; } }
 
@@ -159,9 +159,9 @@ namespace garderel.archive
 
     public class KnowledgeVoice : IV<string>
     {
-        [Util.PrimaryKeyAttribute]
-        public string english;
-        public string chinese;
+        [SQLite.PrimaryKey]
+        public string english { get; set; }
+        public string chinese { get; set; }
 
         public string key { get { return english; } }
 

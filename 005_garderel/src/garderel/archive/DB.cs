@@ -65,6 +65,8 @@ namespace garderel.archive
 
         public void OnNewPlayer(long playerId)
         {
+            // The id names the file that the next OnMainEnter opens.
+            m_playerId = playerId;
             try
             {
                 for (var i = 0; i < dbts.Count; ++i)
@@ -126,7 +128,7 @@ namespace garderel.archive
             try
             {
                 // size is the count of bytes in Zip.dangers_4M that make up the new database file.
-                int size = Zip.DeflateNotSafe(serverZipData, 0, serverZipData.Length);
+                int size = Zip.InflateNotSafe(serverZipData, 0, serverZipData.Length);
 
                 string path = GetPath();
                 // File.OpenWrite does not truncate, so the old file is deleted first. Otherwise a
@@ -165,7 +167,12 @@ namespace garderel.archive
                     m_connection.Close();
 
                     byte[] localBinary = System.IO.File.ReadAllBytes(GetPath());
-                    Zip.XDeflateNotSafe(localBinary, 0, localBinary.Length);
+                    // The compressed file goes to the server stamped with its version.
+                    HttpNetwork.http.Communicate(new vellabex.ArchiveRequest()
+                    {
+                        utcMs = version,
+                        data = Zip.XDeflateNotSafe(localBinary, 0, localBinary.Length)
+                    });
 
                     Refresh();
                 }
@@ -250,7 +257,7 @@ namespace garderel.archive
 
             public IList<V> GetAll()
             {
-                return db.GetAll<V>();
+                return db.Table<V>().ToList();
             }
 
             public void DelteAll()
@@ -293,7 +300,7 @@ namespace garderel.archive
 
             public int Count()
             {
-                return db.Count<V>();
+                return db.Table<V>().Count();
             }
 
             /// <summary>
@@ -316,10 +323,10 @@ namespace garderel.archive
             /// <summary>
             /// playerId is the primary key, so each player has at most one meta row.
             /// </summary>
-            [Util.PrimaryKey]
-            public long playerId;
+            [SQLite.PrimaryKey]
+            public long playerId { get; set; }
 
-            public long version;
+            public long version { get; set; }
             public long key
             {
                 get
