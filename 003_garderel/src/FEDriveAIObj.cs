@@ -1557,7 +1557,6 @@ namespace garderel
                 if (find != null) {
                     find.Cast();
                 }
-                ActuallyCast(find, skiCfg);
             // 攻击点位选择
             if (skiCfg.target.spec == skill.SpecifyType.Random) {
                 int i = room.rand.Range(1, skiCfg.target.sparam.Length);

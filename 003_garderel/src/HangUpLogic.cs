@@ -30,15 +30,14 @@ namespace garderel
 
             result.logs.Clear();
             result.dps.Clear();
-            // This guard does not protect the division below, which still uses the config value
-            // directly.
+            // A config interval of zero or less counts as one minute.
             if (result.intervalMin <= 0) result.intervalMin = 1;
 
             FastRandom r = new FastRandom((uint)randSeed);
             List<hangUpLog> logCfgs = new List<hangUpLog>();
 
             // For example, 125 minutes at a 30 minute interval gives 4 reports.
-            int reports = timeMin / cfg.intervalMin;
+            int reports = timeMin / result.intervalMin;
             if (reports > 0)
             {
                 for (int i = 0; i < CSingleton<tab.hangUpLog>.Inst().RecordList.Count; ++i)

@@ -28,6 +28,10 @@ namespace garderel
 
         public readonly FEMessageModule messageManager = new FEMessageModule();
         public MissionManager mmgr { get; private set; }
+        /// <summary>
+        /// The PvE waves of a map that lists levelIds; null on other maps.
+        /// </summary>
+        public FELevel level { get; private set; }
 
         public AI ai = new AI();
 
@@ -173,6 +177,11 @@ namespace garderel
             NewSplines();
             /** 加载起始的npc */
             StartUpObj(mapCfg.startups);
+            /** 关卡波次 */
+            if (mapCfg.levelIds.Length > 0) {
+                level = new FELevel();
+                level.Initialize(this, mapCfg);
+            }
 
             for (int i = 0; i < players.Length; ++i) {
                 IFEPlayer p = players[i];
@@ -244,6 +253,7 @@ namespace garderel
         {
             objs.ForEach(it => Free(it.Value));
             for (int i = 0; i < m_bullets.Count; ++i) Free(m_bullets[i]);
+            if (level != null) level.UnInitialize();
 
             rc.UnInitialize();
             base.UnInitialize();
@@ -266,7 +276,7 @@ namespace garderel
                     pdp = p.pdp,
                     robot = p.robot,
                 };
-                NetHelper.Encode(pdp, os);
+                pdp.Write(os);
             }
 
             os.WriteInt32(room.m_randSeed);
@@ -340,6 +350,7 @@ namespace garderel
         internal virtual void LogicUpdate(int deltaMs)
         {
             mmgr.OnLockStepUpdate(deltaMs);
+            if (level != null) level.OnLockStepUpdate(deltaMs);
 
             for (int i = 0; i < players.Length; ++i)
                 players[i].OnLockStepUpdate(deltaMs);
