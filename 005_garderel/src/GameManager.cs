@@ -24,13 +24,17 @@ public class GameManager : MonoBehaviour
         GamePath.Parse(new XMLParser().Parse(Encoding.UTF8.GetString(GamePath.StreamingAssetsReadSync("GamePath.xml"))).SelectSingleNode("application"));
 
         LoadData();
+        garderel.vellabex.ProtoImplsReg.Register();
         CrossBridgeImpl.Reg();
         LoadScripts();
 
         new TimerManager();
         new GuiManager();
         new SceneManager();
-        new StateManager();
+        new AuthModule();
+        new garderel.archive.DB();
+        new FightSceneManager();
+        new StateManager(new Login(), garderel.archive.DB.Inst());
         new CameraControl();
         new BundleManager();
         new GameObjPool();
@@ -122,6 +126,9 @@ public class GameManager : MonoBehaviour
         ControllerManager.Inst().StopGame();
         PlayerAvatarManager.Inst().StopGame();
         FontManager.Inst().StopGame();
+        HttpNetwork.http.StopGame();
+        HttpNetwork.pvp.Stop();
+        garderel.archive.DB.Inst().OnStopGame();
         Step("quit");
     }
 

@@ -296,6 +296,7 @@ namespace garderel
                 www.responseHeaders.TryGetValue("CONTENT-MD5", out md5);
                 if (md5 == null || md5 == Crypt.GetMD5_32(data, offset, length))
                 {
+                    m_recvOs.SetLength(0);
                     m_recvOs.Write(data, offset, length);
                     m_recvOs.Seek(0, System.IO.SeekOrigin.Begin);
 
@@ -388,7 +389,12 @@ namespace garderel
 
         public bool IsWaiting(Type t)
         {
-            return IsSending();
+            if (m_protoSending != null && m_protoSending.GetType() == t) return true;
+            for (var it = m_protoWaiting.First; it != null; it = it.Next)
+            {
+                if (it.Value.GetType() == t) return true;
+            }
+            return false;
         }
 
         protected void OnRecv()
