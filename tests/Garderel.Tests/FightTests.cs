@@ -659,7 +659,7 @@ namespace Garderel.Tests
             room.BuyHero(Blue, 2002);
             Assert.Equal(2002, blue.hero.mId);
 
-            room = Start(new Host(), true, 2, 5, Human(Blue, Camp.Blue), Human(Red, Camp.Red));
+            room = Start(new Host(), true, 3, 5, Human(Blue, Camp.Blue), Human(Red, Camp.Red));
             Assert.Equal("2002,2001", list(room, P(room, Blue)));
             Assert.Equal("2001,2002", list(room, P(room, Red)));
         }
