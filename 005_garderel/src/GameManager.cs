@@ -43,12 +43,16 @@ public class GameManager : MonoBehaviour
         new DownloadManager();
         new FontManager().StartGame();
         new ControllerManager();
+        new SpeechManager().Initialize();
+        new VideoManager();
+        new PVEMapPathManager();
         new PlayerAvatarManager().StartGame();
         new LSAGManager();
         Step("managers");
 
         var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         m_plugins.Add(new TalkingData());
+        m_plugins.Add(new QQWX());
         foreach (var plugin in m_plugins) plugin.Initialize(unityPlayer, null, gameObject, GamePath.debug.debugMode);
         ControllerManager.Inst().StartGame();
         StateManager.Inst().Change(StateType.Login, 0);
@@ -126,6 +130,7 @@ public class GameManager : MonoBehaviour
         ControllerManager.Inst().StopGame();
         PlayerAvatarManager.Inst().StopGame();
         FontManager.Inst().StopGame();
+        SpeechManager.Inst().UnInitialize();
         HttpNetwork.http.StopGame();
         HttpNetwork.pvp.Stop();
         garderel.archive.DB.Inst().OnStopGame();

@@ -81,21 +81,18 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Opens a room and starts its battle; players join it by connecting. Each plays the heroes
-        /// that the map frees that day.
+        /// Opens a room and starts its battle; players join it by connecting. Each plays the starter
+        /// soldiers of the global fight params.
         /// </summary>
         public void Open(int gmapdefId, List<Logic.Player> red, List<Logic.Player> blue)
         {
-            var gmapdef = CSingleton<garderel.tab.gmapdef>.Inst().Find(gmapdefId);
-            var map = CSingleton<garderel.tab.map>.Inst().Find(gmapdef.mapId);
-            var free = CSingleton<garderel.tab.heroFree>.Inst().Find(map.heroFreeIds[(int)DateTime.UtcNow.DayOfWeek % map.heroFreeIds.Length]);
             var players = new List<IPlayer>();
             foreach (var team in new[] { red, blue })
             {
                 foreach (var p in team)
                 {
                     var pdp = new ProtoDetailPlayer { player = new ProtoPlayer { Id = p.id, name = p.name, avatar = p.icon, lv = 1 }, teamId = team[0].id };
-                    for (int i = 0; i < free.heroIds.Length; ++i) pdp.soldiers.Add(new ProtoSoldier { mId = free.heroIds[i] });
+                    for (int i = 0; i < Global.fight.rax.Length; ++i) pdp.soldiers.Add(new ProtoSoldier { mId = Global.fight.rax[i] });
                     players.Add(new Rp { camp = team == red ? Camp.Red : Camp.Blue, pdp = pdp, teamId = team[0].id });
                 }
             }

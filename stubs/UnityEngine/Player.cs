@@ -18,14 +18,15 @@ namespace UnityEngine
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> m_messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
         /// <summary>
-        /// Settings the engine would take from the build: where the data lies and the screen size.
-        /// The environment variables GARDEREL_STREAMING_ASSETS and GARDEREL_PERSISTENT_DATA
-        /// override the two data folders.
+        /// Settings the engine would take from the build: where the data lies, the screen size and
+        /// the platform. The environment variables GARDEREL_STREAMING_ASSETS and
+        /// GARDEREL_PERSISTENT_DATA override the two data folders.
         /// </summary>
         public static string dataPath = AppContext.BaseDirectory;
         public static string streamingAssetsPath = Environment.GetEnvironmentVariable("GARDEREL_STREAMING_ASSETS") ?? Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string persistentDataPath = Environment.GetEnvironmentVariable("GARDEREL_PERSISTENT_DATA") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Garderel");
         public static int screenWidth = 1280, screenHeight = 720;
+        public static RuntimePlatform platform = OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : RuntimePlatform.LinuxPlayer;
 
         /// <summary>
         /// What the microphone hears, mono samples in [-1, 1]; null: this machine has no microphone.
@@ -84,6 +85,17 @@ namespace UnityEngine
             var doomed = m_doomed.ToArray();
             m_doomed.Clear();
             foreach (var o in doomed) Destroy(o, true);
+        }
+
+        /// <summary>
+        /// What a Java plugin's UnityPlayer.UnitySendMessage does: the first active object of that
+        /// name gets the message on each of its behaviours, with the text as its argument.
+        /// </summary>
+        public static void UnitySendMessage(string objectName, string methodName, string message)
+        {
+            var target = m_behaviours.Find(mb => mb.gameObject.name == objectName && mb.gameObject.activeInHierarchy);
+            if (target == null) return;
+            foreach (var mb in target.GetComponents<MonoBehaviour>()) Send(mb, methodName, message);
         }
 
         internal static void Created(Component c)
@@ -222,7 +234,7 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
 
-        public static RuntimePlatform platform { get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : RuntimePlatform.LinuxPlayer; } }
+        public static RuntimePlatform platform { get { return Player.platform; } }
         public static string dataPath { get { return Player.dataPath; } }
         public static string streamingAssetsPath { get { return Player.streamingAssetsPath; } }
         public static string persistentDataPath { get { Directory.CreateDirectory(Player.persistentDataPath); return Player.persistentDataPath; } }

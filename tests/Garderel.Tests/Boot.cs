@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using garderel;
+using garderel.vellabex;
+using Net;
 using Util;
 
 // The library keeps process-wide state (Logger.Instance, NetHelper.factory, Coroutine.manager, pools), so
@@ -68,6 +71,26 @@ namespace Garderel.Tests
                 if (garderel.AIManager.Inst() == null)
                     new garderel.AIManager().LoadBinaryZipFile(File.ReadAllBytes(Data(garderel.Global.binAI)), new CfgSerializer());
             }
+        }
+
+        /// <summary>
+        /// What the boot loads and makes before the client plays: each singleton once per process.
+        /// FightSceneManager makes the session watcher (MMOWatcher) as it is made.
+        /// </summary>
+        public static void Client()
+        {
+            Boot.MapsAndAi();
+            Global.LoadBinaryZipFile(File.ReadAllBytes(Boot.Data(Global.globalParam)));
+            if (NetHelper.factory == null) ProtoReg.Setup();
+            AIScriptManager.factory = new AIScriptManager.NativeImpl();
+            if (Util.TimerManager.Inst() == null) new Util.TimerManager();
+            if (BundleManager.Inst() == null) new BundleManager();
+            if (GameObjPool.Inst() == null) new GameObjPool();
+            if (MusicManager.Inst() == null) new MusicManager();
+            if (CameraControl.Inst() == null) new CameraControl();
+            if (SpritesManager.Inst() == null) new SpritesManager();
+            if (FightSceneManager.Inst() == null) new FightSceneManager();
+            if (AuthModule.Inst() == null) new AuthModule();
         }
     }
 }

@@ -21,22 +21,9 @@ namespace Garderel.Tests
     {
         const long Me = 11, Foe = 22;
 
-        // What the boot loads and makes before a fight; each singleton once per process.
-        // FightSceneManager makes the session watcher (MMOWatcher) as it is made.
         public FightViewTests()
         {
-            Boot.MapsAndAi();
-            Global.LoadBinaryZipFile(File.ReadAllBytes(Boot.Data(Global.globalParam)));
-            if (NetHelper.factory == null) ProtoReg.Setup();
-            AIScriptManager.factory = new AIScriptManager.NativeImpl();
-            if (Util.TimerManager.Inst() == null) new Util.TimerManager();
-            if (BundleManager.Inst() == null) new BundleManager();
-            if (GameObjPool.Inst() == null) new GameObjPool();
-            if (MusicManager.Inst() == null) new MusicManager();
-            if (CameraControl.Inst() == null) new CameraControl();
-            if (SpritesManager.Inst() == null) new SpritesManager();
-            if (FightSceneManager.Inst() == null) new FightSceneManager();
-            if (AuthModule.Inst() == null) new AuthModule();
+            Boot.Client();
         }
 
         // One frame as the player plays it with GameManager.Update in it.
@@ -59,7 +46,7 @@ namespace Garderel.Tests
         }
 
         // The scripts' 2D layer: a health bar has its "bar", a level badge its sprite.
-        class Area : IArea2D
+        internal class Area : IArea2D
         {
             public readonly List<GameObject> made = new List<GameObject>();
             public GameObject Add3DObj(string name)

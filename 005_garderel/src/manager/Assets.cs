@@ -13,6 +13,7 @@ public class BundleManager : Singleton<BundleManager>
     {
         if (typeof(T) == typeof(GameObject)) return (T)(UnityEngine.Object)new GameObject(name);
         if (typeof(T) == typeof(Material)) return (T)(UnityEngine.Object)new Material(Shader.Find(name));
+        if (typeof(T) == typeof(Texture2D)) return (T)(UnityEngine.Object)new Texture2D(1, 1) { name = name };
         var asset = (T)Activator.CreateInstance(typeof(T), true);
         asset.name = name;
         return asset;

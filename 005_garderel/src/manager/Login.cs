@@ -88,6 +88,7 @@ public class Login : Singleton<Login>, IModule
             support = no.support,
         });
         if (Singleton<StateManager>.Inst().state == StateType.Main) return;
+        Util.Logger.Instance.Info("player " + no.playerId + " " + no.name);
         DB.Inst().OnNewPlayer(no.playerId);
         Singleton<StateManager>.Inst().Change(StateType.Main, 0);
     }

@@ -13,7 +13,7 @@ namespace garderel.LSharpScript
         /// LongPressTime holds the press start time in realtime seconds, and 0 means no press is
         /// pending.
         /// </summary>
-        public bool LongPressBegin { get { return LongPressTime > 1; } }
+        public bool LongPressBegin { get { return LongPressTime > 0; } }
 
         public ITouchMessage message { get; set; }
 
@@ -83,8 +83,13 @@ namespace garderel.LSharpScript
             }
         }
 
+        void Update()
+        {
+            OnUpdate();
+        }
+
         /// <summary>
-        /// Unity does not call OnUpdate, so something must call it every frame. For a press at
+        /// Unity does not call OnUpdate by that name, so Update calls it every frame. For a press at
         /// 10.0s, OnStationary fires on every call after 10.3s until release, exit or drag.
         /// </summary>
         public void OnUpdate()
