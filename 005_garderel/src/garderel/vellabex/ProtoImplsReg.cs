@@ -30,6 +30,7 @@ namespace garderel.vellabex
             Reg<LoginResponse>((rsp, _) => Login.OnLogin(rsp));
             Reg<PlayerCreateResponse>((rsp, _) => Login.OnPlayerCreate(rsp));
             Reg<PlayerNotify>((no, _) => Login.OnPlayer(no));
+            // The notice carries no version: the copy the server kept counts as the newer one.
             Reg<ArchiveNotify>((no, _) => DB.Inst().Sync(long.MaxValue, no.data));
             Reg<ArchiveResponse>((rsp, _) => { });
             Reg<GSrvPvpResponse>((rsp, _) => { });
