@@ -81,7 +81,8 @@ namespace Garderel.Tests
         {
             Boot.MapsAndAi();
             Global.LoadBinaryZipFile(File.ReadAllBytes(Boot.Data(Global.globalParam)));
-            if (NetHelper.factory == null) ProtoReg.Setup();
+            var protos = NetHelper.factory as Protos;
+            if (protos == null || protos.GetIDUseType(typeof(GMapRaxPlaceReport)) != 101) ProtoReg.Setup();
             AIScriptManager.factory = new AIScriptManager.NativeImpl();
             if (Util.TimerManager.Inst() == null) new Util.TimerManager();
             if (BundleManager.Inst() == null) new BundleManager();

@@ -90,17 +90,19 @@ namespace Garderel.Tests
             return m_serverLog.Result;
         }
 
-        // Frames of the player loop with GameManager.Update in them, until the condition holds.
+        // Frames of the player loop (25 ms each, as the player plays them, since the channels count
+        // time in frames) with GameManager.Update in them, until the condition holds.
         static bool Pump(Func<bool> until, int ms = 10000)
         {
             var clock = Stopwatch.StartNew();
             while (clock.ElapsedMilliseconds < ms)
             {
+                long start = clock.ElapsedMilliseconds;
                 UnityEngine.Player.Frame();
                 Util.TimerManager.Inst().Update();
                 Util.Coroutine.manager.Update();
                 if (until()) return true;
-                Thread.Sleep(5);
+                Thread.Sleep(Math.Max(1, 25 - (int)(clock.ElapsedMilliseconds - start)));
             }
             return false;
         }

@@ -74,11 +74,8 @@ namespace Garderel.Tests
 
         static DB Db()
         {
-            if (DB.Inst() == null)
-            {
-                new DB();
-                DB.dbts.Add(s_wrongs);
-            }
+            if (DB.Inst() == null) new DB();
+            if (!DB.dbts.Contains(s_wrongs)) DB.dbts.Add(s_wrongs);
             return DB.Inst();
         }
 
