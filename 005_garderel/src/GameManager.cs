@@ -53,6 +53,7 @@ public class GameManager : MonoBehaviour
         var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         m_plugins.Add(new TalkingData());
         m_plugins.Add(new QQWX());
+        m_plugins.Add(new TtsSpeak());
         foreach (var plugin in m_plugins) plugin.Initialize(unityPlayer, null, gameObject, GamePath.debug.debugMode);
         ControllerManager.Inst().StartGame();
         StateManager.Inst().Change(StateType.Login, 0);
