@@ -75,12 +75,9 @@ namespace GameServer
                 ctx.Response.Close();
                 return;
             }
-            var os = new CodeStream(new MemoryStream());
-            NetHelper.Encode(replies[0], os);
-            os.Seek(0, SeekOrigin.Begin);
-            var data = new byte[os.Length];
-            os.Read(data, 0, data.Length);
-            ctx.Response.Close(data, false);
+            var data = new MemoryStream();
+            NetHelper.Encode(replies[0], new CodeStream(data));
+            ctx.Response.Close(data.ToArray(), false);
         }
 
         IDispatch UxpServer.IRecv.Proto(INetUserToken token, object proto)

@@ -60,8 +60,7 @@ namespace garderel.vellabex
                 if (me.loadProgress >= 100)
                     HttpNetwork.pvp.local.Send(new GMapGameStartNotify { randSeed = (int)(Framework.rand.NextUInt() & 0x7FFFFFFF), dayOfWeek = (int)DateTime.UtcNow.DayOfWeek });
             });
-            Reg<GMapChatReport>((report, playerId) => Command(FightSceneManager.Inst().mod, playerId, report));
-            foreach (var type in new Type[] { typeof(GMapRaxPlaceReport), typeof(GMapRaxDestroyReport), typeof(GMapSkillCastReport), typeof(GMapCardFixReport),
+            foreach (var type in new Type[] { typeof(GMapChatReport), typeof(GMapRaxPlaceReport), typeof(GMapRaxDestroyReport), typeof(GMapSkillCastReport), typeof(GMapCardFixReport),
                 typeof(GMapOpenEventReport), typeof(GMapCloseEventReport), typeof(GMapCardRefreshReport), typeof(GMapHeroBuyReport),
                 typeof(GMapHeroSkillCastReport), typeof(GMapPvpSurrenderReport) })
             {
