@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using garderel;
 using garderel.vellabex;
@@ -93,5 +94,18 @@ namespace Garderel.Tests
             if (FightSceneManager.Inst() == null) new FightSceneManager();
             if (AuthModule.Inst() == null) new AuthModule();
         }
+    }
+
+    /// <summary>
+    /// A logger that keeps each line with its level's letter in front.
+    /// </summary>
+    class Recorder : ILogger
+    {
+        public readonly List<string> lines = new List<string>();
+        public void Debug(string msg, Exception e) { lines.Add("D" + msg); }
+        public void Info(string msg, Exception e) { lines.Add("I" + msg); }
+        public void Warn(string msg, Exception e) { lines.Add("W" + msg); }
+        public void Error(string msg, Exception e) { lines.Add("E" + msg); }
+        public void Fatal(string msg, Exception e) { lines.Add("F" + msg); }
     }
 }

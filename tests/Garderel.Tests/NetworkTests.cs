@@ -28,16 +28,6 @@ namespace Garderel.Tests
         Process m_server;
         System.Threading.Tasks.Task<string> m_serverLog;
 
-        class Errors : ILogger
-        {
-            public readonly List<string> list = new List<string>();
-            public void Debug(string msg, Exception e) { }
-            public void Info(string msg, Exception e) { }
-            public void Warn(string msg, Exception e) { }
-            public void Error(string msg, Exception e) { list.Add(msg); }
-            public void Fatal(string msg, Exception e) { list.Add(msg); }
-        }
-
         public NetworkTests()
         {
             Boot.Client();
@@ -261,7 +251,7 @@ namespace Garderel.Tests
         [Fact]
         public void PvpRoomFightsOnTheServersFrames()
         {
-            var errors = new Errors();
+            var errors = new Recorder();
             new Logger(errors, LogLevel.Error | LogLevel.Fatal);
             var states = new List<PvpState>();
             Action onState = () => { if (states.Count == 0 || states[states.Count - 1] != MMOWatcher.Inst().state) states.Add(MMOWatcher.Inst().state); };
@@ -316,7 +306,7 @@ namespace Garderel.Tests
                 // The surrender lands in its frame's step and the match ends in the step after it.
                 Assert.Equal(last.stepId + 1, result.stepId);
                 Assert.Equal(PlayerResult.Lose, IFEBattle.GetResult(result.result, Camp.Red));
-                Assert.DoesNotContain("not sync", errors.list);
+                Assert.DoesNotContain("Enot sync", errors.lines);
                 Assert.Contains("result " + (int)CombatResult.Blue, StopServer());
             }
             finally

@@ -119,16 +119,6 @@ namespace Garderel.Tests
             Assert.Equal(Coroutine.State.Killed, killed.state);
         }
 
-        class Recorder : ILogger
-        {
-            public readonly List<string> lines = new List<string>();
-            public void Debug(string msg, Exception e) { lines.Add("D" + msg); }
-            public void Info(string msg, Exception e) { lines.Add("I" + msg); }
-            public void Warn(string msg, Exception e) { lines.Add("W" + msg); }
-            public void Error(string msg, Exception e) { lines.Add("E" + msg); }
-            public void Fatal(string msg, Exception e) { lines.Add("F" + msg); }
-        }
-
         // J9: the logger passes only the levels it was made with, and the newest one is Instance.
         [Fact]
         public void LoggerFiltersByLevel()

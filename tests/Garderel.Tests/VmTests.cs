@@ -18,16 +18,6 @@ namespace Garderel.Tests
             m_counter = CuaEntry.GetType("Scripts.Counter");
         }
 
-        class Recorder : Util.ILogger
-        {
-            public readonly List<string> lines = new List<string>();
-            public void Debug(string msg, Exception e) { lines.Add("D" + msg); }
-            public void Info(string msg, Exception e) { lines.Add("I" + msg); }
-            public void Warn(string msg, Exception e) { lines.Add("W" + msg); }
-            public void Error(string msg, Exception e) { lines.Add("E" + msg); }
-            public void Fatal(string msg, Exception e) { lines.Add("F" + msg); }
-        }
-
         // J21: a script object made by type name and called by method name, as the UI scripts are.
         [Fact]
         public void ScriptObjectsAreMadeAndCalledByName()
