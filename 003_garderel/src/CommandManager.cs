@@ -53,21 +53,10 @@ namespace garderel
         /// </summary>
         public void CheckBeforeExe(Action whenFinish, params object[] commanders)
         {
-            List<ICmdExe> cmdExes = new List<ICmdExe>(commanders.Length);
             for (int i = 0; i < commanders.Length; ++i) {
-                cmdExes.Add(GetImpl(commanders[i]));
+                if (!GetImpl(commanders[i]).Check()) return;
             }
-
-            for (int i = 0; i < cmdExes.Count; ++i) {
-                if (!cmdExes[i].Check()) return;
-            }
-            for (int i = 0; i < cmdExes.Count; ++i) {
-                if (i == cmdExes.Count - 1) {
-                    cmdExes[i].Run(whenFinish);
-                } else {
-                    cmdExes[i].Run(null);
-                }
-            }
+            Exe(whenFinish, commanders);
         }
     }
 }
