@@ -16,6 +16,8 @@ namespace garderel {
 
 		private int lifeTimeMs;
 		private int timeMs;
+		private int runMs;
+		private int waitMs;
 
 		private int seqIndex;
 		private int pathIndex;
@@ -32,6 +34,8 @@ namespace garderel {
 			m_splineIds = splineIds;
 			this.lifeTimeMs = lifeTimeMs;
 			timeMs = 0;
+			runMs = 0;
+			waitMs = 0;
 			seqIndex = 0;
 			pathIndex = 0;
 			open = true;
@@ -45,7 +49,37 @@ namespace garderel {
 
 		public override void UnInitialize() { }
 
-		public void OnLockStepUpdate(int deltaMs) { }
+		/// <summary>
+		/// timeMs counts from the emitter's start, runMs from its appearance or its last loop, and
+		/// waitMs from the previous seq.
+		/// </summary>
+		public void OnLockStepUpdate(int deltaMs) {
+			if (!open) { return; }
+			timeMs += deltaMs;
+			// A life of 0 is no limit; the bonus wave's emitters close when theirs runs out.
+			if (lifeTimeMs > 0 && timeMs >= lifeTimeMs) {
+				open = false;
+				return;
+			}
+
+			var emitCfg = CSingleton<tab.monsterEmitter>.Inst().Find(m_id);
+			if (timeMs < emitCfg.appearTimeSec * 1000) { return; }
+			runMs += deltaMs;
+			waitMs += deltaMs;
+			if (emitCfg.durationMs > 0 && runMs > emitCfg.durationMs) {
+				if (!emitCfg.loop) { return; }
+				runMs -= emitCfg.durationMs;
+				waitMs = runMs;
+				seqIndex = 0;
+			}
+
+			var seq = emitCfg.seqs[seqIndex];
+			if (waitMs >= seq.tickMs) {
+				waitMs -= seq.tickMs;
+				seqIndex = (seqIndex + 1) % emitCfg.seqs.Length;
+				Emit(seq, emitCfg);
+			}
+		}
 
 		/// <summary>
 		/// Counts live monsters tagged with this emitter id by scanning every room object.
@@ -78,7 +112,11 @@ namespace garderel {
 		}
 
 		private void Emit(int pathId, monsterEmitter._seq seq, monsterEmitter emitCfg) {
-			FEMonsterGen.RVO(room, emitCfg, seq.count, pathId, forward);
+			// One monster for each path picked, while the emitter's live monsters are under its
+			// limit.
+			if (GetMonsterCountFromEmitter(emitCfg.id) < emitCfg.limit.max) {
+				FEMonsterGen.RVO(room, emitCfg, 1, pathId, forward);
+			}
 		}
 	}
 }

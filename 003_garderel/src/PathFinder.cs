@@ -534,9 +534,10 @@ namespace garderel {
 
             if (m_monitor.rotate == Rotate.None || m_monitor.rotate == Rotate.VTagent) {
                 var rayDir = sd;
-                if (m_monitor.rotate == Rotate.VTagent) {
+                if (m_monitor.rotate == Rotate.VTagent && sc != m_monitor.center) {
                     // In VTagent the ray follows the tangent of the last circle, perpendicular to
-                    // the radius and in the turn direction, instead of heading for the target.
+                    // the radius and in the turn direction, instead of heading for the target. An
+                    // actor pushed onto the centre has no tangent and heads for the target.
                     rayDir = (sc - m_monitor.center).normalized;
                     rayDir = m_monitor.turn == TurnType.AntiClockWise ? rayDir.RotateACW90() : rayDir.RotateCW90();
                 }

@@ -696,6 +696,50 @@ namespace Garderel.Tests
             Assert.Equal(Mission.Status.Doing, second.status);
         }
 
+        // J29: the level's emitters add monsters of their pools at their path's start, facing along
+        // it: one for each of a seq's count, each seq tickMs after the one before, while fewer than
+        // the limit from that emitter are alive; a looping emitter starts its seqs over after its
+        // duration. The shipped second wave's emitter gives 3 a second up to its limit of 10.
+        [Fact]
+        public void PveEmittersAddMonstersOnTheirPaths()
+        {
+            var emitters = garderel.tab.monsterEmitter.Inst();
+            var seqs = new[] { new garderel.cfg.monsterEmitter._seq { tickMs = 500, count = 1 }, new garderel.cfg.monsterEmitter._seq { tickMs = 1000, count = 2 } };
+            emitters.RecordDict.Add(9, new garderel.cfg.monsterEmitter { id = 9, durationMs = 2000, loop = true, seqs = seqs, pools = emitters.Find(2).pools, limit = new RangeValue(0, 100) });
+            var room = Start(new Host(), true, 2, 3, Human(Blue, Camp.Blue), Human(Red, Camp.Red));
+            var starts = new HashSet<string>();
+            Action<IObject, ClientDisplay> onObj = (o, d) => { if (d == ClientDisplay.Add && o is FEMonster m) starts.Add(m.mId + " " + m.GetPosition() + " " + m.GetDirection()); };
+            var seen = new HashSet<EntityId>();
+            var emitted = new List<string>();
+            int most = 0;
+            ClientNotify.obj.Add(onObj);
+            try
+            {
+                room.level.TryAdd(9, new[] { 1 }, 0);
+                while (room.timeMs < 6000)
+                {
+                    room.Run(IFEBattle.StepInterval);
+                    int alive = 0;
+                    room.objs.ForEach(it => {
+                        var m = it.Value as FEMonster;
+                        if (m == null || m._emitterId == 0) return;
+                        if (m._emitterId == 2) ++alive;
+                        if (seen.Add(m.eId)) emitted.Add(m._emitterId + "@" + room.timeMs);
+                    });
+                    most = Math.Max(most, alive);
+                }
+            }
+            finally
+            {
+                ClientNotify.obj.Rmv(onObj);
+                emitters.RecordDict.Remove(9);
+            }
+            Assert.Equal(new[] { "1001 -14,0 1,0" }, starts);
+            Assert.Equal(new[] { "9@528", "9@1518", "9@1518", "2@2046", "2@2046", "2@2046", "9@2508", "2@3036", "2@3036", "2@3036",
+                "9@3564", "9@3564", "2@4026", "2@4026", "2@4026", "9@4554", "2@5016", "9@5544", "9@5544" }, emitted);
+            Assert.Equal(10, most);
+        }
+
         // J29: missions: one clue per finish config, done when every clue reaches its value, checked
         // once a second and when the fight stops; a reset puts a mission back and tells listeners
         // only when something changed; no configs, no mission.
@@ -766,6 +810,19 @@ namespace Garderel.Tests
 
             Assert.Throws<KeyNotFoundException>(() => bus.Exe(new Pay(), "unknown"));
             Assert.Throws<ArgumentException>(() => bus.Register(typeof(Pay), pay));
+        }
+
+        // J30: two commands of one type share their executor, yet each is checked and run as itself.
+        [Fact]
+        public void CheckedRunTakesEachCommandOfOneType()
+        {
+            var log = new List<string>();
+            var bus = new CommandManager();
+            var pay = new PayExe { log = log, wallet = 4 };
+            bus.Register(typeof(Pay), pay);
+            bus.CheckBeforeExe(new Pay { coin = 1 }, new Pay { coin = 2 });
+            Assert.Equal(new[] { "check 1", "check 2", "run 1", "run 2" }, log);
+            Assert.Equal(1, pay.wallet);
         }
     }
 }
