@@ -166,6 +166,26 @@ namespace Garderel.Tests
             Assert.Equal("3CD24FB0D6963F7D", Crypt.GetMd5_16("abc"));
         }
 
+        // J10: a folder entry, as zip tools write one, inflates to nothing and the next entry reads.
+        [Fact]
+        public void ZipFolderEntryInflatesEmpty()
+        {
+            var ms = new MemoryStream();
+            using (var archive = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true))
+            {
+                archive.CreateEntry("trees/");
+                using (var w = new StreamWriter(archive.CreateEntry("trees/tower").Open())) w.Write("tower");
+            }
+            ms.Position = 0;
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(ms))
+            {
+                zip.GetNextEntry();
+                Assert.Empty(Zip.XInflateNotSafe(zip));
+                Assert.Equal("trees/tower", zip.GetNextEntry().Name);
+                Assert.Equal("tower", Encoding.UTF8.GetString(Zip.XInflateNotSafe(zip)));
+            }
+        }
+
         static AssetMetaInfo Info(string name, byte[] data)
         {
             return new AssetMetaInfo() { name = name, md5 = Crypt.GetMD5_32(data, 0, data.Length), size = data.Length };

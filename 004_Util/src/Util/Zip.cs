@@ -24,8 +24,9 @@ namespace Util {
 		public static int Inflate(InflaterInputStream zip, byte[] dst) {
 			int offset = 0;
 			while (true) {
-				offset += zip.Read(dst, offset, dst.Length - offset);
-				if (zip.Available > 0) {
+				int read = zip.Read(dst, offset, dst.Length - offset);
+				offset += read;
+				if (read > 0 && zip.Available > 0) {
 					if (offset >= dst.Length)
 						throw new OutOfMemoryException();
 				} else {
