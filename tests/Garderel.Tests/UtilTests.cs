@@ -119,6 +119,24 @@ namespace Garderel.Tests
             Assert.Equal(Coroutine.State.Killed, killed.state);
         }
 
+        // J9: a paused helper's coroutines stay where they are until it unpauses.
+        [Fact]
+        public void CoroutinePauseAllHoldsTheHelpersCoroutines()
+        {
+            var log = new List<string>();
+            var helper = new CoroutineHelper();
+            var c = helper.StartCoroutineImmediate(Steps(log, new Wait()));
+            helper.PauseAll();
+            Coroutine.manager.Update();
+            Assert.Equal(Coroutine.State.Paused, c.state);
+            Assert.Equal(new[] { "start" }, log);
+
+            helper.UnpauseAll();
+            Coroutine.manager.Update();
+            Assert.Equal(new[] { "start", "after null" }, log);
+            helper.StopAll();
+        }
+
         // J9: the logger passes only the levels it was made with, and the newest one is Instance.
         [Fact]
         public void LoggerFiltersByLevel()

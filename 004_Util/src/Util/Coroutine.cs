@@ -109,6 +109,18 @@ namespace Util
                 }
             }
 
+            public void PauseAllWithOwner(object ow, bool flag)
+            {
+                if (ow == null) return;
+                for (var node = m_runers.First; node != null; node = node.Next)
+                {
+                    if (node.Value.m_owner == ow && node.Value.m_state == (flag ? State.Norm : State.Paused))
+                    {
+                        node.Value.m_state = flag ? State.Paused : State.Norm;
+                    }
+                }
+            }
+
             public Coroutine StartCoroutine(IEnumerator e, bool executeImmediate, Action onFinish)
             {
                 return StartCoroutine(null, e, executeImmediate, onFinish);
@@ -232,6 +244,7 @@ namespace Util
         }
         void PauseFlagAll(bool flag)
         {
+            Coroutine.manager.PauseAllWithOwner(this, flag);
         }
         public bool HasRunning()
         {
