@@ -189,6 +189,29 @@ namespace Garderel.Tests
             Assert.False(Collision.CheckAxisAlignedBoxAndPoint(box, P(12.05, 6)));
         }
 
+        // J5: circle, box and triangle pairs overlap when they share a point (touching counts) and
+        // are apart when an edge normal of either shape parts them.
+        [Fact]
+        public void BoxAndTrianglePairChecks()
+        {
+            var tri = new Triangle { a = P(0, 0), b = P(4, 0), c = P(0, 4) };
+            Assert.True(Collision.CheckCircleAndTriangle(new Circle(P(1, 1), F(0.5)), tri));
+            Assert.True(Collision.CheckCircleAndTriangle(new Circle(P(2, -0.5), 1), tri));
+            Assert.False(Collision.CheckCircleAndTriangle(new Circle(P(3, 3), 1), tri));
+
+            var diamond = new OrientedBox(P(0, 0), P(1, 1), 45);
+            Assert.True(Collision.CheckAxisAlignedBoxAndOrientedBox(new AxisAlignedBox(P(0, 0), P(1, 1)), diamond));
+            Assert.False(Collision.CheckAxisAlignedBoxAndOrientedBox(new AxisAlignedBox(P(1.2, 1.2), P(0.3, 0.3)), diamond));
+            Assert.True(Collision.CheckOrientedBoxAndOrientedBox(diamond, diamond));
+            Assert.False(Collision.CheckOrientedBoxAndOrientedBox(diamond, new OrientedBox(P(2, 2), P(1, 1), 45)));
+            Assert.True(Collision.CheckAxisAlignedBoxAndTriangle(new AxisAlignedBox(P(4.5, 0.5), P(1, 1)), tri));
+            Assert.False(Collision.CheckAxisAlignedBoxAndTriangle(new AxisAlignedBox(P(3, 3), P(0.9, 0.9)), tri));
+            Assert.True(Collision.CheckOrientedBoxAndTriangle(diamond, tri));
+            Assert.False(Collision.CheckOrientedBoxAndTriangle(new OrientedBox(P(3, 3), P(1, 1), 45), tri));
+            Assert.True(Collision.CheckTriangleAndTriangle(tri, new Triangle { a = P(4, 4), b = P(0, 4), c = P(4, 0) }));
+            Assert.False(Collision.CheckTriangleAndTriangle(tri, new Triangle { a = P(5, 5), b = P(1, 5), c = P(5, 1) }));
+        }
+
         // J5: rays against circles (near hit, exit from inside, short, miss) and boxes.
         [Fact]
         public void RaysAgainstCircleAndAxisAlignedBox()

@@ -36,7 +36,10 @@ public static class Collision
     }
 
     public static bool CheckCircleAndTriangle(Circle circle, Triangle triangle) {
-        return false;
+        return CheckTriangleAndPoint(triangle, circle.center) ||
+               CheckRayCircle(new Ray(triangle.a, triangle.b), circle) ||
+               CheckRayCircle(new Ray(triangle.b, triangle.c), circle) ||
+               CheckRayCircle(new Ray(triangle.c, triangle.a), circle);
     }
 
     public static bool CheckCircleAndPoint(Circle circle, FEVector2D point) {
@@ -56,11 +59,11 @@ public static class Collision
     }
 
     public static bool CheckAxisAlignedBoxAndOrientedBox(AxisAlignedBox aabb, OrientedBox obb) {
-        return false;
+        return CheckCornersAndCorners(Corners(aabb.center, aabb.halfExtent, FEVector2D.right), Corners(obb.center, obb.halfExtent, obb.dir));
     }
     
     public static bool CheckAxisAlignedBoxAndTriangle(AxisAlignedBox box, Triangle triangle) {
-        return false;
+        return CheckCornersAndCorners(Corners(box.center, box.halfExtent, FEVector2D.right), new[] { triangle.a, triangle.b, triangle.c });
     }
 
     public static bool CheckAxisAlignedBoxAndPoint(AxisAlignedBox box, FEVector2D point) {
@@ -68,11 +71,11 @@ public static class Collision
     }
 
     public static bool CheckOrientedBoxAndOrientedBox(OrientedBox a, OrientedBox b) {
-        return false;
+        return CheckCornersAndCorners(Corners(a.center, a.halfExtent, a.dir), Corners(b.center, b.halfExtent, b.dir));
     }
 
     public static bool CheckOrientedBoxAndTriangle(OrientedBox box, Triangle triangle) {
-        return false;
+        return CheckCornersAndCorners(Corners(box.center, box.halfExtent, box.dir), new[] { triangle.a, triangle.b, triangle.c });
     }
     
     public static bool CheckOrientedBoxAndPoint(OrientedBox box, FEVector2D point) {
@@ -80,7 +83,47 @@ public static class Collision
     }
     
     public static bool CheckTriangleAndTriangle(Triangle a, Triangle b) {
-        return false;
+        return CheckCornersAndCorners(new[] { a.a, a.b, a.c }, new[] { b.a, b.b, b.c });
+    }
+
+    /// <summary>
+    /// Separating-axis test of two convex outlines given by their corners in order: they overlap
+    /// unless their projections on some edge normal of either one lie apart. Closed bounds, so
+    /// outlines that only touch count as overlapping.
+    /// </summary>
+    private static bool CheckCornersAndCorners(FEVector2D[] a, FEVector2D[] b) {
+        for (int i = 0; i < a.Length + b.Length; i++)
+        {
+            FEVector2D[] edges = i < a.Length ? a : b;
+            int k = i < a.Length ? i : i - a.Length;
+            FEVector2D axis = (edges[(k + 1) % edges.Length] - edges[k]).RotateACW90();
+            FEFixed minA = FEFixed.MaxValue, maxA = FEFixed.MinValue, minB = FEFixed.MaxValue, maxB = FEFixed.MinValue;
+            foreach (var p in a)
+            {
+                var d = axis.Dot(p);
+                if (d < minA) minA = d;
+                if (d > maxA) maxA = d;
+            }
+            foreach (var p in b)
+            {
+                var d = axis.Dot(p);
+                if (d < minB) minB = d;
+                if (d > maxB) maxB = d;
+            }
+            if (maxA < minB || maxB < minA)
+            {
+                return false;
+            }
+        }
+
+        return true;
+    }
+
+    // The four corners of a box turned by dir, in the order OrientedBox builds its edges.
+    private static FEVector2D[] Corners(FEVector2D center, FEVector2D halfExtent, FEVector2D dir) {
+        FEVector2D x = dir * halfExtent.x;
+        FEVector2D y = dir.RotateACW90() * halfExtent.y;
+        return new[] { center - x - y, center + x - y, center + x + y, center - x + y };
     }
 
     /// <summary>
