@@ -413,10 +413,12 @@ namespace Garderel.Tests
             // Intercept after 10 / (2 + 2) seconds, where the target will be at (10, 5).
             Near(me.Seek(P(10, 5)), me.Chase(target));
             Near(me.Flee(P(10, 5)), me.Escape(target));
-            // Offset (2, -3) in the target's frame is (3, 2) in the world: aim at (13, 2) led by
-            // |(13, 2)| / (2 + 2) seconds of my speed along its heading.
-            double lead = 2 * Math.Sqrt(13 * 13 + 2 * 2) / 4;
-            Near(me.Seek(P(13, 2 + lead)), me.OffsetChase(target, P(2, -3)), 0.05);
+            // Offset (2, -3) in a slower target's frame is (3, 2) in the world: aim at (13, 2) led
+            // by |(13, 2)| / (2 + 1) seconds of its speed along its heading.
+            var slow = Mover(10, -1);
+            MoveTo(slow, 10, 0); // heading (0, 1) at speed 1
+            double lead = Math.Sqrt(13 * 13 + 2 * 2) / 3;
+            Near(me.Seek(P(13, 2 + lead)), me.OffsetChase(slow, P(2, -3)), 0.05);
 
             // Once I head toward a target that is crossing my path, I seek it directly.
             MoveTo(me, 1, 0);

@@ -268,7 +268,7 @@ public class DynamicObject
         FEVector2D worldOffestTarget = target.position + target.m_forward.RotateS(offset);
         FEVector2D toOffset = worldOffestTarget - position;
         FEFixed time = toOffset.magnitude / (maxSpeed + target.m_speed);
-        return Seek(worldOffestTarget + target.m_forward * (maxSpeed * time));
+        return Seek(worldOffestTarget + target.m_forward * (target.m_speed * time));
     }
 
     public FEVector2D Flee(FEVector2D targetPos)
