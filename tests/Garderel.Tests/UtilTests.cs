@@ -349,6 +349,7 @@ namespace Garderel.Tests
             index.AddRange(Encoding.UTF8.GetBytes("pear\0"));
             index.AddRange(new byte[] { 0, 0, 0, 0, 0, 0, 0, 35, 0, 0, 0, 0, 0, 0, 0, 27 });
             Assert.Equal(index.ToArray(), ms.ToArray());
+            Assert.Equal(index.ToArray(), block.get_index_entry());
 
             var old = new KeyBlock(table, 2, "1.2");
             Assert.Equal(4 + 6, old._len_block_entry(table[0]));

@@ -16,7 +16,9 @@ namespace mdx
 
         public override byte[] get_index_entry()
         {
-            return null;
+            var ms = new System.IO.MemoryStream();
+            getindex_entry(new Util.RawStream(ms));
+            return ms.ToArray();
         }
 
         public _MdxKeyBlock()
