@@ -478,7 +478,6 @@ namespace Garderel.Tests
                 return true;
             }
 
-            // UxpServer has no way to close its socket; Close only forgets the links.
             public void Dispose()
             {
                 client.Dispose();
@@ -555,6 +554,15 @@ namespace Garderel.Tests
                 Assert.Equal(new[] { ReasonType.Timeout }, link.clientClosed);
                 Assert.Single(link.recv.protos);
             }
+        }
+
+        // A closed server frees its port for the next one.
+        [Fact]
+        public void UxpServerCloseFreesThePort()
+        {
+            var link = new Link(5000);
+            link.Dispose();
+            new UxpServer(link.port, 5000, new Recv()).Close();
         }
 
         [Fact]

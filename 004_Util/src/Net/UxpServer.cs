@@ -40,6 +40,7 @@ namespace Net
         public void Close()
         {
             m_tokens.Clear();
+            m_udp.Dispose();
         }
 
         public IList<IDispatch> Update(long currentTimeMs)
