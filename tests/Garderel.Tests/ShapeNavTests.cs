@@ -189,6 +189,29 @@ namespace Garderel.Tests
             Assert.False(Collision.CheckAxisAlignedBoxAndPoint(box, P(12.05, 6)));
         }
 
+        // J5: circle, box and triangle pairs overlap when they share a point (touching counts) and
+        // are apart when an edge normal of either shape parts them.
+        [Fact]
+        public void BoxAndTrianglePairChecks()
+        {
+            var tri = new Triangle { a = P(0, 0), b = P(4, 0), c = P(0, 4) };
+            Assert.True(Collision.CheckCircleAndTriangle(new Circle(P(1, 1), F(0.5)), tri));
+            Assert.True(Collision.CheckCircleAndTriangle(new Circle(P(2, -0.5), 1), tri));
+            Assert.False(Collision.CheckCircleAndTriangle(new Circle(P(3, 3), 1), tri));
+
+            var diamond = new OrientedBox(P(0, 0), P(1, 1), 45);
+            Assert.True(Collision.CheckAxisAlignedBoxAndOrientedBox(new AxisAlignedBox(P(0, 0), P(1, 1)), diamond));
+            Assert.False(Collision.CheckAxisAlignedBoxAndOrientedBox(new AxisAlignedBox(P(1.2, 1.2), P(0.3, 0.3)), diamond));
+            Assert.True(Collision.CheckOrientedBoxAndOrientedBox(diamond, diamond));
+            Assert.False(Collision.CheckOrientedBoxAndOrientedBox(diamond, new OrientedBox(P(2, 2), P(1, 1), 45)));
+            Assert.True(Collision.CheckAxisAlignedBoxAndTriangle(new AxisAlignedBox(P(4.5, 0.5), P(1, 1)), tri));
+            Assert.False(Collision.CheckAxisAlignedBoxAndTriangle(new AxisAlignedBox(P(3, 3), P(0.9, 0.9)), tri));
+            Assert.True(Collision.CheckOrientedBoxAndTriangle(diamond, tri));
+            Assert.False(Collision.CheckOrientedBoxAndTriangle(new OrientedBox(P(3, 3), P(1, 1), 45), tri));
+            Assert.True(Collision.CheckTriangleAndTriangle(tri, new Triangle { a = P(4, 4), b = P(0, 4), c = P(4, 0) }));
+            Assert.False(Collision.CheckTriangleAndTriangle(tri, new Triangle { a = P(5, 5), b = P(1, 5), c = P(5, 1) }));
+        }
+
         // J5: rays against circles (near hit, exit from inside, short, miss) and boxes.
         [Fact]
         public void RaysAgainstCircleAndAxisAlignedBox()
@@ -390,10 +413,12 @@ namespace Garderel.Tests
             // Intercept after 10 / (2 + 2) seconds, where the target will be at (10, 5).
             Near(me.Seek(P(10, 5)), me.Chase(target));
             Near(me.Flee(P(10, 5)), me.Escape(target));
-            // Offset (2, -3) in the target's frame is (3, 2) in the world: aim at (13, 2) led by
-            // |(13, 2)| / (2 + 2) seconds of my speed along its heading.
-            double lead = 2 * Math.Sqrt(13 * 13 + 2 * 2) / 4;
-            Near(me.Seek(P(13, 2 + lead)), me.OffsetChase(target, P(2, -3)), 0.05);
+            // Offset (2, -3) in a slower target's frame is (3, 2) in the world: aim at (13, 2) led
+            // by |(13, 2)| / (2 + 1) seconds of its speed along its heading.
+            var slow = Mover(10, -1);
+            MoveTo(slow, 10, 0); // heading (0, 1) at speed 1
+            double lead = Math.Sqrt(13 * 13 + 2 * 2) / 3;
+            Near(me.Seek(P(13, 2 + lead)), me.OffsetChase(slow, P(2, -3)), 0.05);
 
             // Once I head toward a target that is crossing my path, I seek it directly.
             MoveTo(me, 1, 0);

@@ -119,6 +119,24 @@ namespace Garderel.Tests
             Assert.Equal(Coroutine.State.Killed, killed.state);
         }
 
+        // J9: a paused helper's coroutines stay where they are until it unpauses.
+        [Fact]
+        public void CoroutinePauseAllHoldsTheHelpersCoroutines()
+        {
+            var log = new List<string>();
+            var helper = new CoroutineHelper();
+            var c = helper.StartCoroutineImmediate(Steps(log, new Wait()));
+            helper.PauseAll();
+            Coroutine.manager.Update();
+            Assert.Equal(Coroutine.State.Paused, c.state);
+            Assert.Equal(new[] { "start" }, log);
+
+            helper.UnpauseAll();
+            Coroutine.manager.Update();
+            Assert.Equal(new[] { "start", "after null" }, log);
+            helper.StopAll();
+        }
+
         // J9: the logger passes only the levels it was made with, and the newest one is Instance.
         [Fact]
         public void LoggerFiltersByLevel()
@@ -164,6 +182,26 @@ namespace Garderel.Tests
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Crypt.GetMD5_32(abc, 1, 3));
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Crypt.GetMD5_32(new MemoryStream(abc, 1, 3)));
             Assert.Equal("3CD24FB0D6963F7D", Crypt.GetMd5_16("abc"));
+        }
+
+        // J10: a folder entry, as zip tools write one, inflates to nothing and the next entry reads.
+        [Fact]
+        public void ZipFolderEntryInflatesEmpty()
+        {
+            var ms = new MemoryStream();
+            using (var archive = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Create, true))
+            {
+                archive.CreateEntry("trees/");
+                using (var w = new StreamWriter(archive.CreateEntry("trees/tower").Open())) w.Write("tower");
+            }
+            ms.Position = 0;
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(ms))
+            {
+                zip.GetNextEntry();
+                Assert.Empty(Zip.XInflateNotSafe(zip));
+                Assert.Equal("trees/tower", zip.GetNextEntry().Name);
+                Assert.Equal("tower", Encoding.UTF8.GetString(Zip.XInflateNotSafe(zip)));
+            }
         }
 
         static AssetMetaInfo Info(string name, byte[] data)
@@ -311,6 +349,7 @@ namespace Garderel.Tests
             index.AddRange(Encoding.UTF8.GetBytes("pear\0"));
             index.AddRange(new byte[] { 0, 0, 0, 0, 0, 0, 0, 35, 0, 0, 0, 0, 0, 0, 0, 27 });
             Assert.Equal(index.ToArray(), ms.ToArray());
+            Assert.Equal(index.ToArray(), block.get_index_entry());
 
             var old = new KeyBlock(table, 2, "1.2");
             Assert.Equal(4 + 6, old._len_block_entry(table[0]));
