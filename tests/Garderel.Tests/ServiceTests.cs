@@ -273,13 +273,13 @@ namespace Garderel.Tests
         class Clip : IVideo
         {
             public int plays;
-            public void Play(Action restore3dCallBack = null, Action whenFinish = null) { ++plays; whenFinish?.Invoke(); }
+            public void Play(Action restore3dCallBack = null, Action whenFinish = null) { ++plays; restore3dCallBack?.Invoke(); whenFinish?.Invoke(); }
             public void Stop() { }
         }
 
         // J38: the cut-scene zip lists its entries by name; playing one builds it once through the
-        // creator from its XML and plays it to the end; an unlisted name reaches the creator with no
-        // data.
+        // creator from its XML and plays it to the end with the caller's restore; an unlisted name
+        // reaches the creator with no data.
         [Fact]
         public void VideoEntryPlayedThroughItsCreator()
         {
@@ -294,10 +294,11 @@ namespace Garderel.Tests
             });
             Assert.Equal(new[] { "intro", "outro" }, videos.videos);
 
-            int finished = 0;
-            videos.Play("intro", null, () => ++finished);
+            int finished = 0, restored = 0;
+            videos.Play("intro", () => ++restored, () => ++finished);
             videos.Play("intro", null, () => ++finished);
             Assert.Equal(2, finished);
+            Assert.Equal(1, restored);
             Assert.Equal(2, clips["intro"].plays);
             Assert.Equal("intro", Assert.Single(made).name);
             Assert.Equal(intro, made[0].data);

@@ -45,7 +45,7 @@ namespace garderel
             // An empty or null name plays nothing.
             if (!string.IsNullOrEmpty(name))
             {
-                Find(name).Play(null, whenFinished);
+                Find(name).Play(restore, whenFinished);
             }
         }
 
