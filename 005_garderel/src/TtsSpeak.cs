@@ -95,7 +95,7 @@ public class TtsSpeak : Singleton<TtsSpeak>, IPluginLib
 						else 
 							sb.Append('&');
 
-						sb.Append(kv.Key).Append('=').Append(kv.Value);
+						sb.Append(kv.Key).Append('=').Append(System.Uri.EscapeDataString(kv.Value));
 					}
                     
                     string service = GamePath.debug.ttsURL;

@@ -91,7 +91,8 @@ namespace Garderel.Tests
         }
 
         // J37: TtsSpeak asks the TTS stand-in, at the address GamePath.xml gives, to speak a sentence
-        // and plays the WAV that espeak-ng made; the same sentence again plays from its cache.
+        // (escaped in the query) and plays the WAV that espeak-ng made; the same sentence again plays
+        // from its cache.
         [Fact]
         public void SentenceIsSpokenThroughTheTtsService()
         {
@@ -122,10 +123,10 @@ namespace Garderel.Tests
                 };
                 using (new TtsService(port))
                 {
-                    tts.Speak("The word of the day is garden.", voice);
+                    tts.Speak("Tom & Jerry like cheese.", voice);
                     Assert.True(playUntil(1));
                 }
-                tts.Speak("The word of the day is garden.", voice);
+                tts.Speak("Tom & Jerry like cheese.", voice);
                 Assert.True(playUntil(2));
             }
             finally
@@ -136,7 +137,7 @@ namespace Garderel.Tests
             }
             // "[voice] URL N samples": espeak-ng speaks at 22050 Hz, this sentence for more than a second.
             Assert.StartsWith("[voice] http://127.0.0.1:" + port + "/process?INPUT_TYPE=TEXT&", played[0]);
-            Assert.Contains("&INPUT_TEXT=The word of the day is garden.&VOICE=cmu-slt-hsmm&LOCALE=en_US ", played[0]);
+            Assert.Contains("&INPUT_TEXT=Tom%20%26%20Jerry%20like%20cheese.&VOICE=cmu-slt-hsmm&LOCALE=en_US ", played[0]);
             Assert.InRange(int.Parse(played[0].Split(' ').Reverse().Skip(1).First()), 22050, 22050 * 5);
             Assert.Equal(played[0], played[1]);
         }
