@@ -72,6 +72,15 @@ namespace Garderel.Tests
             Assert.Equal(30f, dev.chunks[1].height);
         }
 
+        // A font tag without a size keeps the size its text inherits: "g" is a size-20 quad after
+        // "plain ".
+        [Fact]
+        public void FontWithoutSizeKeepsTheInheritedSize()
+        {
+            var green = Verts(Render("plain <font color=\"#00FF00\">green</font> words", 200).chunks[0].draws[1]);
+            Assert.Equal(new UnityEngine.Vector3(70, -20), green[2].position);
+        }
+
         // Unity-style rich text: colour (alpha form too), bold, size and inline images split into
         // pieces, each with its style; nested tags add up.
         [Fact]

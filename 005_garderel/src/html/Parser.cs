@@ -231,9 +231,8 @@ namespace html {
 				case "font":
 					tmp = no.GetAttributeValue("face", string.Empty);
 					def.face = !string.IsNullOrEmpty(tmp) ? tmp : def.face;
-					// A font tag without a size sets the size to 0 rather than keeping the
-					// inherited size.
-					def.size = Convert(no.GetAttributeValue("size", string.Empty));
+					tmp = no.GetAttributeValue("size", string.Empty);
+					def.size = !string.IsNullOrEmpty(tmp) ? Convert(tmp) : def.size;
 					tmp = no.GetAttributeValue("color", string.Empty);
 					def.color = !string.IsNullOrEmpty(tmp) ? HTColor.Parse(tmp) : def.color;
 					break;
