@@ -165,7 +165,7 @@ namespace Garderel.Tests
 
         // The codec stand-in: PCM in any pieces makes frames of 160 samples and a shorter last one, then
         // -1; frames in any pieces decode to the same count within mu-law's error. SaveClip writes a
-        // 44-byte WAV header before the samples.
+        // 44-byte WAV header before the samples asked for, in place of any file there.
         [Fact]
         public void CodecFramesRoundTripAndClipsSaveAsWav()
         {
@@ -233,6 +233,10 @@ namespace Garderel.Tests
                 Assert.Equal(new short[] { 1, 1, 2, 16 }, new[] { 20, 22, 32, 34 }.Select(at => BitConverter.ToInt16(wav, at)));
                 Assert.Equal("data", System.Text.Encoding.ASCII.GetString(wav, 36, 4));
                 Assert.Equal(new short[] { 16383, -16383, 8191 }, new[] { 44, 46, 48 }.Select(at => BitConverter.ToInt16(wav, at)));
+
+                // Two of the samples saved over it: the file holds them alone.
+                speech.SaveClip(new Bf(), cv, 2, file);
+                Assert.Equal(44 + 4, File.ReadAllBytes(file).Length);
             }
             finally
             {

@@ -219,7 +219,7 @@ namespace garderel
             if (samples > cv.samples)
                 samples = cv.samples;
 
-            var fs = File.OpenWrite(name);
+            var fs = File.Create(name);
             var temp = new byte[1024 * 2];
             int count = AMRCodec.WavWriteHeader(bf.cpp, cv.sampleRate, 16, 1, samples * 2);
             Marshal.Copy(bf.cpp, temp, 0, count);
@@ -229,9 +229,9 @@ namespace garderel
             while (true)
             {
                 count = temp.Length / 2;
-                bool last = offset + count >= cv.samples;
+                bool last = offset + count >= samples;
                 if (last)
-                    count = cv.samples - offset;
+                    count = samples - offset;
                 for (int i = 0; i < count; i++)
                 {
                     short v = cv.buffer[offset + i];
