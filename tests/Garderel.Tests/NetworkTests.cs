@@ -318,9 +318,10 @@ namespace Garderel.Tests
             }
         }
 
-        // J33: a local fight against the machine: PveSync loads it through the in-process channel,
-        // the load report starts it as the map server would, the player's command reaches the
-        // battle through the channel, and a surrender ends it with the result reported.
+        // J33: a local fight against the machine, listed first: PveSync loads it through the
+        // in-process channel, the load report starts it as the map server would, the player's
+        // command reaches the battle through the channel, and a surrender ends it with the result
+        // reported.
         [Fact]
         public void LocalFightRunsThroughTheInProcessChannel()
         {
@@ -335,7 +336,7 @@ namespace Garderel.Tests
                 var me = new GMapPvpLoadNotify.Pdp { camp = (int)Camp.Blue, pdp = new ProtoDetailPlayer { player = new ProtoPlayer { Id = 11, name = "p11" } } };
                 me.pdp.soldiers.Add(new ProtoSoldier { mId = 1001 });
                 var machine = new GMapPvpLoadNotify.Pdp { camp = (int)Camp.Red, robot = new GMapPvpLoadNotify.Robot { uId = 22, mId = 1 } };
-                fsm.PveSync(1, new List<GMapPvpLoadNotify.Pdp> { me, machine });
+                fsm.PveSync(1, new List<GMapPvpLoadNotify.Pdp> { machine, me });
                 Assert.Equal(PvpState.Loading, MMOWatcher.Inst().state);
                 Assert.True(Pump(() => MMOWatcher.Inst().state == PvpState.Fighting));
                 Assert.False(HttpNetwork.pvp.IsNet);

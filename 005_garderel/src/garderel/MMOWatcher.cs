@@ -80,7 +80,7 @@ namespace garderel
 
         public IPlayer Me()
         {
-            return players.Find(it => it.pdp.player.Id == AuthModule.MyId());
+            return players.Find(it => it.playerId == AuthModule.MyId());
         }
 
         public PreparePlayer FindPPlayer(long playerId)
