@@ -214,6 +214,6 @@ public class Assetbunder : MonoBehaviour
         // This must run before B is moved, because Merge reads the changed files from PathB.
         ReadAndUpdates(c);
         DelA(PathA);
-        RenameOld2New(@"D:\UnityProject\B", @"D:\UnityProject\A");
+        RenameOld2New(PathB, PathA);
     }
 }

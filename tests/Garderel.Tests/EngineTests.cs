@@ -162,8 +162,8 @@ namespace Garderel.Tests
         }
 
         // J43: the patch builder diffs each new build (B) against the last release (A), zips what
-        // changed with its manifest into the patch folder (R), and folds the patch of the version
-        // before into one patch from the oldest version.
+        // changed with its manifest into the patch folder (R), folds the patch of the version
+        // before into one patch from the oldest version, and moves B into A's place.
         [Fact]
         public void AssetPatchBuilderZipsWhatChanged()
         {
@@ -187,15 +187,7 @@ namespace Garderel.Tests
                 }
                 using (var fs = File.Create(folder + "res.assetInfo")) new AssetMetaManifest("res", infos).Write(fs);
             };
-            Func<int, List<AssetMetaInfo>> release = version =>
-            {
-                typeof(Assetbunder).GetField("m_currentVersion", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(builder, version);
-                var diff = (List<AssetMetaInfo>)call("SubBA", new[] { call("Read", new object[] { Assetbunder.PathB }), call("Read", new object[] { Assetbunder.PathA }) });
-                call("ReadAndUpdates", new[] { call("For", new object[] { Assetbunder.PathB, diff }) });
-                Directory.Delete(Assetbunder.PathA, true);
-                Directory.Move(Assetbunder.PathB, Assetbunder.PathA);
-                return diff;
-            };
+            Action<int> release = version => call("main", new object[] { version });
             Func<string, string> read = name =>
             {
                 var m = new AssetMetaManifest(name);
@@ -214,8 +206,9 @@ namespace Garderel.Tests
                 Directory.CreateDirectory(Assetbunder.PathR);
                 build(Assetbunder.PathA, new[] { "a=1", "b=1" });
                 build(Assetbunder.PathB, new[] { "a=2", "b=1", "c=1" });
-                Assert.Equal(new[] { "a", "c" }, release(2).ConvertAll(it => it.name));
+                release(2);
                 Assert.Equal("a,c a=2,c=1", read("v1_2"));
+                Assert.Equal("a=2", File.ReadAllText(Assetbunder.PathA + "a"));
 
                 build(Assetbunder.PathB, new[] { "a=3", "b=1", "c=1", "d=1" });
                 release(3);
