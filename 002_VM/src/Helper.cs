@@ -80,7 +80,22 @@ namespace VM
             if (value == null || type.IsInstanceOfType(value)) return value;
             if (type.IsEnum) return Enum.ToObject(type, value);
             if (type == typeof(bool)) return Convert.ToInt64(value) != 0;
-            if (type.IsPrimitive) return Convert.ChangeType(unchecked(Convert.ToInt64(value)), type);
+            if (type.IsPrimitive)
+            {
+                long l = Convert.ToInt64(value);
+                switch (Type.GetTypeCode(type))
+                {
+                    case TypeCode.Byte: return unchecked((byte)l);
+                    case TypeCode.SByte: return unchecked((sbyte)l);
+                    case TypeCode.Char: return unchecked((char)l);
+                    case TypeCode.Int16: return unchecked((short)l);
+                    case TypeCode.UInt16: return unchecked((ushort)l);
+                    case TypeCode.Int32: return unchecked((int)l);
+                    case TypeCode.UInt32: return unchecked((uint)l);
+                    case TypeCode.UInt64: return unchecked((ulong)l);
+                }
+                return Convert.ChangeType(l, type);
+            }
             return value;
         }
 

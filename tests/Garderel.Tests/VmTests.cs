@@ -72,6 +72,9 @@ namespace Garderel.Tests
             seven.SetIV(7);
             level.__SetValue(inst, seven);
             Assert.Equal((byte)7, level.GetValue(inst));
+            var flags = new SysField(m_env, type.GetField("flags"));
+            flags.SetValue(inst, 0xF0000000u);
+            Assert.Equal(0xF0000000u, flags.GetValue(inst));
             var total = new SysField(m_env, type.GetField("total"));
             Assert.Equal(ValueTypes.Long, total.__GetValue(inst).VT);
             var name = new SysField(m_env, type.GetField("name"));

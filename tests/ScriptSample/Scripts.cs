@@ -7,6 +7,7 @@ namespace Scripts
         public int count;
         public long total;
         public byte level;
+        public uint flags;
         public string name = "counter";
         public Util.ILogger logger;
 
