@@ -91,7 +91,8 @@ namespace Garderel.Tests
         }
 
         // J37: TtsSpeak asks the TTS stand-in, at the address GamePath.xml gives, to speak a sentence
-        // and plays the WAV that espeak-ng made; the same sentence again plays from its cache.
+        // (escaped in the query) and plays the WAV that espeak-ng made; the same sentence again plays
+        // from its cache.
         [Fact]
         public void SentenceIsSpokenThroughTheTtsService()
         {
@@ -122,10 +123,10 @@ namespace Garderel.Tests
                 };
                 using (new TtsService(port))
                 {
-                    tts.Speak("The word of the day is garden.", voice);
+                    tts.Speak("Tom & Jerry like cheese.", voice);
                     Assert.True(playUntil(1));
                 }
-                tts.Speak("The word of the day is garden.", voice);
+                tts.Speak("Tom & Jerry like cheese.", voice);
                 Assert.True(playUntil(2));
             }
             finally
@@ -136,7 +137,7 @@ namespace Garderel.Tests
             }
             // "[voice] URL N samples": espeak-ng speaks at 22050 Hz, this sentence for more than a second.
             Assert.StartsWith("[voice] http://127.0.0.1:" + port + "/process?INPUT_TYPE=TEXT&", played[0]);
-            Assert.Contains("&INPUT_TEXT=The word of the day is garden.&VOICE=cmu-slt-hsmm&LOCALE=en_US ", played[0]);
+            Assert.Contains("&INPUT_TEXT=Tom%20%26%20Jerry%20like%20cheese.&VOICE=cmu-slt-hsmm&LOCALE=en_US ", played[0]);
             Assert.InRange(int.Parse(played[0].Split(' ').Reverse().Skip(1).First()), 22050, 22050 * 5);
             Assert.Equal(played[0], played[1]);
         }
@@ -164,7 +165,7 @@ namespace Garderel.Tests
 
         // The codec stand-in: PCM in any pieces makes frames of 160 samples and a shorter last one, then
         // -1; frames in any pieces decode to the same count within mu-law's error. SaveClip writes a
-        // 44-byte WAV header before the samples.
+        // 44-byte WAV header before the samples asked for, in place of any file there.
         [Fact]
         public void CodecFramesRoundTripAndClipsSaveAsWav()
         {
@@ -232,6 +233,10 @@ namespace Garderel.Tests
                 Assert.Equal(new short[] { 1, 1, 2, 16 }, new[] { 20, 22, 32, 34 }.Select(at => BitConverter.ToInt16(wav, at)));
                 Assert.Equal("data", System.Text.Encoding.ASCII.GetString(wav, 36, 4));
                 Assert.Equal(new short[] { 16383, -16383, 8191 }, new[] { 44, 46, 48 }.Select(at => BitConverter.ToInt16(wav, at)));
+
+                // Two of the samples saved over it: the file holds them alone.
+                speech.SaveClip(new Bf(), cv, 2, file);
+                Assert.Equal(44 + 4, File.ReadAllBytes(file).Length);
             }
             finally
             {
