@@ -56,6 +56,12 @@ namespace VM
         internal bool _CheckBRTrue()
         {
             // Object slots are true when the reference is non-null.
+            if (VT == Long)
+                return L != 0;
+            if (VT == Float)
+                return F != 0;
+            if (VT == Double)
+                return D != 0;
             if (VT != Object)
                 return I != 0;
             else
@@ -446,9 +452,9 @@ namespace VM
                     case Long:
                         return (ulong)x.L > (ulong)y.L;
                     case Float:
-                        return x.F > y.F;
+                        return !(x.F <= y.F);
                     case Double:
-                        return x.D > y.D;
+                        return !(x.D <= y.D);
                     case Object:
                         // For Object slots only x is examined, so the result is true exactly when
                         // x is non-null.
@@ -471,9 +477,9 @@ namespace VM
                     case Long:
                         return (ulong)x.L >= (ulong)y.L;
                     case Float:
-                        return x.F >= y.F;
+                        return !(x.F < y.F);
                     case Double:
-                        return x.D >= y.D;
+                        return !(x.D < y.D);
                     default:
                         // Unlike Bgt_Un, Object slots throw here, and in Blt_Un and Ble_Un too.
                         throw new NotImplementedException();
@@ -494,9 +500,9 @@ namespace VM
                     case Long:
                         return (ulong)x.L < (ulong)y.L;
                     case Float:
-                        return x.F < y.F;
+                        return !(x.F >= y.F);
                     case Double:
-                        return x.D < y.D;
+                        return !(x.D >= y.D);
                     default:
                         throw new NotImplementedException();
                 }
@@ -515,9 +521,9 @@ namespace VM
                     case Long:
                         return (ulong)x.L <= (ulong)y.L;
                     case Float:
-                        return x.F <= y.F;
+                        return !(x.F > y.F);
                     case Double:
-                        return x.D <= y.D;
+                        return !(x.D > y.D);
                     default:
                         throw new NotImplementedException();
                 }
