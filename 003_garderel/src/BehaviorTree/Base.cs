@@ -215,6 +215,7 @@ namespace BehaviorTree
                 {
                     return true;
                 }
+                m_activeChild.Clear();
                 m_activeChild = null;
             }
 
