@@ -178,6 +178,7 @@ namespace garderel
                                 if (lap + 1 >= newBuf.eff.overlapped)
                                 {
                                     this.buffs.Remove(cur);
+                                    NotifyRmv(cur.Value);
                                     break;
                                 }
 
@@ -280,8 +281,8 @@ namespace garderel
         }
 
         /// <summary>
-        /// Order per buff: advance time, expire, activate, tick. A buff removed this step still
-        /// goes through the activation and tick checks below using its final time.
+        /// Order per buff: advance time, expire, activate, tick. A buff removed this step is not
+        /// activated, but still goes through the tick check below using its final time.
         /// </summary>
         internal void OnLockStepUpdate(int deltaMs)
         {
@@ -310,7 +311,7 @@ namespace garderel
 
                 // Fires exactly once, on the step whose time crosses delayActive. Example:
                 // delayActive 500 with 100 ms steps fires when time goes from 400 to 500.
-                if (progressMs < buff.eff.delayActive && buff.timeMs >= buff.eff.delayActive)
+                if (progressMs < buff.eff.delayActive && buff.timeMs >= buff.eff.delayActive && tmp.List == this.buffs)
                 {
                     this.NotifyActive(buff);
                 }
