@@ -161,9 +161,10 @@ namespace garderel {
 			var lvd = attrCfg.lvs.Find(it => it.id == m_attr.lv);
 			// The price scales with the experience still missing, e.g. exp 100, buy 50, m_exp 40
 			// gives (60*50)/100 = 30 coins; integer division rounds down.
-			var bc = (lvd.exp - m_exp) * lvd.buy / lvd.exp;
+			var bc = lvd.exp > 0 ? (lvd.exp - m_exp) * lvd.buy / lvd.exp : lvd.buy;
 			if (owner.coin < bc) { return; }
 			owner.Use(bc);
+			m_exp = 0;
 			LvUp();
 		}
 
