@@ -118,10 +118,18 @@ namespace garderel
                 // Snaps to the nearest point on the segments ahead of the current target, so an
                 // actor pushed off the path rejoins it rather than doubling back.
                 m_pathDef.CaculateRelativePosition(worldPos, m_targetNodeIndex, m_forward);
-                // If no segment is searched, index stays -1 from a prior search or Initialize, and
-                // chosenPoint is stale.
-                m_targetNodeIndex = m_pathDef.relativePos.index;
-                SetTargetPos(m_pathDef.relativePos.chosenPoint);
+                // If no segment is searched, the actor heads for its current target node again.
+                if (m_pathDef.relativePos.minDistance < FEFixed.MaxValue)
+                {
+                    // Going forward, the segment's start node is taken as the target index so that
+                    // Update next heads for the segment's end node.
+                    m_targetNodeIndex = m_pathDef.relativePos.index - (m_forward ? 1 : 0);
+                    SetTargetPos(m_pathDef.relativePos.chosenPoint);
+                }
+                else if (m_targetNodeIndex >= 0 && m_targetNodeIndex < m_pathDef.points.Count)
+                {
+                    SetTargetPos(m_pathDef.points[m_targetNodeIndex]);
+                }
             }
         }
 
@@ -134,6 +142,8 @@ namespace garderel
                 // Steps from the last reached node in the new direction; called at an end of a
                 // non-looping path this turns back onto the previous segment.
                 m_targetNodeIndex = m_curentNodeIndex + (m_forward ? 1 : -1);
+                if (loop) m_targetNodeIndex = (m_targetNodeIndex + m_pathDef.points.Count) % m_pathDef.points.Count;
+                else if (m_targetNodeIndex < 0 || m_targetNodeIndex >= m_pathDef.points.Count) m_targetNodeIndex = m_curentNodeIndex;
                 SetTargetPos(m_pathDef.points[m_targetNodeIndex]);
             }
         }
