@@ -381,7 +381,7 @@ namespace garderel
             else if (m_prepareAnimMs < Global.fight.prepareTime) m_prepareAnimMs += dt;
             else if (!lockstep) {
                 m_remainMs += dt;
-                while (m_remainMs >= StepInterval) {
+                while (!lockstep && m_remainMs >= StepInterval) {
                     m_remainMs -= StepInterval;
                     stepId++;
                     RunStep(StepInterval);
