@@ -199,6 +199,8 @@ namespace garderel
             talentIds.Clear();
             gloryIds.Clear();
             features.Clear();
+            attributes.Clear();
+            tmpSkis.Clear();
             for(int i = 0; i < this.m_lvCfg.skidefs.Length; ++i)
             {
                 var skidef = m_lvCfg.skidefs[i];
