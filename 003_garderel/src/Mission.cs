@@ -92,7 +92,7 @@ namespace garderel
         /// </summary>
         public void CheckTime(int deltaMs)
         {
-            if (status != Status.Doing && checker != null && !checker(this))
+            if (status != Status.Doing || (checker != null && !checker(this)))
                 return;
 
             for (int i = 0; i < clues.Count; ++i)
