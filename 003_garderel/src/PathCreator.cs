@@ -124,7 +124,7 @@ namespace garderel
                     }
                     // Trimming can leave an empty range; that point is then dropped from the route
                     // entirely.
-                    if (lx <= 0) continue;
+                    if (lx < 0) continue;
                     // The upper bound is lx + 1, so both ends of the range can be picked. This
                     // assumes Range excludes its maximum.
                     int rd = room.rand.Range(0, lx + 1);
