@@ -158,13 +158,15 @@ namespace garderel {
                         } else {
                             tPos.y = sPos.y - (delta.y > 0 ? combineR : -combineR);
                         }
-                        // A target holding a triangle is a flying unit kept on the navmesh. Only
-                        // its triangle is updated here, and it is not moved or queued.
+                        // A target holding a triangle is a flying unit kept on the navmesh. It is
+                        // moved and queued only when the pushed-to position stays on the mesh.
                         if (tgt.finder.m_triangle != null) {
                             var triangle = m_actor.room.FindTriangle(tPos);
                             if (triangle != null) {
                                 //ok
                                 tgt.finder.m_triangle = triangle;
+                                tgt.SetPositionNoPush(tPos);
+                                m_waits.Enqueue(tgt);
                             } else {
                                 // 推挤失败，需要重选方案
                                 m_waits.Clear();
@@ -621,6 +623,15 @@ namespace garderel {
                         }
                     }
                 } else {
+                    if (m_triangle != null) {
+                        var newTriangle = NewTriangle(sc + rayDelta);
+                        if (newTriangle == null) {
+                            m_monitor.Clear();
+                            m_trailer.Clear();
+                            return;
+                        }
+                        m_triangle = newTriangle;
+                    }
                     m_monitor.rotate = Rotate.None;
                     m_actor.SetPositionNoPush(sc + rayDelta);
                     m_actor.SetDirection(rayDir);
@@ -690,6 +701,7 @@ namespace garderel {
                             m_trailer.Clear();
                             return;
                         }
+                        m_triangle = newTriangle;
                     }
                     m_actor.SetPositionNoPush(previewTarget);
                     var realRDir = m_monitor.turn == TurnType.AntiClockWise ? rDir.RotateACW90() : rDir.RotateCW90();
