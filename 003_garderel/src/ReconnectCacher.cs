@@ -48,6 +48,7 @@ namespace garderel
             for (var i = 0; i < rcachers.Count; ++i)
                 NetHelper.factory.Free(rcachers[i]);
             rcachers.Clear();
+            reconnecting = null;
         }
 
         public void VideoSave(IStream os)
