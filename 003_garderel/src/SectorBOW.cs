@@ -61,7 +61,7 @@ namespace garderel
             FEFixed a = angle + circle.radius / radius * FEFixed.Rad2Deg;
             if (a < 180)
             {
-                return dir.Dot(d / magnitude) > FEFixed.Cos(a);
+                return dir.Dot(d) > FEFixed.Cos(a);
             }
             return true;
         }
@@ -73,7 +73,7 @@ namespace garderel
             FEFixed a = angle + circle.radius / radius * FEFixed.Rad2Deg;
             if (a < 180)
             {
-                return dir.Dot(d / magnitude) <= FEFixed.Cos(a);
+                return dir.Dot(d) <= FEFixed.Cos(a);
             }
             return false;
         }
