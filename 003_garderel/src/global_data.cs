@@ -70,7 +70,7 @@ namespace garderel{
 
             case EffectType.DamageBlock: // XX%概率反弹XX点伤害
                 // Blocks are never merged, so every effect adds its own entry.
-                oo.damageBlocks.Add(new TypeValue { type = eff.sparam[1], value = val });
+                oo.damageBlocks.Add(new TypeValue { type = eff.sparam[1], rate = FEFixed.DIMI.InnerNew(eff.sparam[1]), value = val });
                 break;
 
             case EffectType.FinalReduceAsTarget: //受到的大于80＆以上伤害减少700点！
@@ -125,10 +125,11 @@ namespace garderel{
         internal void Recac(AttributeValue av, BuffTempValue tv, ref Data now) {
             // A rise in max HP adds the same amount to current HP. For example, max 1000 to 1200
             // with current 800 gives 1000.
-            if (av.hp > now.hp.max) {
-                now.hp.current += av.hp - now.hp.max;
+            var maxHp = av.hp + tv.value.hp + av.hp * tv.percent.hp / 10000;
+            if (maxHp > now.hp.max) {
+                now.hp.current += maxHp - now.hp.max;
             }
-            now.hp.max = av.hp;
+            now.hp.max = maxHp;
             // A drop in max HP only clamps current HP. It is not scaled.
             if (now.hp.current > now.hp.max) now.hp.current = now.hp.max;
 
@@ -167,12 +168,12 @@ namespace garderel{
 
         /// <summary>
         /// Keeps the base entries and then merges buffs into them by type. The base entries are
-        /// added by reference, so buff changes also modify the base list's objects.
+        /// copied, so buff changes do not modify the base list's objects.
         /// </summary>
         private void RecacResist(List<AttributeValue._Resist> result, List<AttributeValue._Resist> resists, List<TypeValue> value, List<TypeValue> percent) {
             result.Clear();
             for (int i = 0; i < resists.Count; i++) {
-                result.Add(resists[i]);
+                result.Add(new AttributeValue._Resist { type = resists[i].type, vp = resists[i].vp });
             }
             for (int i = 0; i < value.Count; i++) {
                 var it = result.Find(e => e.type == value[i].type);
@@ -187,7 +188,7 @@ namespace garderel{
         }
         /// <summary>
         /// Blocks are only appended and never merged. Buff entries take the rate field, which Add
-        /// in this struct never sets.
+        /// in this struct sets from sparam[1].
         /// </summary>
         private void RecacDamageBlock(List<AttributeValue._Blocks> result, List<AttributeValue._Blocks> blocks, List<TypeValue> value, List<TypeValue> percent) {
             result.Clear();
