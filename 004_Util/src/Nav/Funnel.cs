@@ -119,10 +119,10 @@ namespace Nav
                 // apex and the apex is off the portal's line.
                 if (dirPos1.sqrMagnitude > LIMIT && dirPos2.sqrMagnitude > LIMIT && !FEVector2D.Det(dirPos1, dirPos2).IsZero)
                 {
-                    cur.leftIdx = edge.idx1;
-                    cur.righIdx = edge.idx2;
                     // The determinant sign orders the two vertices into left and right sides.
                     var isLeft = FEVector2D.Det(dirPos1, dirPos2) > 0;
+                    cur.leftIdx = isLeft ? edge.idx1 : edge.idx2;
+                    cur.righIdx = isLeft ? edge.idx2 : edge.idx1;
                     cur.leftVex = isLeft ? idx1Pos : idx2Pos;
                     cur.righVex = isLeft ? idx2Pos: idx1Pos;
                 }
