@@ -139,8 +139,6 @@ namespace Util {
 				yield break;
 
 			finalFilePath = finalFilePath.Replace('\\', '/');
-			// CreateNew below throws if the file exists, so the old copy must be deleted first.
-			if (File.Exists(finalFilePath)) File.Delete(finalFilePath);
 			string parentFolder = Path.GetDirectoryName(finalFilePath);
 			if (!string.IsNullOrEmpty(parentFolder) && !Directory.Exists(parentFolder)) {
 				Directory.CreateDirectory(parentFolder);
@@ -152,6 +150,8 @@ namespace Util {
 	            // An empty md5 skips verification and accepts the data as is.
 	            if (string.IsNullOrEmpty(md5) || md5 == Crypt.GetMD5_32(os)) {
 	                os.Seek(0, SeekOrigin.Begin);
+	                // CreateNew below throws if the file exists, so the old copy must be deleted first.
+	                if (File.Exists(finalFilePath)) File.Delete(finalFilePath);
 	                using (FileStream fs = File.Open(finalFilePath, FileMode.CreateNew)) {
 	                    os.Visit((buffer, count) => fs.Write(buffer, 0, count));
 	                }
@@ -166,6 +166,7 @@ namespace Util {
 					downloadState = DownloadState.Save;
 					// Rewind again because hashing left the stream at its end.
 					os.Seek(0, SeekOrigin.Begin);
+					if (File.Exists(finalFilePath)) File.Delete(finalFilePath);
 					var saveFile = new SaveFile(os, finalFilePath);
 					yield return AsyncProcess(saveFile);
 					code = saveFile.status;
