@@ -119,7 +119,11 @@ namespace Util {
 				// Skips every id listed in exceptSessions.
 				if (Array.Exists(exceptSessions, it=>it==m_sessions[i].uniqueId))
 					continue;
-				m_sessions[i].socket.Send(data);
+				try {
+					m_sessions[i].socket.Send(data);
+				} catch (SocketException e) {
+					Console.WriteLine(e.Message);
+				}
 			}
 		}
 
