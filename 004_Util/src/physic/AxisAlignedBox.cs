@@ -66,7 +66,7 @@ namespace physic
         {
             get
             {
-                if (!m_init)
+                if (!m_init && m_lines.Count == 0)
                 {
                     m_init = true;
                     var left_bottom = new FEVector2D(center.x - halfExtent.x, center.y - halfExtent.y);
