@@ -14,7 +14,7 @@ public class TalkingData : Singleton<TalkingData>, IPluginLib
         // The session starts here and ends in UnInitialize; Update is empty, so this class makes
         // no per-frame SDK calls.
         TalkingDataGA.OnStart(appId, "your_channel_id");
-        account = TDGAAccount.SetAccount("User01");
+        account = TDGAAccount.SetAccount(SystemInfo.deviceUniqueIdentifier);
     }
 
     public void UnInitialize()

@@ -1,5 +1,5 @@
 // Stand-in for the Unity player (the engine's run loop) and its static services: Time, Application,
-// Debug, PlayerPrefs, Screen. Player.Frame plays one frame; Player.Run plays frames until
+// Debug, PlayerPrefs, Screen, SystemInfo. Player.Frame plays one frame; Player.Run plays frames until
 // Application.Quit or a frame limit.
 using System;
 using System.Collections.Generic;
@@ -302,6 +302,14 @@ namespace UnityEngine
     {
         public static int width { get { return Player.screenWidth; } }
         public static int height { get { return Player.screenHeight; } }
+    }
+
+    /// <summary>
+    /// The device id is this machine's id (/etc/machine-id), or its name where it has none.
+    /// </summary>
+    public static class SystemInfo
+    {
+        public static string deviceUniqueIdentifier { get { return File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName; } }
     }
 
     /// <summary>
