@@ -157,8 +157,6 @@ public class TerrainParam : MonoBehaviour
     /// <summary>
     /// Keep the member order, because the values are cast straight to FogMode.
     /// </summary>
-    [HideInInspector]
-    [SerializeField]
     public enum Mode
     {
         None,       // No fog.
