@@ -20,7 +20,7 @@ namespace garderel
         public void UnInitialize()
         {
             peoples.Clear();
-            for (int i = 0; i < targets.Count; ++i)
+            for (int i = targets.Count - 1; i >= 0; --i)
             {
                 targets[i].UnInitialize();
             }
