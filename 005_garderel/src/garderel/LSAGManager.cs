@@ -220,8 +220,8 @@ namespace garderel
         }
 
         /// <summary>
-        /// Each zip entry is one grade's file, matched by name against area.grades. totals.Add
-        /// throws if that grade's key is already cached.
+        /// Each zip entry is one grade's file, matched by name against area.grades. A grade whose
+        /// key is already cached has its entry replaced.
         /// </summary>
         void ParseBooks(string areaZip)
         {
@@ -249,7 +249,7 @@ namespace garderel
                     int count = Zip.InflateNotSafe(zip);
                     WordClass.LoadClasses(debug.classes, new MemoryStream(Zip.dangers_4M, 0, count));
 
-                    totals.Add(lsag, debug);
+                    totals[lsag] = debug;
                 }
             }
         }
