@@ -120,6 +120,7 @@ namespace garderel
                 // Only one axis changes, so this sum is the segment length. For (0,0)→(6,0):
                 // length 6, unit (1,0), 3 steps of UnitSize 2 at x = 0, 2, 4.
                 int totalCount = Math.Abs((end.grid.x - start.grid.x) + (end.grid.z - start.grid.z));
+                if (totalCount == 0) { return; }
                 var unitDir = new Grid(dir.x / totalCount, dir.z / totalCount);
                 for (int i = 0; i < totalCount / UnitSize; ++i)
                 {
