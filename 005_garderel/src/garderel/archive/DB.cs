@@ -131,6 +131,12 @@ namespace garderel.archive
                 int size = Zip.InflateNotSafe(serverZipData, 0, serverZipData.Length);
 
                 string path = GetPath();
+                // The open connection holds the file, so it is closed before the file is replaced.
+                if (null != m_connection)
+                {
+                    m_connection.Close();
+                    m_connection = null;
+                }
                 // File.OpenWrite does not truncate, so the old file is deleted first. Otherwise a
                 // longer old file would leave trailing bytes.
                 if (System.IO.File.Exists(path))
@@ -145,8 +151,13 @@ namespace garderel.archive
                 // Reopen so that all tables bind to the new file.
                 Refresh();
             }
-            catch
+            catch (System.Exception e)
             {
+                Logger.Instance.Fatal(e.Message, e);
+                if (null == m_connection)
+                {
+                    Refresh();
+                }
             }
         }
 
