@@ -50,8 +50,8 @@ namespace html {
 		}
 
 		/// <summary>
-		/// This shifts every vertex by offset. Vertex 0 is the quad's top-left corner, so the
-		/// position is updated from it.
+		/// This shifts every vertex by offset. The position is shifted by the same offset, so it
+		/// stays the pen start.
 		/// </summary>
 		public void Relay(HTVec2D offset)
         {
@@ -60,11 +60,9 @@ namespace html {
 				ver.position.x += offset.x;
 				ver.position.y += offset.y;
 				m_verts[i] = ver;
-				if (i == 0) {
-					m_position.x = ver.position.x;
-					m_position.y = ver.position.y;
-				}
 			}
+			m_position.x += offset.x;
+			m_position.y += offset.y;
 		}
 
         public HTRect Box(IDevice dev) {
