@@ -98,6 +98,13 @@ namespace Garderel.Tests
             b.SetIV(-1);
             Assert.True(a == b);
             Assert.True(StackObject.Bgt_Un(a, seven) && a < seven);
+            // brtrue on a long reads the long; an unordered comparison with NaN is true.
+            StackObject big = default(StackObject), nan = default(StackObject);
+            big.SetLV(1L << 32);
+            Assert.True(big._CheckBRTrue());
+            big.SetDV(1);
+            nan.SetDV(double.NaN);
+            Assert.True(StackObject.Blt_Un(big, nan));
             a.SetValue(DayOfWeek.Friday);
             Assert.Equal(5, a.GetValue());
             var point = new FEVector2D(1, 2);
