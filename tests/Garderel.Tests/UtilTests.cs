@@ -298,6 +298,7 @@ namespace Garderel.Tests
                 var wrong = new List<AssetMetaInfo>() { new AssetMetaInfo() { name = "s.ab", md5 = "00", size = small.Length } };
                 Run(bad.Update(dir, new AssetMetaManifest("res"), "u/", remote, wrong));
                 Assert.Equal(IDownloader.Code.CheckSumError, bad.code);
+                Assert.Equal(small, File.ReadAllBytes(Path.Combine(dir, "s.ab")));
 
                 var missing = new MemoryDownloader();
                 Run(missing.Update(dir, new AssetMetaManifest("res"), "u/", remote, new List<AssetMetaInfo>() { Info("gone.ab", small) }));
