@@ -295,6 +295,13 @@ namespace Garderel.Tests
                 RunTo(room, room.stepId + 20);
                 Assert.Equal(FEHero.AS.Go, red.hero.asstate);
 
+                // A bought level pays for the experience still missing and uses it up.
+                red.hero.GetExp(30);
+                int coin = red.coin;
+                room.BuyHeroLv(Red);
+                Assert.Equal(coin - 2, red.coin);
+                Assert.Equal(0, red.hero.exp);
+
                 // Round 1 pays its 5 coins, plus 1 for every 10 kept (none on 4).
                 RunUntil(room, () => ((FEBattlePvpMulti)room).round == 1);
                 Assert.Equal(4 + 5, blue.coin);
@@ -371,6 +378,14 @@ namespace Garderel.Tests
             frames[9].steps.Add(new LockStep.Step { playerId = Red, protos = { new GMapRaxPlaceReport { idx = 1, coord = 202 } } });
             var wrong = Start(new Host(), false, 1, 555, Human(Blue, Camp.Blue), Human(Red, Camp.Red));
             Assert.Equal(frames[10].stepId, Replay(wrong, frames).First());
+
+            // A client runs one step a frame, however much time one call brings.
+            var slow = Start(new Host(), false, 1, 555, Human(Blue, Camp.Blue), Human(Red, Camp.Red));
+            while (!slow.lockstep) slow.Run(IFEBattle.StepInterval);
+            slow.Process(new LockStep { stepId = slow.stepId });
+            int at = slow.stepId;
+            slow.Run(IFEBattle.StepInterval * 3);
+            Assert.Equal(at + 1, slow.stepId);
         }
 
         // J26: a player back from a lost link gets the cached blocks of frames that reach past the
@@ -459,11 +474,47 @@ namespace Garderel.Tests
                 Assert.Equal(new[] { target }, casts.positions);
                 RunTo(room, room.stepId + 10);
                 Assert.Equal(2900, room.players[1].bastion.data.hp.current);
+
+                // Buffs on a unit: a max-hp buff raises max hp while it lasts, a second copy of a
+                // buff kept once replaces the first and tells listeners of both, and a resist buff
+                // adds to the unit's own resist on every recount without changing it.
+                var effects = garderel.tab.effect.Inst();
+                var any = effects.Find(3001).targetType;
+                effects.RecordDict.Add(9001, new garderel.cfg.effect { id = 9001, targetType = any, duration = 5000, overlapped = 1, value = new garderel.cfg._effValue { type = EffectType.HpMax, sparam = new[] { 100 } } });
+                effects.RecordDict.Add(9002, new garderel.cfg.effect { id = 9002, targetType = any, duration = 5000, value = new garderel.cfg._effValue { type = EffectType.DebuffResist, sparam = new[] { 50, 4 } } });
+                try
+                {
+                    var unit = room.players[0].bastion;
+                    var told = new Told();
+                    unit.buff.listeners.Add(told);
+                    unit.entity.BaseEntity.debufResists.Add(new AttributeValue._Resist { type = 4, vp = _VP.New(0, 10) });
+                    unit.buff.ToMe(new[] { 9001 }, null, 0);
+                    Assert.Equal(3100, unit.data.hp.max);
+                    unit.buff.ToMe(new[] { 9001 }, null, 0);
+                    Assert.Equal(new[] { "add 9001", "rmv 9001", "add 9001" }, told.lines);
+                    unit.buff.ToMe(new[] { 9002 }, null, 0);
+                    unit.buff.ToMe(new[] { 9001 }, null, 0);
+                    Assert.Equal(60, unit.data.debufResists.Single(r => r.type == 4).vp.value);
+                    Assert.Equal(10, unit.entity.BaseEntity.debufResists.Single().vp.value);
+                }
+                finally
+                {
+                    effects.RecordDict.Remove(9001);
+                    effects.RecordDict.Remove(9002);
+                }
             }
             finally
             {
                 ClientNotify.onSkillCast = null;
             }
+        }
+
+        class Told : IBuffListener
+        {
+            public readonly List<string> lines = new List<string>();
+            public void OnClear() { lines.Add("clear"); }
+            public void OnAdd(garderel.cfg.effect buff) { lines.Add("add " + buff.id); }
+            public void OnRmv(garderel.cfg.effect buff) { lines.Add("rmv " + buff.id); }
         }
 
         // J28: idle reports for a map and time from a seed: one draw per interval, from the map's
