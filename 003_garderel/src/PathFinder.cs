@@ -411,8 +411,8 @@ namespace garderel {
                         return;
                     }
                 }
-                var dump= false;
-                var dump1 = false;
+                var hugging= false;
+                var blocked = false;
                 var d2delta = FEVector2D.zero;
                 if (rayDelta.y.IsZero) {
                     d2delta.x = DELTA;
@@ -441,14 +441,14 @@ namespace garderel {
                             return;
                         }
 
-                        dump1 = true;
+                        blocked = true;
                         break;
-                    } else if (!dump) {
+                    } else if (!hugging) {
                         // Looks two steps ahead toward the obstacle to check whether the actor is
                         // still hugging some square.
                         var tp2 = tp + prefAttract * 2;
                         if (tp2.x.abs < combineR + d2delta.x && tp2.y.abs < combineR + d2delta.y) {
-                            dump = true;
+                            hugging = true;
                             if (tgt.moveType == FEDriveAIObj.MoveType.Move &&
                                 !tgt.finder.m_monitor.IsWait())
                             {
@@ -461,7 +461,7 @@ namespace garderel {
                         //未达到点，但可以靠近另一个碰撞盘的某个位置
                     }
                 }
-                if (dump1) {
+                if (blocked) {
                     m_facing = FEVector2D.zero;
                     var tmpAttract = -m_monitor.attract;
                     //没有干涉当前位置，可以在判断下一帧位置
@@ -479,7 +479,7 @@ namespace garderel {
                     m_triangle = newTriangle;
                     m_actor.SetPositionNoPush(sc + rayDelta);
                     m_actor.SetDirection(m_monitor.forward);
-                    if (!dump) {
+                    if (!hugging) {
                         // After losing contact, if forward leads away from the target, swap to
                         // attract and keep pathing only while that heads toward the target.
                         if (sd.Dot(m_monitor.forward) < 0) {
@@ -509,12 +509,12 @@ namespace garderel {
 
             var sc = m_actor.GetPosition();
             var sp = m_targetPos - sc;
-            var sd2 = sp.magnitude;
+            var distance = sp.magnitude;
             // Close enough to the target: stop without moving, which also avoids normalising a
             // near-zero vector.
-            if (sd2 < FEFixed.Th2)
+            if (distance < FEFixed.Th2)
                 return;
-            var sd = sp / sd2; // 修正
+            var sd = sp / distance; // 修正
             var ms = FEFixed.New(deltaMs, 1000);
             var sq = m_actor.speed * ms;
             // Units without collision move straight at the target with no avoidance and no stuck
@@ -613,10 +613,10 @@ namespace garderel {
                         // obstacle centre to the actor the target lies. The turn direction is
                         // chosen so that the circling goes round toward the target, and a coin
                         // flip decides only when the target lies exactly on that line.
-                        var dump = (pt - m_monitor.center).Det(m_targetPos - m_monitor.center);
-                        if (dump > 0) {
+                        var side = (pt - m_monitor.center).Det(m_targetPos - m_monitor.center);
+                        if (side > 0) {
                             m_monitor.turn = TurnType.AntiClockWise;
-                        } else if (dump < 0) {
+                        } else if (side < 0) {
                             m_monitor.turn = TurnType.ClockWise;
                         } else {
                             m_monitor.turn = m_actor.room.rand.NextBool() ? TurnType.AntiClockWise : TurnType.ClockWise;
@@ -640,8 +640,8 @@ namespace garderel {
                 // Arc angle = arc length / radius in radians, converted to degrees for Rotate.
                 // Example: step 0.5 on radius 2 gives 0.25 rad, about 14.3 degrees.
                 var rotateAngle = sq / m_monitor.radius * FEFixed.Rad2Deg;
-                var sd3 = (sc - m_monitor.center).normalized;
-                var rDir = sd3.Rotate(m_monitor.turn == TurnType.AntiClockWise ? rotateAngle : -rotateAngle);
+                var radialDir = (sc - m_monitor.center).normalized;
+                var rDir = radialDir.Rotate(m_monitor.turn == TurnType.AntiClockWise ? rotateAngle : -rotateAngle);
                 var previewTarget = rDir * m_monitor.radius + m_monitor.center;
                 
                 // A point one step back along the radial direction from the new arc point. It
@@ -649,8 +649,8 @@ namespace garderel {
                 // new centre.
                 var prevPreviewTarget = previewTarget - rDir * sq;
 
-                bool dump1=false;
-                bool dump2=false;
+                bool arcBlocked=false;
+                bool innerContact=false;
                 var nd = m_actor.room.objs.First;
                 while (nd != null) {
                     var tgt = nd.Value;
@@ -662,7 +662,7 @@ namespace garderel {
                     var p = tgt.GetPosition();
                     var combineR = (tgt.entity._collSize + m_actor.entity._collSize) * CircleSquareFactor;
                     if ((previewTarget - p).sqrMagnitude < combineR * combineR) {
-                        dump1 = true;
+                        arcBlocked = true;
                         if (tgt.moveType == FEDriveAIObj.MoveType.Move &&
                             !tgt.finder.m_monitor.IsWait())
                         {
@@ -673,9 +673,9 @@ namespace garderel {
                         }
 
                         break;
-                    }else if (!dump2) {
+                    }else if (!innerContact) {
                         if ((prevPreviewTarget - p).sqrMagnitude < combineR * combineR) {
-                            dump2 = true;
+                            innerContact = true;
                             m_monitor.center = p;
                             if (tgt.moveType == FEDriveAIObj.MoveType.Move &&
                                 !tgt.finder.m_monitor.IsWait())
@@ -689,7 +689,7 @@ namespace garderel {
                     }
                 }
 
-                if (dump1) {
+                if (arcBlocked) {
                     // The next arc point is blocked by a static or waiting unit. VTagent makes the
                     // next step go straight along the tangent instead of following the arc.
                     m_monitor.rotate = Rotate.VTagent;
@@ -709,7 +709,7 @@ namespace garderel {
                     // Circling stops when the arc was clear of neighbours or when the target lies
                     // beyond the circle's edge along the current radial direction. Otherwise the
                     // actor stays in Pathing on the same circle.
-                    if (!dump2 || rDir.Dot(m_targetPos - m_monitor.center) >= m_monitor.radius) {
+                    if (!innerContact || rDir.Dot(m_targetPos - m_monitor.center) >= m_monitor.radius) {
                         m_monitor.rotate = Rotate.None;
                     }
 				}
@@ -723,12 +723,12 @@ namespace garderel {
         /// </summary>
         public void PredictTrans(int deltaMs,out FEVector2D worldPos,out FEVector2D dir) {
             if (m_actor.moveType == FEDriveAIObj.MoveType.Move && !m_monitor.IsWait()) {
-                var dump = m_actor.speed * deltaMs*FEFixed.Th3;
+                var stepLength = m_actor.speed * deltaMs*FEFixed.Th3;
                 switch (m_monitor.rotate) {
                     case Rotate.None:
                         dir = m_actor.direction;
                         worldPos = m_actor.GetPosition();
-                        worldPos += dir * dump;
+                        worldPos += dir * stepLength;
                         break;
                     case Rotate.VTagent:
                         dir = m_actor.direction;
@@ -737,7 +737,7 @@ namespace garderel {
                     default:
                         var n = m_actor.GetPosition() - m_monitor.center;
                         var n2 = n.magnitude;
-                        var n3 = dump / n2 * FEFixed.Rad2Deg;
+                        var n3 = stepLength / n2 * FEFixed.Rad2Deg;
                         var c = m_monitor.turn == TurnType.AntiClockWise ? 1 : -1;
                         worldPos = n.Rotate(n3 * c)+m_monitor.center;
                         // The facing is the radial direction turned a further 90 degrees in the

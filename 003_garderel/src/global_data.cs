@@ -43,43 +43,43 @@ namespace garderel{
             }
         }
 
-        private static void Add(_effValue eff, ref Temp oo) {
+        private static void Add(_effValue eff, ref Temp sum) {
             // sparam[0] is always the amount. Some types read more entries from sparam.
             var val = eff.sparam[0];
             switch (eff.type) {
-            case EffectType.HpMax: oo.hp += val; break;
-            case EffectType.Shield: oo.shield += val; break;
-            case EffectType.Attack: oo.attack += val; break;
-            case EffectType.Defense: oo.defense += val; break;
-            case EffectType.CritRate: oo.critRate += val; break;
-            case EffectType.CritValue: oo.critValue += val; break;
-            case EffectType.DoggleRate: oo.doggle += val; break;
-            case EffectType.BloodSuck: oo.bloodSuck += val; break;
-            case EffectType.ReflectDamage: oo.reflectDamage += val; break;
-            case EffectType.MoveSpeed: oo.cmSpeed += val; break;
-            case EffectType.HitRate: oo.hitRate += val; break;
-            case EffectType.AttackSpeed: oo.attackSpeed += val; break;
-            case EffectType.SkillSpeed: oo.skillSpeed += val; break;
-            case EffectType.HpOverflow: oo.overflow += val; break;
+            case EffectType.HpMax: sum.hp += val; break;
+            case EffectType.Shield: sum.shield += val; break;
+            case EffectType.Attack: sum.attack += val; break;
+            case EffectType.Defense: sum.defense += val; break;
+            case EffectType.CritRate: sum.critRate += val; break;
+            case EffectType.CritValue: sum.critValue += val; break;
+            case EffectType.DoggleRate: sum.doggle += val; break;
+            case EffectType.BloodSuck: sum.bloodSuck += val; break;
+            case EffectType.ReflectDamage: sum.reflectDamage += val; break;
+            case EffectType.MoveSpeed: sum.cmSpeed += val; break;
+            case EffectType.HitRate: sum.hitRate += val; break;
+            case EffectType.AttackSpeed: sum.attackSpeed += val; break;
+            case EffectType.SkillSpeed: sum.skillSpeed += val; break;
+            case EffectType.HpOverflow: sum.overflow += val; break;
             case EffectType.DebuffResist:
                 // Resists merge by type, so two buffs with the same sparam[1] add together.
-                var oR = oo.debuffResists.Find(it => it.type == eff.sparam[1]);
-                if (oR == null) oo.debuffResists.Add(oR = new TypeValue { type = eff.sparam[1] });
+                var oR = sum.debuffResists.Find(it => it.type == eff.sparam[1]);
+                if (oR == null) sum.debuffResists.Add(oR = new TypeValue { type = eff.sparam[1] });
                 oR.value += val;
                 break;
 
             case EffectType.DamageBlock: // XX%概率反弹XX点伤害
                 // Blocks are never merged, so every effect adds its own entry.
-                oo.damageBlocks.Add(new TypeValue { type = eff.sparam[1], rate = FEFixed.DIMI.InnerNew(eff.sparam[1]), value = val });
+                sum.damageBlocks.Add(new TypeValue { type = eff.sparam[1], rate = FEFixed.DIMI.InnerNew(eff.sparam[1]), value = val });
                 break;
 
             case EffectType.FinalReduceAsTarget: //受到的大于80＆以上伤害减少700点！
                 // sparam[1..3] are packed into one key by AttributeValue.Code.
-                oo.finalReduceAsTarget.Add(new TypeValue { type = AttributeValue.Code(eff.sparam[1], eff.sparam[2], eff.sparam[3]), value = val });
+                sum.finalReduceAsTarget.Add(new TypeValue { type = AttributeValue.Code(eff.sparam[1], eff.sparam[2], eff.sparam[3]), value = val });
                 break;
 
             case EffectType.FinalReduceAsCaster: // 造成的大于800＆以上伤害减少40点
-                oo.finalReduceAsCaster.Add(new TypeValue { type = AttributeValue.Code(eff.sparam[1], eff.sparam[2], eff.sparam[3]), value = val });
+                sum.finalReduceAsCaster.Add(new TypeValue { type = AttributeValue.Code(eff.sparam[1], eff.sparam[2], eff.sparam[3]), value = val });
                 break;
             }
         }

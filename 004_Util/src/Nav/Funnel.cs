@@ -11,9 +11,9 @@ namespace Nav
     /// </summary>
     public class Funnel
     {
-        class F
+        class Window
         {
-            public FEVector2D oo;
+            public FEVector2D apex;
             public FEVector2D leftVex;
             public FEVector2D righVex;
             public int leftIdx;
@@ -36,7 +36,7 @@ namespace Nav
        
 
         Navigate m_nav;
-        F cur;
+        Window cur;
         public LinkedList<FEVector2D> tempPath = new LinkedList<FEVector2D>();
         public Funnel(Navigate nav)
         {
@@ -54,8 +54,8 @@ namespace Nav
                 FEVector2D newPos = m_nav.GetPos(newIdx);
                 FEVector2D farPos = m_nav.GetPos(farIdx);
 
-                FEFixed det1 = FEVector2D.Det(cur.leftVex - cur.oo, newPos - cur.oo);
-                FEFixed det2 = FEVector2D.Det(newPos - cur.oo, cur.righVex - cur.oo);
+                FEFixed det1 = FEVector2D.Det(cur.leftVex - cur.apex, newPos - cur.apex);
+                FEFixed det2 = FEVector2D.Det(newPos - cur.apex, cur.righVex - cur.apex);
 
                 // Opposite signs of the two determinants mean the new vertex is outside the
                 // funnel.
@@ -85,11 +85,11 @@ namespace Nav
                         {
                             // The left vertex becomes the new apex and is emitted as a path
                             // corner.
-                            cur.oo = cur.leftVex;
+                            cur.apex = cur.leftVex;
                             cur.righIdx = newIdx;
                             cur.righVex = newPos;
                             cur.leftVex = m_nav.GetPos(cur.leftIdx);
-                            AddPoint(cur.oo);
+                            AddPoint(cur.apex);
                         }
                     }
                     else
@@ -100,11 +100,11 @@ namespace Nav
                         }
                         else
                         {
-                            cur.oo = cur.righVex;
+                            cur.apex = cur.righVex;
                             cur.leftVex = newPos;
                             cur.leftIdx = newIdx;
                             cur.righVex = m_nav.GetPos(cur.righIdx);
-                            AddPoint(cur.oo);
+                            AddPoint(cur.apex);
                         }
                     }
                 }
@@ -113,8 +113,8 @@ namespace Nav
             {
                 FEVector2D idx1Pos = m_nav.GetPos(edge.idx1);
                 FEVector2D idx2Pos = m_nav.GetPos(edge.idx2);
-                FEVector2D dirPos1 = idx1Pos - cur.oo;
-                FEVector2D dirPos2 = idx2Pos - cur.oo;
+                FEVector2D dirPos1 = idx1Pos - cur.apex;
+                FEVector2D dirPos2 = idx2Pos - cur.apex;
                 // The funnel opens only once both portal vertices are farther than LIMIT from the
                 // apex and the apex is off the portal's line.
                 if (dirPos1.sqrMagnitude > LIMIT && dirPos2.sqrMagnitude > LIMIT && !FEVector2D.Det(dirPos1, dirPos2).IsZero)
@@ -138,9 +138,9 @@ namespace Nav
         {
             tempPath.Clear();
             AddPoint(start);
-            cur = new F()
+            cur = new Window()
             {
-                oo = start,
+                apex = start,
                 leftIdx = -1,
                 righIdx = -1,
             };
@@ -182,8 +182,8 @@ namespace Nav
             // 指路人已经出发了
             if (cur.leftIdx >= 0 && cur.righIdx >= 0)
             {
-                FEFixed det1 = FEVector2D.Det(cur.leftVex - cur.oo, end - cur.oo);
-                FEFixed det2 = FEVector2D.Det(end - cur.oo, cur.righVex - cur.oo);
+                FEFixed det1 = FEVector2D.Det(cur.leftVex - cur.apex, end - cur.apex);
+                FEFixed det2 = FEVector2D.Det(end - cur.apex, cur.righVex - cur.apex);
                
                 // An end inside the funnel is directly visible from the apex, so no extra corner
                 // is needed.
