@@ -366,13 +366,13 @@ namespace garderel
                     // order must be kept.
                     HpRecordDisplayer recorder = new HpRecordDisplayer(m_owner);
                     if (eff.value.type == EffectType.HpMax)
-                        this.DeltaHp(0, DH(m_owner.data.hp.max, num, deno), giveto, dot);
+                        this.DeltaHp(0, HpChange(m_owner.data.hp.max, num, deno), giveto, dot);
                     if (eff.value.type == EffectType.HpCur)
-                        this.DeltaHp(0, DH(m_owner.data.hp.current, num, deno), giveto, dot);
+                        this.DeltaHp(0, HpChange(m_owner.data.hp.current, num, deno), giveto, dot);
                     if (eff.value.type == EffectType.HpLost)
-                        this.DeltaHp(0, DH(m_owner.data.hp.max - m_owner.data.hp.current, num, deno), giveto, dot);
+                        this.DeltaHp(0, HpChange(m_owner.data.hp.max - m_owner.data.hp.current, num, deno), giveto, dot);
                     if (eff.value.type == EffectType.DefenseDamage)
-                        this.DeltaHp(0, DH(m_owner.data.defense, num, deno), giveto, dot);
+                        this.DeltaHp(0, HpChange(m_owner.data.defense, num, deno), giveto, dot);
 
                     recorder.Check(m_owner);
                     break;
@@ -398,7 +398,7 @@ namespace garderel
                     int num1 = eff.value.sparam[0];
                     int deno1 = eff.value.sparam[1];
 
-                    int y = DH(maxHp, num1, deno1);
+                    int y = HpChange(maxHp, num1, deno1);
                     this.DeltaHp(eff.value.subType, y, giveto, true);
 
                     recorder1.Check(m_owner);
@@ -539,7 +539,7 @@ namespace garderel
         /// before the division, so it must stay within int range. Example: hp 8000, dimi 2500,
         /// value 100 gives 2100.
         /// </summary>
-        private int DH(int hp, int value, int dimi)
+        private int HpChange(int hp, int value, int dimi)
         {
             return hp * dimi / 10000 + value;
         }

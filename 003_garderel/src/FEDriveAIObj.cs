@@ -392,9 +392,9 @@ namespace garderel
                 if (me!=this && IAttacker.ValidAttack(effect.targetType,skill.Type.Dec, caster, me) &&
                     (p-me.GetPosition()).sqrMagnitude<d*d) {
                     number--;
-                    int ljje = effect.value.sparam[0];
-                    if(effect.value.subType==0) me.DeltaHp(-ljje, caster, 0, false);
-                    else me.DeltaHp(-damage*ljje/10000, caster, 0, false);
+                    int splash = effect.value.sparam[0];
+                    if(effect.value.subType==0) me.DeltaHp(-splash, caster, 0, false);
+                    else me.DeltaHp(-damage*splash/10000, caster, 0, false);
                 }
             }
         }
@@ -1233,8 +1233,8 @@ namespace garderel
                 }
             }
             if (!m_hasTargetPos && m_carrier == null) {
-                FEMonster minonMonster = null;
-                FEFixed minonDist = FEFixed.MinValue;
+                FEMonster farthestMonster = null;
+                FEFixed farthestDist = FEFixed.MinValue;
                 // View distance is squared to match the sqrMagnitude comparisons.
                 FEFixed rangeDist = ( main.viewDistance*main.viewDistance );
                 var itr = room.objs.First;
@@ -1247,23 +1247,23 @@ namespace garderel
                             if (monster.camp == camp)
                                 continue;
                             FEFixed curDist = (pos - monster.GetPosition()).sqrMagnitude;
-                            if (curDist < rangeDist && ( minonMonster == null || curDist > minonDist )) {
-                                minonMonster = monster;
-                                minonDist = curDist;
+                            if (curDist < rangeDist && ( farthestMonster == null || curDist > farthestDist )) {
+                                farthestMonster = monster;
+                                farthestDist = curDist;
                             }
                         }
                     }
                 }
-                if (minonMonster != null) {
+                if (farthestMonster != null) {
                     m_hasTargetPos = true;
-                    FEFixed fract = minonDist.Sqrt();
+                    FEFixed fract = farthestDist.Sqrt();
                     // A unit standing almost on the monster picks a random point one unit from it.
                     // Otherwise the goal is one unit past the monster along the line from this
                     // unit.
                     if (fract < FEFixed.Th1) {
-                        m_targetPos = minonMonster.GetPosition() + room.rand.onUnitCircle;
+                        m_targetPos = farthestMonster.GetPosition() + room.rand.onUnitCircle;
                     } else {
-                        m_targetPos = (minonMonster.GetPosition() - pos)/fract + minonMonster.GetPosition();
+                        m_targetPos = (farthestMonster.GetPosition() - pos)/fract + farthestMonster.GetPosition();
                     }
                 }
             }
@@ -1844,12 +1844,12 @@ namespace garderel
             if(deltaHp==0 || !(m_data.hp.current > 0)) return;
             if (deltaHp < 0) {
                 // 负数 战斗状态
-                const int maotou = 100;
+                const int percent = 100;
                 if (attackType>0) {
                     matrix m = CSingleton<tab.matrix>.Inst().Find(attackType);
                     // A positive attack type scales the loss by the matrix percent for this unit's
                     // defense type.
-                    deltaHp = deltaHp * m.value[entity.obj.defenseType-1] / maotou;
+                    deltaHp = deltaHp * m.value[entity.obj.defenseType-1] / percent;
                 }
                 RecordHurt(deltaHp);
 

@@ -54,9 +54,9 @@ namespace garderel
         }
 
         
-        static Dictionary<int, BinaryStack<Em>> ems = new Dictionary<int, BinaryStack<Em>>();
+        static Dictionary<int, BinaryStack<EmoteCount>> ems = new Dictionary<int, BinaryStack<EmoteCount>>();
         static object obj = new object();
-        class Em
+        class EmoteCount
         {
             public int counter;
             public int emotionId;
@@ -69,10 +69,10 @@ namespace garderel
         {
             lock (obj)
             {
-                BinaryStack<Em> stack;
+                BinaryStack<EmoteCount> stack;
                 if(!ems.TryGetValue(prev, out stack))
                 {
-                    ems.Add(prev, stack = new BinaryStack<Em>((x, y) => -x.counter.CompareTo(y.counter)));
+                    ems.Add(prev, stack = new BinaryStack<EmoteCount>((x, y) => -x.counter.CompareTo(y.counter)));
                 }
                 var index = stack.Find(it => it.emotionId == current);
                 if(index >= 0)
@@ -86,9 +86,9 @@ namespace garderel
                             stack[i].counter /= 2;
                         }
                     }
-                    // A new Em is stored rather than editing in place, presumably so the stack
+                    // A new EmoteCount is stored rather than editing in place, presumably so the stack
                     // reorders on assignment.
-                    var em = new Em
+                    var em = new EmoteCount
                     {
                         counter = stack[index].counter + 1,
                         emotionId = current
@@ -97,7 +97,7 @@ namespace garderel
                 }
                 else
                 {
-                    stack.Add(new Em
+                    stack.Add(new EmoteCount
                     {
                         counter = 1,
                         emotionId = current
@@ -112,7 +112,7 @@ namespace garderel
         {
             lock (obj)
             {
-                BinaryStack<Em> stack;
+                BinaryStack<EmoteCount> stack;
                 if (ems.TryGetValue(prev, out stack))
                 {
                     var em = stack.Peek();

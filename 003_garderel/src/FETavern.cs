@@ -56,8 +56,8 @@ namespace garderel
             {
                 // The seed is room seed plus uId, so the same player in the same room always gets
                 // the same order.
-                var rfz = new FastRandom((uint)(player.room.randSeed + player.uId));
-                rfz.Shuffle(ret);
+                var shuffleRand = new FastRandom((uint)(player.room.randSeed + player.uId));
+                shuffleRand.Shuffle(ret);
             }
 
             // shadow copy

@@ -65,21 +65,21 @@ namespace garderel
                 var tbl = new List<Grid>();
                 if (tb.coords.Length == 2)
                 {
-                    var sngrid = tb.coords[0];
-                    var gnrid = tb.coords[1];
-                    var dt = gnrid - sngrid;
+                    var startGrid = tb.coords[0];
+                    var endGrid = tb.coords[1];
+                    var dt = endGrid - startGrid;
                     var dp = dt.length;
                     dt = new Grid(dt.x / dp, dt.z / dp);
                     // This picks a random entry tile along the loop's entry range. That tile is
                     // put before every smoothed waypoint.
                     int ri = room.rand.Range(0, dp + 1);
-                    var fg = new Grid(sngrid.x + dt.x * ri, sngrid.z + dt.z * ri);
+                    var fg = new Grid(startGrid.x + dt.x * ri, startGrid.z + dt.z * ri);
                     points.Add(new FEVector2D((FEFixed)(int)fg.x * xScale, (FEFixed)(int)fg.z * yScale));
                 }
                 else
                 {
-                    var sngrid = tb.coords[0];
-                    points.Add(new FEVector2D((FEFixed)(int)sngrid.x * xScale, (FEFixed)(int)sngrid.z * yScale));
+                    var startGrid = tb.coords[0];
+                    points.Add(new FEVector2D((FEFixed)(int)startGrid.x * xScale, (FEFixed)(int)startGrid.z * yScale));
                 }
                 
             }
@@ -150,7 +150,7 @@ namespace garderel
                     // node can be smoothed.
                     var prev = (i - 1 + nodes.Count) % nodes.Count;
                     var next = (i + 1) % nodes.Count;
-                    CC(nodes[i].grid, nodes[prev].grid, nodes[next].grid, grids);
+                    SplitCorner(nodes[i].grid, nodes[prev].grid, nodes[next].grid, grids);
                 }
             }
             else
@@ -162,7 +162,7 @@ namespace garderel
                 {
                     var prev = (i - 1 + nodes.Count) % nodes.Count;
                     var next = (i + 1) % nodes.Count;
-                    CC(nodes[i].grid, nodes[prev].grid, nodes[next].grid, grids);
+                    SplitCorner(nodes[i].grid, nodes[prev].grid, nodes[next].grid, grids);
                 }
                 grids.AddLast(nodes[nodes.Count - 1].grid);
             }
@@ -174,7 +174,7 @@ namespace garderel
         /// tiles either side of the center. The order follows the turn's direction, so the route
         /// never crosses itself.
         /// </summary>
-        private static void CC(Grid center, Grid prev, Grid next, LinkedList<Grid> grids)
+        private static void SplitCorner(Grid center, Grid prev, Grid next, LinkedList<Grid> grids)
         {
             var p = prev - center;
             var n = next - center;
