@@ -125,15 +125,15 @@ namespace garderel
 
             OnInitGo();
 
-            _PoolMarker pmbAnsycGo = m_obj.GetComponent<_PoolMarker>();
+            _PoolMarker marker = m_obj.GetComponent<_PoolMarker>();
 
             // The material snapshot is stored on the pooled object itself, so a reused model
             // restores the materials it had when first created instead of keeping a replaced one.
-            m_define = pmbAnsycGo.__userDefineData as UserDefineData;
+            m_define = marker.__userDefineData as UserDefineData;
             if (m_define == null)
             {
                 m_define = new UserDefineData(m_obj);
-                pmbAnsycGo.__userDefineData = m_define;
+                marker.__userDefineData = m_define;
             }
             else
             {

@@ -9,12 +9,12 @@ namespace garderel
     /// </summary>
     public class UserDefineData
     {
-        class RM
+        class RendererMaterials
         {
             public Renderer render;
             public Material[] materials;
 
-            public RM(Renderer render)
+            public RendererMaterials(Renderer render)
             {
                 this.render = render;
                 if (render)
@@ -26,7 +26,7 @@ namespace garderel
             }
         }
 
-        RM[] m_rms;
+        RendererMaterials[] m_rms;
 
         /// <summary>
         /// Renderers are captured once; renderers added to the object later are not tracked.
@@ -35,10 +35,10 @@ namespace garderel
         {
             var lst = new List<Renderer>();
             obj.GetComponentsInChildren(lst);
-            m_rms = new RM[lst.Count];
+            m_rms = new RendererMaterials[lst.Count];
             for (int i = 0; i < lst.Count; i++)
             {
-                m_rms[i] = new RM(lst[i]);
+                m_rms[i] = new RendererMaterials(lst[i]);
             }
         }
 

@@ -30,11 +30,11 @@ namespace garderel
                 go.transform.Show(p);
 
                 m_objs.Add(go);
-                _PoolMarker ansy = go.GetComponent<_PoolMarker>();
-                UserDefineData ud = ansy.__userDefineData as UserDefineData;
+                _PoolMarker marker = go.GetComponent<_PoolMarker>();
+                UserDefineData ud = marker.__userDefineData as UserDefineData;
                 if (ud == null)
                 {
-                    ansy.__userDefineData = ud = new UserDefineData(go);
+                    marker.__userDefineData = ud = new UserDefineData(go);
                 }
                 m_defines.Add(ud);
             }

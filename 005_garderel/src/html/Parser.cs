@@ -9,7 +9,7 @@ namespace html {
 
 	public class Parser {
 
-		private class PR {
+		private class PatternRegex {
 			public string pattern;
 			public IRichRegex regex;
 		}
@@ -40,13 +40,13 @@ namespace html {
 		/// Alternatives are tried in this order. The 8-digit colour pattern comes before the
 		/// 6-digit one, so an alpha colour is not cut short by the shorter form.
 		/// </summary>
-		private static readonly PR[] m_pr = new PR[]{
-			new PR(){pattern = @"<color=#[a-fA-F0-9]{8}>(.*?)(</color>)", regex = new ColorRegex()},
-			new PR(){pattern = @"<color=#[a-fA-F0-9]{6}>(.*?)(</color>)", regex = new ColorRegex()},
-			new PR(){pattern = @"<b>(.*?)(</b>)", regex = new BoldRegex()},
-			new PR(){pattern = @"<i>(.*?)(</i>)", regex = new ItalicRegex()},
-			new PR(){pattern = @"<u>(.*?)(</u>)", regex = new UnderlineRegex()},
-			new PR(){pattern = @"<size=[0-9]*>(.*?)(</size>)", regex = new FontSizeRegex()},
+		private static readonly PatternRegex[] m_pr = new PatternRegex[]{
+			new PatternRegex(){pattern = @"<color=#[a-fA-F0-9]{8}>(.*?)(</color>)", regex = new ColorRegex()},
+			new PatternRegex(){pattern = @"<color=#[a-fA-F0-9]{6}>(.*?)(</color>)", regex = new ColorRegex()},
+			new PatternRegex(){pattern = @"<b>(.*?)(</b>)", regex = new BoldRegex()},
+			new PatternRegex(){pattern = @"<i>(.*?)(</i>)", regex = new ItalicRegex()},
+			new PatternRegex(){pattern = @"<u>(.*?)(</u>)", regex = new UnderlineRegex()},
+			new PatternRegex(){pattern = @"<size=[0-9]*>(.*?)(</size>)", regex = new FontSizeRegex()},
 		};
 		/// <summary>
 		/// An inline image tag such as "&lt;e .../&gt;". Its attributes are ignored, and every
