@@ -27,7 +27,7 @@ public class LoadingFrame
 namespace Garderel.Tests
 {
     /// <summary>
-    /// Scene loading, GUI frames, touch and buttons (J34), avatars (J38), QQ/WeChat login (J41).
+    /// Scene loading, GUI frames, touch and buttons, avatars, QQ/WeChat login.
     /// </summary>
     public class ClientTests
     {
@@ -60,7 +60,7 @@ namespace Garderel.Tests
             new GameObject("terrain").transform.parent = root.transform;
         }
 
-        // J34: a scene switch through LoadingManager shows the script loading frame, prepares the
+        // A scene switch through LoadingManager shows the script loading frame, prepares the
         // scene's root, ends the switch and tells the frame when to hide.
         [Fact]
         public void SceneSwitchBehindScriptLoadingFrame()
@@ -105,7 +105,7 @@ namespace Garderel.Tests
             foreach (var h in go.transform.GetComponents<T>()) handle(h);
         }
 
-        // J34: a press held on a touch frame reaches its message as down, then stationary every frame
+        // A press held on a touch frame reaches its message as down, then stationary every frame
         // from 0.3 s until the release; a button press plays its tween, the click its sound, and the
         // release puts the tween back.
         [Fact]
@@ -151,7 +151,7 @@ namespace Garderel.Tests
             }
         }
 
-        // J38: avatars download one at a time from their addresses on this machine: a player's avatar
+        // Avatars download one at a time from their addresses on this machine: a player's avatar
         // is read once and then served from the cache; a failed download reads nothing and is tried
         // again when asked again.
         [Fact]
@@ -205,7 +205,7 @@ namespace Garderel.Tests
             }
         }
 
-        // J41: on Android, QQ and WeChat logins answer as messages to the receiver object, as the
+        // On Android, QQ and WeChat logins answer as messages to the receiver object, as the
         // Java plugins send them; what they give reaches the account as the login script hands it on.
         [Fact]
         public void QQAndWeChatLoginsReachTheAccount()

@@ -16,7 +16,7 @@ namespace Garderel.Tests
             Boot.Tables();
         }
 
-        // J16: a table loaded from its text file, looked up by key and by predicate; both singleton
+        // A table loaded from its text file, looked up by key and by predicate; both singleton
         // spellings reach it.
         [Fact]
         public void TextTableLooksUpByKeyAndPredicate()
@@ -37,7 +37,7 @@ namespace Garderel.Tests
             return config.CSVHelper.linesConverter("txt", System.Text.Encoding.UTF8.GetBytes(string.Join("\n", lines)));
         }
 
-        // J16: rows the loader refuses, and continuation and blank rows it accepts.
+        // Rows the loader refuses, and continuation and blank rows it accepts.
         [Fact]
         public void LoaderRejectsBadRows()
         {
@@ -68,7 +68,7 @@ namespace Garderel.Tests
 
         public class TestTable : config.CSVTable<TestTable, int, TestRow> { }
 
-        // J17: every table to one binary zip and back, equal field for field.
+        // Every table to one binary zip and back, equal field for field.
         [Fact]
         public void AllTablesRoundTripThroughBinaryZip()
         {
@@ -94,7 +94,7 @@ namespace Garderel.Tests
             }
         }
 
-        // J19: message texts by code, with parameters.
+        // Message texts by code, with parameters.
         [Fact]
         public void CodeStrFillsParameters()
         {
@@ -105,7 +105,7 @@ namespace Garderel.Tests
             Assert.Equal(0, CodeStr.IntValue(4242));
         }
 
-        // J16 row helpers: drops from a seed, and bad-word masking.
+        // Row helpers: drops from a seed, and bad-word masking.
         [Fact]
         public void DropsAndBadWords()
         {
@@ -134,7 +134,7 @@ namespace Garderel.Tests
             Assert.Equal("你是**吗", words.Replace("你是笨蛋吗"));
         }
 
-        // J20: word lists and a language pack's files round-trip; player ids pack and unpack.
+        // Word lists and a language pack's files round-trip; player ids pack and unpack.
         [Fact]
         public void WordListsLanguagePacksAndPlayerIds()
         {
@@ -192,7 +192,7 @@ namespace Garderel.Tests
             Assert.Equal(5, Net.NParser.ParseFromPlayerId(id));
             Assert.Equal(77, Net.NParser.ParseUIdFromPlayerId(id));
         }
-        // J18: a unit's base stats for a level from obj and attrTemplate, then effects on top.
+        // A unit's base stats for a level from obj and attrTemplate, then effects on top.
         [Fact]
         public void AttrHelperStatsForUnitAndLevel()
         {
@@ -223,7 +223,7 @@ namespace Garderel.Tests
             Assert.Equal(7, (_VP.New(0, 10) - _VP.New(0, 3)).value);
         }
 
-        // J19: the map, its nav mesh and its splines from binMap.zip, and packed map coordinates.
+        // The map, its nav mesh and its splines from binMap.zip, and packed map coordinates.
         [Fact]
         public void MapNavAndSplineFromZip()
         {
@@ -250,7 +250,7 @@ namespace Garderel.Tests
                 Assert.Equal(p, MapManager.Convert(MapManager.Convert(p)));
         }
 
-        // J19: behaviour trees from binAi.zip, and the fight parameters from globalParam.xml.
+        // Behaviour trees from binAi.zip, and the fight parameters from globalParam.xml.
         [Fact]
         public void BehaviourTreesAndGlobalParams()
         {

@@ -31,7 +31,7 @@ namespace Garderel.Tests
             return lines;
         }
 
-        // J1 (the stand-in's half) and J42: the project's components live through the player loop:
+        // The project's components live through the player loop:
         // Awake and OnEnable on creation, Update and LateUpdate every frame, the camera messages on a
         // camera, OnDisable and OnDestroy on Destroy.
         [Fact]
@@ -77,7 +77,7 @@ namespace Garderel.Tests
             Assert.DoesNotContain(errors, it => it.StartsWith("Exception") || it.StartsWith("Error"));
         }
 
-        // J41: GamePath.xml read into the game's settings, every address on this machine.
+        // GamePath.xml read into the game's settings, every address on this machine.
         [Fact]
         public void GamePathReadsItsSettings()
         {
@@ -107,7 +107,7 @@ namespace Garderel.Tests
             public void Fatal(string msg, Exception e) { }
         }
 
-        // J41: CrashCaught turns a logged error and an unhandled exception into a report with the
+        // CrashCaught turns a logged error and an unhandled exception into a report with the
         // device's details; plain logs and warnings are not reported.
         [Fact]
         public void CrashesBecomeReports()
@@ -137,7 +137,7 @@ namespace Garderel.Tests
             Assert.Contains("EngineTests.CrashesBecomeReports ()", rec.errors[1]);
         }
 
-        // J41: the analytics wrapper's calls reach the analytics stand-in.
+        // The analytics wrapper's calls reach the analytics stand-in.
         [Fact]
         public void AnalyticsCallsReachTheStandIn()
         {
@@ -161,7 +161,7 @@ namespace Garderel.Tests
             }, lines);
         }
 
-        // J43: the patch builder diffs each new build (B) against the last release (A), zips what
+        // The patch builder diffs each new build (B) against the last release (A), zips what
         // changed with its manifest into the patch folder (R), folds the patch of the version
         // before into one patch from the oldest version, and moves B into A's place.
         [Fact]

@@ -203,7 +203,7 @@ namespace Garderel.Tests
             return match;
         }
 
-        // J24: a match from the shipped data, started from a seed and stepped to its result: the
+        // A match from the shipped data, started from a seed and stepped to its result: the
         // blue rax's soldiers march on the red bastion each round after the first and hurt it, so
         // Blue wins when the rounds run out; the result is reported and display events are seen;
         // the same seed gives the same match.
@@ -235,7 +235,7 @@ namespace Garderel.Tests
             Assert.NotEqual(first.randSeed, Play(4321).randSeed);
         }
 
-        // J25: each player command changes the match as its code says.
+        // Each player command changes the match as its code says.
         [Fact]
         public void PlayerCommandsChangeTheMatch()
         {
@@ -325,7 +325,7 @@ namespace Garderel.Tests
             return host.To(playerId).OfType<LockStep>().ToList();
         }
 
-        // The server's match for J26: blue's reports through CollectStep (one in the prepare time,
+        // The server's match: blue's reports through CollectStep (one in the prepare time,
         // dropped; two in one step, the last counts), red's fireball on the blue bastion, red's
         // link lost and back.
         static IFEBattle ServerMatch(Host host, List<object> resent)
@@ -349,7 +349,7 @@ namespace Garderel.Tests
             return room;
         }
 
-        // J26: the server collects reports into one frame a step, sends it to every loaded player
+        // The server collects reports into one frame a step, sends it to every loaded player
         // and applies it; a client-mode room fed those frames replays the same match, checking the
         // random state and id counter of each frame.
         [Fact]
@@ -388,7 +388,7 @@ namespace Garderel.Tests
             Assert.Equal(at + 1, slow.stepId);
         }
 
-        // J26: a player back from a lost link gets the cached blocks of frames that reach past the
+        // A player back from a lost link gets the cached blocks of frames that reach past the
         // step it names, then the latest frame marked as a resync; a rejoin from step 0 gets the
         // start notice and every block.
         [Fact]
@@ -420,7 +420,7 @@ namespace Garderel.Tests
             Assert.Equal(new[] { 2, 3, 4 }, ((LockStepReconnect)all[1]).steps.Select(f => f.stepId));
         }
 
-        // J26: the replay written by VideoSave decodes to the map, the players, the seed and the
+        // The replay written by VideoSave decodes to the map, the players, the seed and the
         // frames with reports, and replays to the same match.
         [Fact]
         public void VideoSaveWritesReplayThatDecodes()
@@ -459,7 +459,7 @@ namespace Garderel.Tests
             Assert.Equal(server.____GetUniqueId(), replay.____GetUniqueId());
         }
 
-        // J25 (unit API for AI scripts): a unit's cast at a chosen spot fires once, there.
+        // The unit API for AI scripts: a unit's cast at a chosen spot fires once, there.
         [Fact]
         public void UnitCastAtPositionFiresOnce()
         {
@@ -517,7 +517,7 @@ namespace Garderel.Tests
             public void OnRmv(garderel.cfg.effect buff) { lines.Add("rmv " + buff.id); }
         }
 
-        // J28: idle reports for a map and time from a seed: one draw per interval, from the map's
+        // Idle reports for a map and time from a seed: one draw per interval, from the map's
         // logs and those for every map, an empty text drawn but not shown; a zero interval in the
         // config counts as one minute.
         [Fact]
@@ -536,7 +536,7 @@ namespace Garderel.Tests
             Assert.Equal(new[] { 3, 4 }, result.logs.Select(l => l.id));
         }
 
-        // J28: idle events from a seed, newest report first: each lives lifeMin from its report,
+        // Idle events from a seed, newest report first: each lives lifeMin from its report,
         // events without a task and ended ones are left out, no event twice, three at most.
         [Fact]
         public void HangUpEventsFromSeed()
@@ -580,7 +580,7 @@ namespace Garderel.Tests
             if (tree.Evaluate()) tree.Update(0);
         }
 
-        // J27: the composites a unit's tree is built of, as FEDriveAIObj ticks them (Evaluate, then
+        // The composites a unit's tree is built of, as FEDriveAIObj ticks them (Evaluate, then
         // Update): a priority selector lets a higher child preempt and tears the lower one down; a
         // priority finish keeps its child until it ends; a sequence walks its children in order;
         // parallels end on the first or the last child.
@@ -626,7 +626,7 @@ namespace Garderel.Tests
             Assert.Equal(BehaviorTree.INode.Result.Ended, and.Update(0));
         }
 
-        // J27: trees built from AIManager's descriptions for a unit: composites, negated
+        // Trees built from AIManager's descriptions for a unit: composites, negated
         // conditions and params from the XML, a freed tree handed out again bound to the next
         // unit; unknown names are refused.
         [Fact]
@@ -668,7 +668,7 @@ namespace Garderel.Tests
             Assert.Throws<Exception>(() => room.ai.Alloc(red, "fight_badType"));
         }
 
-        // J27: a robot player from its robot rows: its detail record from the robot table, cards
+        // A robot player from its robot rows: its detail record from the robot table, cards
         // and coins from the robotAI row of its difficulty (or of one drawn from robotDiff when
         // it has none); the looper does nothing, so the robot only plays what it is told.
         [Fact]
@@ -694,7 +694,7 @@ namespace Garderel.Tests
             Assert.Equal(CombatResult.Red, room.result);
         }
 
-        // J27: the tavern lists the week's free heroes in order on a Machine map and shuffled by
+        // The tavern lists the week's free heroes in order on a Machine map and shuffled by
         // the room's seed and the player elsewhere; a hero in play is listed but cannot be bought.
         [Fact]
         public void TavernListsHeroes()
@@ -715,7 +715,7 @@ namespace Garderel.Tests
             Assert.Equal("2001,2002", list(room, P(room, Red)));
         }
 
-        // J29: a map that lists waves gets a level: the first wave's emitters and paths come up at
+        // A map that lists waves gets a level: the first wave's emitters and paths come up at
         // the start with its mission; a done mission moves the level to the next wave, which stays
         // there while its mission is open. A map without waves has no level.
         [Fact]
@@ -747,7 +747,7 @@ namespace Garderel.Tests
             Assert.Equal(Mission.Status.Doing, second.status);
         }
 
-        // J29: the level's emitters add monsters of their pools at their path's start, facing along
+        // The level's emitters add monsters of their pools at their path's start, facing along
         // it: one for each of a seq's count, each seq tickMs after the one before, while fewer than
         // the limit from that emitter are alive; a looping emitter starts its seqs over after its
         // duration. The shipped second wave's emitter gives 3 a second up to its limit of 10.
@@ -791,7 +791,7 @@ namespace Garderel.Tests
             Assert.Equal(10, most);
         }
 
-        // J29: missions: one clue per finish config, done when every clue reaches its value, checked
+        // Missions: one clue per finish config, done when every clue reaches its value, checked
         // once a second and when the fight stops; a reset puts a mission back and tells listeners
         // only when something changed; no configs, no mission.
         [Fact]
@@ -835,7 +835,7 @@ namespace Garderel.Tests
             public override void Run(Action whenFinish) { log.Add("run " + cmd.coin); wallet -= cmd.coin; if (whenFinish != null) whenFinish(); }
         }
 
-        // J30: the command bus runs commands in order through the executor registered for their
+        // The command bus runs commands in order through the executor registered for their
         // type, calling back once after the last; checked runs go all or nothing.
         [Fact]
         public void CommandBusRegistersChecksAndRuns()
@@ -863,7 +863,7 @@ namespace Garderel.Tests
             Assert.Throws<ArgumentException>(() => bus.Register(typeof(Pay), pay));
         }
 
-        // J30: two commands of one type share their executor, yet each is checked and run as itself.
+        // Two commands of one type share their executor, yet each is checked and run as itself.
         [Fact]
         public void CheckedRunTakesEachCommandOfOneType()
         {

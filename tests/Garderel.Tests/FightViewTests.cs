@@ -67,7 +67,7 @@ namespace Garderel.Tests
             return new GMapPvpLoadNotify.Pdp { camp = (int)camp, pdp = pdp, loadingProgress = 100 };
         }
 
-        // J32 (view) / J33: the local match against the machine (gmapdef 1) from the shipped data, as
+        // The local match against the machine (gmapdef 1) from the shipped data, as
         // the client plays it: PveSync through the in-process channel to the load handler, the
         // start, then frames. Views come for the two bastions, the placed rax and its soldiers as
         // they are added; soldier views follow their units to the red bastion; the hurt bastion's

@@ -30,7 +30,7 @@ namespace Garderel.Tests
             return ((IDrawGeometry)draw).verts;
         }
 
-        // J40: an HTML snippet with colour, bold, a link and an image, laid out by the layout device
+        // An HTML snippet with colour, bold, a link and an image, laid out by the layout device
         // into lines of quads sized from the font's glyphs; the image does not fit the first line.
         [Fact]
         public void HtmlSnippetIsLaidOutIntoQuads()

@@ -45,7 +45,7 @@ namespace Garderel.Tests
 
         static FEVector3D V(double x, double y, double z) { return new FEVector3D(F(x), F(y), F(z)); }
 
-        // J2: 16.16 operators, mixed int operands and DIMI ten-thousandths.
+        // 16.16 operators, mixed int operands and DIMI ten-thousandths.
         [Fact]
         public void FixedPointArithmetic()
         {
@@ -62,7 +62,7 @@ namespace Garderel.Tests
             Assert.Equal(-3, F(-2.5).RoundToInt());
         }
 
-        // J2: Sqrt below, inside and above the 2^47 raw switch; roots of 32768..46341 once
+        // Sqrt below, inside and above the 2^47 raw switch; roots of 32768..46341 once
         // overflowed an int.
         [Theory]
         [InlineData(2L, 1.41421)]
@@ -73,7 +73,7 @@ namespace Garderel.Tests
             Near(root, new FEFixed(v).Sqrt(), root * 1e-5);
         }
 
-        // J2: fractions, zero, and the error on a negative.
+        // Fractions, zero, and the error on a negative.
         [Fact]
         public void SqrtOfFractionZeroAndNegative()
         {
@@ -82,7 +82,7 @@ namespace Garderel.Tests
             Assert.Throws<Exception>(() => F(-1).Sqrt());
         }
 
-        // J2: table sin/cos in every quadrant, negative and wrapped angles (lower-entry lookup,
+        // Table sin/cos in every quadrant, negative and wrapped angles (lower-entry lookup,
         // so within one table step).
         [Theory]
         [InlineData(30)]
@@ -97,7 +97,7 @@ namespace Garderel.Tests
             Near(Math.Cos(Rad(deg)), FEFixed.Cos(deg), 0.002);
         }
 
-        // J2: RealSin/RealCos interpolate between table entries.
+        // RealSin/RealCos interpolate between table entries.
         [Theory]
         [InlineData(10.3)]
         [InlineData(100.7)]
@@ -112,7 +112,7 @@ namespace Garderel.Tests
             Near(Math.Cos(Rad(exact)), FEFixed.RealCos(a), 1e-4);
         }
 
-        // J2: Asin/Acos in degrees on both signs, including the ends of the table.
+        // Asin/Acos in degrees on both signs, including the ends of the table.
         [Fact]
         public void AsinAcos()
         {
@@ -126,7 +126,7 @@ namespace Garderel.Tests
             Near(180, FEFixed.Acos(-FEFixed.One), 0.01);
         }
 
-        // J2: Atan2 returns 0..360 by quadrant, with the x == 0 special cases.
+        // Atan2 returns 0..360 by quadrant, with the x == 0 special cases.
         [Theory]
         [InlineData(3, 4, 36.87)]
         [InlineData(1, -1, 135)]
@@ -141,7 +141,7 @@ namespace Garderel.Tests
             Near(deg, FEFixed.Atan2(F(y), F(x)), 0.1);
         }
 
-        // J2: ratios past the last atan entry (within 0.09 degrees of vertical) must still honour
+        // Ratios past the last atan entry (within 0.09 degrees of vertical) must still honour
         // the quadrant.
         [Theory]
         [InlineData(-1000, 1, 270.06)]
@@ -152,7 +152,7 @@ namespace Garderel.Tests
             Near(deg, FEFixed.Atan2(F(y), F(x)), 0.1);
         }
 
-        // J2: tangent is sine over cosine in 16.16.
+        // Tangent is sine over cosine in 16.16.
         [Fact]
         public void TanIsSinOverCos()
         {
@@ -161,7 +161,7 @@ namespace Garderel.Tests
             Near(-1.73205, FEFixed.RealTan(-60), 0.002);
         }
 
-        // J2: 2D/3D vector normalize (axis snap, zero stays zero), rotate, Det, Cross.
+        // 2D/3D vector normalize (axis snap, zero stays zero), rotate, Det, Cross.
         [Fact]
         public void VectorNormalizeRotateDet()
         {
@@ -178,7 +178,7 @@ namespace Garderel.Tests
             Assert.True(FEVector3D.right.Cross(FEVector3D.up) == FEVector3D.forward);
         }
 
-        // J2: Euler (Z, then X, then Y), FromAngleAxis and LookRotation applied to vectors.
+        // Euler (Z, then X, then Y), FromAngleAxis and LookRotation applied to vectors.
         [Fact]
         public void QuaternionRotatesVectors()
         {
@@ -194,7 +194,7 @@ namespace Garderel.Tests
             Near(0, 0, -1, look * FEVector3D.right, 0.003);
         }
 
-        // J2: ToRotationMatrix then FromRotationMatrix gives the quaternion back through each
+        // ToRotationMatrix then FromRotationMatrix gives the quaternion back through each
         // branch: trace > 0, then m00, m11 or m22 largest.
         [Theory]
         [InlineData(1, 2, 3, 50)]
@@ -214,7 +214,7 @@ namespace Garderel.Tests
             Near(q, FEQuaternion.FromRotationMatrix(m), 0.003);
         }
 
-        // J2: Lerp and Slerp honour t, and shortestPath flips a negated end back.
+        // Lerp and Slerp honour t, and shortestPath flips a negated end back.
         [Fact]
         public void LerpSlerpQuarterWay()
         {
@@ -229,7 +229,7 @@ namespace Garderel.Tests
             Near(nlerp, FEQuaternion.Lerp(p, -q, F(0.25), true), 0.003);
         }
 
-        // J2: MakeTransform scales, then rotates, then translates a point.
+        // MakeTransform scales, then rotates, then translates a point.
         [Fact]
         public void Matrix4TransformsPoint()
         {
@@ -238,7 +238,7 @@ namespace Garderel.Tests
             Near(-2, 4, 3, m * new FEVector3D(1, 1, 0), 0.005);
         }
 
-        // J3: a child's world position, rotation and scale go through its parent; setting the world
+        // A child's world position, rotation and scale go through its parent; setting the world
         // position back gives the local one; TransformPoint agrees with LocalToWorld.
         [Fact]
         public void TransformTree()
@@ -263,7 +263,7 @@ namespace Garderel.Tests
             Near(3, 2, 0, child.localPosition, 0.005);
         }
 
-        // J3: onChanged fires once per real change and not for equal values or parent moves.
+        // onChanged fires once per real change and not for equal values or parent moves.
         [Fact]
         public void TransformChangedFiresOncePerChange()
         {
@@ -298,7 +298,7 @@ namespace Garderel.Tests
             };
         }
 
-        // J3: a spline written through RawStream reads back whole and interpolates between samples.
+        // A spline written through RawStream reads back whole and interpolates between samples.
         [Fact]
         public void SplineRoundTripAndSampling()
         {
@@ -319,7 +319,7 @@ namespace Garderel.Tests
             Near(0.5, 0.5, 0, s.GetTangentToSpline(F(0.75)), 0.0001);
         }
 
-        // J8: equal seeds give equal sequences (seed 1 starts the Park-Miller sequence), and
+        // Equal seeds give equal sequences (seed 1 starts the Park-Miller sequence), and
         // Initialise restarts it.
         [Fact]
         public void RandomIsDeterministic()
@@ -340,7 +340,7 @@ namespace Garderel.Tests
             Assert.NotEqual(first[0], new FastRandom(12346).Range01());
         }
 
-        // J8: Range stays in its bounds (int upper exclusive) and reaches every int value.
+        // Range stays in its bounds (int upper exclusive) and reaches every int value.
         [Fact]
         public void RandomRangeBounds()
         {
@@ -359,7 +359,7 @@ namespace Garderel.Tests
             Assert.Throws<ArgumentOutOfRangeException>(() => r.Next(0));
         }
 
-        // J8: onUnitSphere gives unit vectors on both hemispheres.
+        // onUnitSphere gives unit vectors on both hemispheres.
         [Fact]
         public void RandomUnitSphereCoversBothHemispheres()
         {

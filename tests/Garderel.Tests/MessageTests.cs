@@ -95,7 +95,7 @@ namespace Garderel.Tests
             return proto;
         }
 
-        // J23: every registered code, its fields filled, through Encode and Decode.
+        // Every registered code, its fields filled, through Encode and Decode.
         [Fact]
         public void EveryRegisteredMessageRoundTrips()
         {
@@ -117,7 +117,7 @@ namespace Garderel.Tests
             Assert.Equal(typeof(garderel.vellabex.rpc.G2ASrvRegAccount.Ask), m_protos.GetTypeUseID(garderel.vellabex.rpc.RegRpc.G2ASrvRegAccountAsk));
         }
 
-        // J12 over real messages: an HttpProto batch, and a LockStep carrying the match reports.
+        // Real messages in envelopes: an HttpProto batch, and a LockStep carrying the match reports.
         [Fact]
         public void EnvelopesCarryRealMessages()
         {
@@ -146,7 +146,7 @@ namespace Garderel.Tests
             AssertSame(reports, read.steps[0].protos, "reports");
         }
 
-        // J23: ProtoCacher hands back what was freed, reset where its structor resets; ProtoLocker
+        // ProtoCacher hands back what was freed, reset where its structor resets; ProtoLocker
         // tells the lock-step reports from the rest.
         [Fact]
         public void CacherReusesAndLockerSorts()
@@ -181,7 +181,7 @@ namespace Garderel.Tests
             public void Process() { log.Add(((ShopNotify)proto).GetType().Name + ":" + arg); }
         }
 
-        // J23: ProtoImpls gives the handler registered for a message's type and fails for others.
+        // ProtoImpls gives the handler registered for a message's type and fails for others.
         [Fact]
         public void ProtoImplsDispatchesByType()
         {

@@ -117,7 +117,7 @@ namespace Garderel.Tests
             return ret;
         }
 
-        // ---- J12: streams ----
+        // ---- Streams ----
 
         [Theory]
         [InlineData(false)]
@@ -222,7 +222,7 @@ namespace Garderel.Tests
             Assert.Equal(new byte[] { 42, 0, 0, 0, 0, 0, 0, 0, 0, 7 }, bs.ToArray());
         }
 
-        // ---- J12: proto codec and envelopes ----
+        // ---- Proto codec and envelopes ----
 
         [Fact]
         public void RegisteredMessageEncodesAndDecodes()
@@ -289,7 +289,7 @@ namespace Garderel.Tests
             AssertMsg(M(3), back.proto);
         }
 
-        // ---- J12: rpc ----
+        // ---- Rpc ----
 
         [Fact]
         public void RpcAnswerFindsItsRequest()
@@ -340,7 +340,7 @@ namespace Garderel.Tests
             Assert.Same(e, mgr.Receive(Rpc.MakeResp(M(0), e.serialId, 0)));
         }
 
-        // ---- J12: lock-step ----
+        // ---- Lock-step ----
 
         static LockStep MakeLockStep(int stepId, int payload)
         {
@@ -421,7 +421,7 @@ namespace Garderel.Tests
             for (int i = 0; i < kept.Count; ++i) AssertLockStep(kept[i], back.steps[i]);
         }
 
-        // ---- J13: reliable UDP ----
+        // ---- Reliable UDP ----
 
         class Recv : UxpServer.IRecv
         {
@@ -589,7 +589,7 @@ namespace Garderel.Tests
             }
         }
 
-        // ---- J14: TCP select server ----
+        // ---- TCP select server ----
 
         [Fact]
         public void TcpSelectorAcceptsEchoesAndReportsClose()

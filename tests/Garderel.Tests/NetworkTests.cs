@@ -106,7 +106,7 @@ namespace Garderel.Tests
             Assert.True(Pump(() => StateManager.Inst().state == StateType.Main || AuthModule.Inst().state == AuthModule.State.None));
         }
 
-        // J31: the start command with the server running logs an account in, creating its player
+        // The start command with the server running logs an account in, creating its player
         // from the platform's user info, and enters Main; the same account later gets the same player.
         [Fact]
         public void StartLogsInToMain()
@@ -133,7 +133,7 @@ namespace Garderel.Tests
             }
         }
 
-        // J31: requests and replies through HttpWWW and HttpUxp: each HTTP reply is decoded alone;
+        // Requests and replies through HttpWWW and HttpUxp: each HTTP reply is decoded alone;
         // requests made while one is pending are queued and answered, except one of a kind that is
         // already waiting.
         [Fact]
@@ -243,7 +243,7 @@ namespace Garderel.Tests
             MMOWatcher.Inst().Stop();
         }
 
-        // J32: two players in one PvP room on the server: each teams and confirms, the teams are
+        // Two players in one PvP room on the server: each teams and confirms, the teams are
         // matched, the client loads with its progress reported and fights on the server's frames,
         // which reach the other player too; the link breaks mid-match and the client reconnects and
         // resyncs; a command reaches both; a surrender ends the match with the result reported on
@@ -318,7 +318,7 @@ namespace Garderel.Tests
             }
         }
 
-        // J33: a local fight against the machine, listed first: PveSync loads it through the
+        // A local fight against the machine, listed first: PveSync loads it through the
         // in-process channel, the load report starts it as the map server would, the player's
         // command reaches the battle through the channel, and a surrender ends it with the result
         // reported.

@@ -22,7 +22,7 @@ namespace Garderel.Tests
             foreach (var a in agents) a.update(dt);
         }
 
-        // J6: two agents heading at each other pass without touching.
+        // Two agents heading at each other pass without touching.
         [Fact]
         public void AgentsAvoidEachOther()
         {
@@ -52,7 +52,7 @@ namespace Garderel.Tests
             Assert.Equal((FEFixed)2, c.newVelocity_.x);
         }
 
-        // J6: an agent does not enter an obstacle, and visibility stops at it.
+        // An agent does not enter an obstacle, and visibility stops at it.
         [Fact]
         public void ObstaclesBlockAgentsAndSight()
         {

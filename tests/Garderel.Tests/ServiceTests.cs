@@ -17,7 +17,7 @@ using Xunit;
 namespace Garderel.Tests
 {
     /// <summary>
-    /// The client services (J35 archive DB, J36 word books, J38 video, J39 PvE paths, sound params,
+    /// The client services (archive DB, word books, video, PvE paths, sound params,
     /// settings, controllers), each file under a temporary persistentDataPath.
     /// </summary>
     public class ServiceTests : IDisposable
@@ -68,7 +68,7 @@ namespace Garderel.Tests
             return ms.ToArray();
         }
 
-        // ---- J35: player archive DB ----
+        // ---- Player archive DB ----
 
         static readonly DB.SQL<string, KnowledgeWrongs> s_wrongs = new DB.SQL<string, KnowledgeWrongs>();
 
@@ -122,7 +122,7 @@ namespace Garderel.Tests
             return Assert.IsType<ArchiveRequest>(Assert.Single(http.protos));
         }
 
-        // J35: a player's DB is opened in its own file, written in a stamped transaction, pushed to the
+        // A player's DB is opened in its own file, written in a stamped transaction, pushed to the
         // server compressed, replaced by a newer server copy, and reopened with what it held.
         [Fact]
         public void ArchiveDbOpenedWrittenPushedSyncedReopened()
@@ -158,7 +158,7 @@ namespace Garderel.Tests
             db.OnStopGame();
         }
 
-        // J35 rules: a failed Run rolls back; keys overwrite and remove; Sync keeps the local file
+        // DB rules: a failed Run rolls back; keys overwrite and remove; Sync keeps the local file
         // for an empty payload or a version that is not newer (the payload goes to onForceUpdate).
         [Fact]
         public void ArchiveRollsBackKeysRowsAndKeepsNewerLocalData()
@@ -201,7 +201,7 @@ namespace Garderel.Tests
             }
         }
 
-        // ---- J36: word books ----
+        // ---- Word books ----
 
         static byte[] Book(string name, params string[] words)
         {
@@ -211,7 +211,7 @@ namespace Garderel.Tests
             return ms.ToArray();
         }
 
-        // J36: the area zip a school's grades share is checked against the server's list, downloaded
+        // The area zip a school's grades share is checked against the server's list, downloaded
         // through the download frame from the update address, parsed per grade, and after a restart
         // read back from the local copy without a download.
         [Fact]
@@ -268,7 +268,7 @@ namespace Garderel.Tests
             }
         }
 
-        // ---- J38: cut-scene video ----
+        // ---- Cut-scene video ----
 
         class Clip : IVideo
         {
@@ -277,7 +277,7 @@ namespace Garderel.Tests
             public void Stop() { }
         }
 
-        // J38: the cut-scene zip lists its entries by name; playing one builds it once through the
+        // The cut-scene zip lists its entries by name; playing one builds it once through the
         // creator from its XML and plays it to the end with the caller's restore; an unlisted name
         // reaches the creator with no data.
         [Fact]
@@ -311,7 +311,7 @@ namespace Garderel.Tests
             Assert.Equal(2, finished);
         }
 
-        // ---- J39: PvE map paths, sound params, settings, controllers ----
+        // ---- PvE map paths, sound params, settings, controllers ----
 
         static UnityEngine.GameObject SplineOf(UnityEngine.Transform parent, BranchingSpline bs, string name, bool autoClose, params (string name, float x, float z, float value)[] nodes)
         {
@@ -332,7 +332,7 @@ namespace Garderel.Tests
 
         static Grid G(int x, int z) { return new Grid(x, z); }
 
-        // J39: the designer's splines become a grid map, saved and read back, and the PvE paths are
+        // The designer's splines become a grid map, saved and read back, and the PvE paths are
         // stepped from it: grids every 2 units, named junctions, the directions that leave a grid.
         [Fact]
         public void PveMapPathsFoundOnAGridMap()
@@ -388,7 +388,7 @@ namespace Garderel.Tests
             Assert.Throws<Exception>(() => paths.LoadMap(2, map));
         }
 
-        // J39: sound params come from JSON and go back to it; Find gives the first match; the
+        // Sound params come from JSON and go back to it; Find gives the first match; the
         // in-memory sound XML is kept once parsed, and a bad one is logged and keeps the last.
         [Fact]
         public void SoundParamsReadFoundAndSaved()
@@ -410,7 +410,7 @@ namespace Garderel.Tests
             Assert.NotNull(SPManager.soundXml.SelectSingleNode("sounds/sound"));
         }
 
-        // J39: volumes are saved to the player's preferences and loaded back, both capped at 25;
+        // Volumes are saved to the player's preferences and loaded back, both capped at 25;
         // files in persistentDataPath are read whole, a missing one as the empty array.
         [Fact]
         public void SettingsSavedAndLoaded()
@@ -432,7 +432,7 @@ namespace Garderel.Tests
             public void OnStopGame() { log.Add("stop"); }
         }
 
-        // J39: registered controllers hear the game start and stop; a registration lasts one game.
+        // Registered controllers hear the game start and stop; a registration lasts one game.
         [Fact]
         public void ControllersHearStartAndStop()
         {
@@ -446,7 +446,7 @@ namespace Garderel.Tests
             Assert.Equal(new[] { "start", "stop" }, c.log);
         }
 
-        // J39: Delay calls its action once the clock passes the delay, and after one step when the
+        // Delay calls its action once the clock passes the delay, and after one step when the
         // delay is zero or less.
         [Fact]
         public void WaitSecondsDelaysTheAction()

@@ -35,7 +35,7 @@ namespace Garderel.Tests
             Near((float)expected.x, (float)expected.y, v, tol);
         }
 
-        // ---- J4 nav mesh ----
+        // ---- Nav mesh ----
 
         /// <summary>
         /// Builds a mesh from (x, y) vertices, clockwise index triples and split nodes, writes it
@@ -98,7 +98,7 @@ namespace Garderel.Tests
             return LoadNav(verts, tris, (0, NavMesh.DIR.Hori, 15), (2, NavMesh.DIR.Vert, mirror ? -15 : 15));
         }
 
-        // J4: a loaded mesh finds a path several triangles long that bends at the inner corner,
+        // A loaded mesh finds a path several triangles long that bends at the inner corner,
         // turning either way.
         [Theory]
         [InlineData(1)]
@@ -113,7 +113,7 @@ namespace Garderel.Tests
             Assert.Equal(new[] { P(3, 6 * sy), P(20, 10 * sy), P(24, 27 * sy) }, points);
         }
 
-        // J4: a start on an edge shared by two triangles (here the diagonal of a square) is seen
+        // A start on an edge shared by two triangles (here the diagonal of a square) is seen
         // edge-on from the first portal; the path must still bend only at the inner corner, not
         // step back to a vertex of that portal.
         [Fact]
@@ -130,7 +130,7 @@ namespace Garderel.Tests
             Assert.Equal(new[] { P(25, 25), P(20, 10), P(5, 5) }, points);
         }
 
-        // J4: lookup through the split tree (a triangle across the root split, one below it) and
+        // Lookup through the split tree (a triangle across the root split, one below it) and
         // by directed edge; points off the mesh fail; a path inside one triangle is empty.
         [Fact]
         public void NavLookupAndTrivialPaths()
@@ -150,7 +150,7 @@ namespace Garderel.Tests
             Assert.Empty(points);
         }
 
-        // J4: the first A* step is costed from the start point. In a square fanned into four
+        // The first A* step is costed from the start point. In a square fanned into four
         // triangles around (10, 10), a start near the bottom-right must go round by the right
         // triangle, which sees the goal straight, not by the left one next to vertex 0.
         [Fact]
@@ -166,9 +166,9 @@ namespace Garderel.Tests
             Assert.Equal(new[] { P(17, 2), P(10, 18) }, points);
         }
 
-        // ---- J5 collision shapes and rays ----
+        // ---- Collision shapes and rays ----
 
-        // J5: circles and axis-aligned boxes: strict touch for circles, corner distance for
+        // Circles and axis-aligned boxes: strict touch for circles, corner distance for
         // circle against box, closed bounds for box against box and point.
         [Fact]
         public void CircleAndAxisAlignedBoxChecks()
@@ -189,7 +189,7 @@ namespace Garderel.Tests
             Assert.False(Collision.CheckAxisAlignedBoxAndPoint(box, P(12.05, 6)));
         }
 
-        // J5: circle, box and triangle pairs overlap when they share a point (touching counts) and
+        // Circle, box and triangle pairs overlap when they share a point (touching counts) and
         // are apart when an edge normal of either shape parts them.
         [Fact]
         public void BoxAndTrianglePairChecks()
@@ -212,7 +212,7 @@ namespace Garderel.Tests
             Assert.False(Collision.CheckTriangleAndTriangle(tri, new Triangle { a = P(5, 5), b = P(1, 5), c = P(5, 1) }));
         }
 
-        // J5: rays against circles (near hit, exit from inside, short, miss) and boxes.
+        // Rays against circles (near hit, exit from inside, short, miss) and boxes.
         [Fact]
         public void RaysAgainstCircleAndAxisAlignedBox()
         {
@@ -247,7 +247,7 @@ namespace Garderel.Tests
             Near(11, 4, fromBelow.point);
         }
 
-        // J5: the game's rect scope box (origin, direction, length, width) is centred half a
+        // The game's rect scope box (origin, direction, length, width) is centred half a
         // length along the normalized direction.
         [Fact]
         public void OrientedBoxFromOriginAndDirection()
@@ -266,7 +266,7 @@ namespace Garderel.Tests
             Assert.False(Collision.CheckCircleAndOrientedBox(new Circle(centre + across * F(1.5), F(0.4)), box));
         }
 
-        // J5: rays against a box rotated 30 degrees about (10, 5): its edges sit at the centre
+        // Rays against a box rotated 30 degrees about (10, 5): its edges sit at the centre
         // plus the rotated half extents.
         [Fact]
         public void RaysAgainstOrientedBox()
@@ -292,7 +292,7 @@ namespace Garderel.Tests
             Assert.True(Collision.CheckRayOrientedBox(new Ray(local(0, 0), local(0.5, 0)), box));
         }
 
-        // J5: sector points within radius and half-angle; circles overlapping either edge count.
+        // Sector points within radius and half-angle; circles overlapping either edge count.
         [Fact]
         public void SectorPointsAndCircles()
         {
@@ -317,7 +317,7 @@ namespace Garderel.Tests
             Assert.False(sector.CollidingCircle(new Circle(lower, F(0.8))));
         }
 
-        // J5: a counter-clockwise convex polygon: points, circles and the first facing edge a ray
+        // A counter-clockwise convex polygon: points, circles and the first facing edge a ray
         // meets.
         [Fact]
         public void PolygonPointsCirclesAndRays()
@@ -343,7 +343,7 @@ namespace Garderel.Tests
             Assert.False(miss.hit);
         }
 
-        // J5: triangles in either winding (edges inclusive) and segment crossing tests/results.
+        // Triangles in either winding (edges inclusive) and segment crossing tests/results.
         [Fact]
         public void TrianglesAndLines()
         {
@@ -378,7 +378,7 @@ namespace Garderel.Tests
             Near(2, lines.t, 0.001);
         }
 
-        // ---- J7 steering ----
+        // ---- Steering ----
 
         class Wall : DynamicObject.IStaticObject
         {
@@ -399,7 +399,7 @@ namespace Garderel.Tests
             o.Update(P(x, y), 1);
         }
 
-        // J7: Seek/Flee/Chase/Escape/OffsetChase aim at the right points.
+        // Seek/Flee/Chase/Escape/OffsetChase aim at the right points.
         [Fact]
         public void SteeringAimsAtTargets()
         {
@@ -425,7 +425,7 @@ namespace Garderel.Tests
             Assert.Equal(me.Seek(target.position), me.Chase(target));
         }
 
-        // J7: radar picks registered neighbours in range; separation, cohesion and alignment use
+        // Radar picks registered neighbours in range; separation, cohesion and alignment use
         // them, skipping other groups and static objects.
         [Fact]
         public void RadarAndGroupForces()
@@ -466,7 +466,7 @@ namespace Garderel.Tests
             }
         }
 
-        // J7: Raycast reports the earliest hit, moving or static, and skips hidden objects.
+        // Raycast reports the earliest hit, moving or static, and skips hidden objects.
         [Fact]
         public void RaycastReportsEarliestHit()
         {

@@ -27,7 +27,7 @@ namespace Garderel.Tests
             }
         }
 
-        // J1: the start command boots the game in the player loop to the Login state, ticks its
+        // The start command boots the game in the player loop to the Login state, ticks its
         // frames and quits cleanly; with a broken GamePath.xml the failure is reported through
         // CrashCaught.
         [Fact]

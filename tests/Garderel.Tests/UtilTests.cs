@@ -27,7 +27,7 @@ namespace Garderel.Tests
             public bool done { get; set; }
         }
 
-        // J9: pools, heap, event lists, timers.
+        // Pools, heap, event lists, timers.
         [Fact]
         public void PoolsHeapEventsAndTimersWork()
         {
@@ -89,7 +89,7 @@ namespace Garderel.Tests
             log.Add("inner end");
         }
 
-        // J9: a coroutine waits and resumes, one step per Update.
+        // A coroutine waits and resumes, one step per Update.
         [Fact]
         public void CoroutineWaitsAndResumes()
         {
@@ -119,7 +119,7 @@ namespace Garderel.Tests
             Assert.Equal(Coroutine.State.Killed, killed.state);
         }
 
-        // J9: a paused helper's coroutines stay where they are until it unpauses.
+        // A paused helper's coroutines stay where they are until it unpauses.
         [Fact]
         public void CoroutinePauseAllHoldsTheHelpersCoroutines()
         {
@@ -137,7 +137,7 @@ namespace Garderel.Tests
             helper.StopAll();
         }
 
-        // J9: the logger passes only the levels it was made with, and the newest one is Instance.
+        // The logger passes only the levels it was made with, and the newest one is Instance.
         [Fact]
         public void LoggerFiltersByLevel()
         {
@@ -161,7 +161,7 @@ namespace Garderel.Tests
             }
         }
 
-        // J10: zip, DES and MD5.
+        // Zip, DES and MD5.
         [Fact]
         public void ZipDesAndMd5RoundTrip()
         {
@@ -184,7 +184,7 @@ namespace Garderel.Tests
             Assert.Equal("3CD24FB0D6963F7D", Crypt.GetMd5_16("abc"));
         }
 
-        // J10: a folder entry, as zip tools write one, inflates to nothing and the next entry reads.
+        // A folder entry, as zip tools write one, inflates to nothing and the next entry reads.
         [Fact]
         public void ZipFolderEntryInflatesEmpty()
         {
@@ -209,7 +209,7 @@ namespace Garderel.Tests
             return new AssetMetaInfo() { name = name, md5 = Crypt.GetMD5_32(data, 0, data.Length), size = data.Length };
         }
 
-        // J11: manifests round-trip through their file form and diff by name, md5 and size.
+        // Manifests round-trip through their file form and diff by name, md5 and size.
         [Fact]
         public void ManifestRoundTripsAndDiffs()
         {
@@ -268,7 +268,7 @@ namespace Garderel.Tests
             Assert.True(finished);
         }
 
-        // J11: the downloader fetches what differs, checks md5, writes files and the new manifest.
+        // The downloader fetches what differs, checks md5, writes files and the new manifest.
         [Fact]
         public void DownloaderUpdatesLocalFiles()
         {
@@ -328,7 +328,7 @@ namespace Garderel.Tests
             return new mdx._OffsetTableEntry() { key = k, key_null = Encoding.UTF8.GetBytes(key + "\0"), key_len = k.Length, offset = offset };
         }
 
-        // J15: an mdx key block writes its entries and its index entry with the sizes of its data.
+        // An mdx key block writes its entries and its index entry with the sizes of its data.
         [Fact]
         public void MdxKeyBlockWritesIndexAndEntries()
         {
@@ -360,7 +360,7 @@ namespace Garderel.Tests
             Assert.Equal(new byte[] { 0, 0, 1, 0x2c }, plain[10..14]);
         }
 
-        // J15: the word-class labels, each once, in the order the word lists use.
+        // The word-class labels, each once, in the order the word lists use.
         [Fact]
         public void PartsOfSpeechAreDistinct()
         {

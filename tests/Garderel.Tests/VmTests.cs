@@ -18,7 +18,7 @@ namespace Garderel.Tests
             m_counter = CuaEntry.GetType("Scripts.Counter");
         }
 
-        // J21: a script object made by type name and called by method name, as the UI scripts are.
+        // A script object made by type name and called by method name, as the UI scripts are.
         [Fact]
         public void ScriptObjectsAreMadeAndCalledByName()
         {
@@ -54,7 +54,7 @@ namespace Garderel.Tests
             Assert.Throws<NullReferenceException>(() => CuaEntry.CarefullyCall(m_counter, "Log", inst, new object[] { "x" }));
         }
 
-        // J21: script fields read and written through SysField, values passing as StackObjects.
+        // Script fields read and written through SysField, values passing as StackObjects.
         [Fact]
         public void ScriptFieldsThroughSysFieldAndStackObject()
         {
@@ -129,7 +129,7 @@ namespace Garderel.Tests
             return new SysField(m_env, ((CuaInstance)inst).type.type.GetField(name)).GetValue(inst);
         }
 
-        // J22: after CrossBridgeImpl.Reg, script objects set into host fields of host interface
+        // After CrossBridgeImpl.Reg, script objects set into host fields of host interface
         // types reach the host as those interfaces through their bridges, and answer.
         [Fact]
         public void ScriptsReachHostCodeThroughBridges()

@@ -54,7 +54,7 @@ namespace Garderel.Tests
             return speech;
         }
 
-        // J37: hold the talk button for 1.5 s of a 16 kHz microphone, release it: the clip is resampled to
+        // Hold the talk button for 1.5 s of a 16 kHz microphone, release it: the clip is resampled to
         // 8 kHz and encoded; the chat message made of it decodes and plays 12000 samples.
         [Fact]
         public void RecordedClipIsEncodedDecodedAndPlayed()
@@ -90,7 +90,7 @@ namespace Garderel.Tests
             }
         }
 
-        // J37: TtsSpeak asks the TTS stand-in, at the address GamePath.xml gives, to speak a sentence
+        // TtsSpeak asks the TTS stand-in, at the address GamePath.xml gives, to speak a sentence
         // (escaped in the query) and plays the WAV that espeak-ng made; the same sentence again plays
         // from its cache.
         [Fact]
