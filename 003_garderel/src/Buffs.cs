@@ -541,7 +541,7 @@ namespace garderel
         /// </summary>
         private int HpChange(int hp, int value, int dimi)
         {
-            return hp * dimi / 10000 + value;
+            return hp * dimi / FEFixed.DIMI.C + value;
         }
 
         /// <summary>

@@ -394,7 +394,7 @@ namespace garderel
                     number--;
                     int splash = effect.value.sparam[0];
                     if(effect.value.subType==0) me.DeltaHp(-splash, caster, 0, false);
-                    else me.DeltaHp(-damage*splash/10000, caster, 0, false);
+                    else me.DeltaHp(-damage*splash/FEFixed.DIMI.C, caster, 0, false);
                 }
             }
         }
@@ -488,7 +488,7 @@ namespace garderel
         // LifeCut_百分比
         internal void LifeCut(IAttacker caster, effect effect) {
             int percent = effect.value.sparam[0];
-            int damage = (m_data.hp.max*percent)/10000;
+            int damage = (m_data.hp.max*percent)/FEFixed.DIMI.C;
             DeltaHp(-damage, caster, 0, false);
             var src = caster as FEDriveAIObj;
             if(src!=null) {
@@ -808,8 +808,8 @@ namespace garderel
                     // Hp ratio is in ten-thousandths. For example, current 3000 of 10000 is 3000,
                     // compared with the trigger's value[0]. HpG fires above the threshold and
                     // HpL fires below it.
-                    case Trigger.HpG: return m_data.hp.current * 10000/m_data.hp.max > ski.skiCfg.trigger.value[0];
-                    case Trigger.HpL: return m_data.hp.current * 10000/m_data.hp.max < ski.skiCfg.trigger.value[0];
+                    case Trigger.HpG: return m_data.hp.current * FEFixed.DIMI.C/m_data.hp.max > ski.skiCfg.trigger.value[0];
+                    case Trigger.HpL: return m_data.hp.current * FEFixed.DIMI.C/m_data.hp.max < ski.skiCfg.trigger.value[0];
                     // HpAccum decides on accumulated damage, so this trigger can stay silent on a
                     // given hit.
                     case Trigger.HpAccum: return ski.HpAccum(ski.skiCfg.trigger.value[0]);
@@ -892,7 +892,7 @@ namespace garderel
             // example, a stored 5000 revives at half max hp.
             int rebornValue = m_rebornValue;
             Recaculate();
-            m_data.hp.current = m_data.hp.max * rebornValue / 10000;
+            m_data.hp.current = m_data.hp.max * rebornValue / FEFixed.DIMI.C;
             ClientNotify.obj.Fire(this, ClientDisplay.Reborn);
         }
         internal virtual void Initialize(IFEBattle room, Camp camp, AttrInfo attr, CreateInfo create, int lifeMs) {
@@ -1863,7 +1863,7 @@ namespace garderel
                     int over = m_data.hp.current + deltaHp - m_data.hp.max;
                     if (over > 0) {
                         // 累加
-                        DeltaShield(  (over * m_data.overflow ) /10000, 0);
+                        DeltaShield(  (over * m_data.overflow ) /FEFixed.DIMI.C, 0);
                     }
                 }
             }
@@ -1924,7 +1924,7 @@ namespace garderel
         public void DeltaShield(int value, int dim) {
             // dim scales the current shield in ten-thousandths before value is added. For example,
             // shield 200, dim 5000 and value -50 add 50, giving 250.
-            int shield = ((int)((m_data.shield*dim)/10000))+value;
+            int shield = ((int)((m_data.shield*dim)/FEFixed.DIMI.C))+value;
             m_data.shield += shield;
             if (m_data.shield < 0) m_data.shield = 0;
         }

@@ -108,7 +108,7 @@ namespace garderel
         /// </summary>
         internal bool HpAccum(int dimi)
         {
-            int deldta = owner.main.BaseEntity.hp * dimi / 10000;
+            int deldta = owner.main.BaseEntity.hp * dimi / FEFixed.DIMI.C;
             if (hpAccum >= deldta)
             {
                 hpAccum -= deldta;

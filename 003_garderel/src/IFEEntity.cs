@@ -123,7 +123,7 @@ namespace garderel
                 case 0: delta = param; break;                                   // 绝对值
                 // Percent is in ten-thousandths, so param 2500 on a cd of 8000 gives a delta of
                 // 2000. Integer division truncates toward zero.
-                case 1: delta = skills[i].cd * param / 10000; break;            // 修改%
+                case 1: delta = skills[i].cd * param / FEFixed.DIMI.C; break;            // 修改%
                 }
                 skills[i].Delta(delta);
             }

@@ -125,7 +125,7 @@ namespace garderel{
         internal void Recac(AttributeValue av, BuffTempValue tv, ref Data now) {
             // A rise in max HP adds the same amount to current HP. For example, max 1000 to 1200
             // with current 800 gives 1000.
-            var maxHp = av.hp + tv.value.hp + av.hp * tv.percent.hp / 10000;
+            var maxHp = av.hp + tv.value.hp + av.hp * tv.percent.hp / FEFixed.DIMI.C;
             if (maxHp > now.hp.max) {
                 now.hp.current += maxHp - now.hp.max;
             }
@@ -135,19 +135,19 @@ namespace garderel{
 
             // Integer stats use percentages in units of 1/10000. For example, attack 200 with +50
             // flat and 1500 percent gives 200 + 50 + 30 = 280.
-            now.attack = av.attack + tv.value.attack + av.attack * tv.percent.attack / 10000;
-            now.defense = av.defense + tv.value.defense + av.defense * tv.percent.defense / 10000;
-            now.cmSpeed = av.cmSpeed + tv.value.cmSpeed + av.cmSpeed * tv.percent.cmSpeed / 10000;
+            now.attack = av.attack + tv.value.attack + av.attack * tv.percent.attack / FEFixed.DIMI.C;
+            now.defense = av.defense + tv.value.defense + av.defense * tv.percent.defense / FEFixed.DIMI.C;
+            now.cmSpeed = av.cmSpeed + tv.value.cmSpeed + av.cmSpeed * tv.percent.cmSpeed / FEFixed.DIMI.C;
 
             // For fixed-point rates the flat buff is also in 1/10000 units and is divided together
             // with the percentage part.
-            now.critRate = av.critRate + (tv.value.critRate + av.critRate * tv.percent.critRate) / 10000;
-            now.critValue = av.critValue + (tv.value.critValue + av.critValue * tv.percent.critValue) / 10000;
-            now.doggle = av.doggle + (tv.value.doggle + av.doggle * tv.percent.doggle) / 10000;
-            now.bloodSuck = av.bloodSuck + (tv.value.bloodSuck + av.bloodSuck * tv.percent.bloodSuck) / 10000;
-            now.reflectDamage = av.reflectDamage + (tv.value.reflectDamage + av.reflectDamage * tv.percent.reflectDamage) / 10000;
-            now.hitRate = av.hitRate + (tv.value.hitRate + av.hitRate * tv.percent.hitRate) / 10000;
-            now.overflow = av.overflow + tv.value.overflow + av.overflow * tv.percent.overflow / 10000;
+            now.critRate = av.critRate + (tv.value.critRate + av.critRate * tv.percent.critRate) / FEFixed.DIMI.C;
+            now.critValue = av.critValue + (tv.value.critValue + av.critValue * tv.percent.critValue) / FEFixed.DIMI.C;
+            now.doggle = av.doggle + (tv.value.doggle + av.doggle * tv.percent.doggle) / FEFixed.DIMI.C;
+            now.bloodSuck = av.bloodSuck + (tv.value.bloodSuck + av.bloodSuck * tv.percent.bloodSuck) / FEFixed.DIMI.C;
+            now.reflectDamage = av.reflectDamage + (tv.value.reflectDamage + av.reflectDamage * tv.percent.reflectDamage) / FEFixed.DIMI.C;
+            now.hitRate = av.hitRate + (tv.value.hitRate + av.hitRate * tv.percent.hitRate) / FEFixed.DIMI.C;
+            now.overflow = av.overflow + tv.value.overflow + av.overflow * tv.percent.overflow / FEFixed.DIMI.C;
 
             // Speeds stay as separate value and percent parts, so buff percents are added to the
             // base percent without being applied here.

@@ -21,9 +21,9 @@ public struct FEFixed : IComparable<FEFixed>
     const int _2PI = 411774;
 
     public static FEFixed Deg2Rad = FEFixed.InnerNew(1143);
-    public static FEFixed Rad2Deg = FEFixed.New(11796480, 205887);
-    public static FEFixed PI = FEFixed.InnerNew(205887);
-    public static FEFixed TWO_PI = FEFixed.InnerNew(411774);
+    public static FEFixed Rad2Deg = FEFixed.New(180 * __ONE, _PI);
+    public static FEFixed PI = FEFixed.InnerNew(_PI);
+    public static FEFixed TWO_PI = FEFixed.InnerNew(_2PI);
 
     /// <summary>
     /// The extreme longs are reserved as infinity and NaN markers, so the finite range stops one
@@ -58,12 +58,12 @@ public struct FEFixed : IComparable<FEFixed>
 
         public static implicit operator FEFixed(DIMI v)
         {
-            return new FEFixed(v.v, 10000);
+            return new FEFixed(v.v, C);
         }
 
         public static FEFixed InnerNew(long v)
         {
-            return new FEFixed(v, 10000);
+            return new FEFixed(v, C);
         }
     }
 

@@ -189,16 +189,16 @@ namespace garderel
 						case EffectType.HpMax:
 							// A product of a large stat and a large value can overflow int before
 							// the division.
-							hp += basement.hp * eff.value / 10000;
+							hp += basement.hp * eff.value / FEFixed.DIMI.C;
 							break;
 						case EffectType.Shield:
-							shield += basement.shield * eff.value / 10000;
+							shield += basement.shield * eff.value / FEFixed.DIMI.C;
 							break;
 						case EffectType.Attack:
-							attack += basement.attack * eff.value / 10000;
+							attack += basement.attack * eff.value / FEFixed.DIMI.C;
 							break;
 						case EffectType.Defense:
-							defense += basement.defense * eff.value / 10000;
+							defense += basement.defense * eff.value / FEFixed.DIMI.C;
 							break;
 						case EffectType.CritRate:
 							critRate += (basement.critRate) * FEFixed.DIMI.InnerNew(eff.value) ;
@@ -219,7 +219,7 @@ namespace garderel
 							reflectDamage += (basement.reflectDamage) * FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.MoveSpeed:
-							cmSpeed += basement.cmSpeed * eff.value / 10000;
+							cmSpeed += basement.cmSpeed * eff.value / FEFixed.DIMI.C;
 							break;
 						case EffectType.HitRate:
 							hitRate += (basement.hitRate) * FEFixed.DIMI.InnerNew(eff.value) ;
@@ -233,7 +233,7 @@ namespace garderel
 							_skillSpeed.percent += FEFixed.DIMI.InnerNew(eff.value) ;
 							break;
 						case EffectType.HpOverflow:
-							overflow += basement.overflow * eff.value / 10000;
+							overflow += basement.overflow * eff.value / FEFixed.DIMI.C;
 							break;
 						}
 					}

@@ -16,7 +16,7 @@ namespace Util {
 
 		private List<Session> m_sessions = new List<Session>();
 		private List<Socket> m_listenSockets;
-		private byte[] m_readBuffer = new byte[65536];
+		private byte[] m_readBuffer = new byte[MAX_BUFFER_LENGTH];
 		private const int MAX_BUFFER_LENGTH = 65536;
 		private int m_uniqueId = 0;
 
