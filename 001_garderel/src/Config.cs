@@ -83,7 +83,7 @@ public class WordClass : Util.ISerializable
         {
             classes[i].Write(os);
         }
-        ((Util.IOStream)os).Close();
+        os.Close();
     }
 
     /// <summary>
@@ -100,7 +100,7 @@ public class WordClass : Util.ISerializable
             wk.Read(os);
             classes.Add(wk);
         }
-        ((Util.IOStream)os).Close();
+        os.Close();
     }
 }
 
@@ -375,7 +375,7 @@ public class Language
         {
             remoteInfos[i].Write(os);
         }
-        ((Util.IOStream)os).Close();
+        os.Close();
     }
 
     /// <summary>
@@ -391,7 +391,7 @@ public class Language
             school.Read(os);
             remoteInfos.Add(school);
         }
-        ((Util.IOStream)os).Close();
+        os.Close();
     }
 
     public void SaveLocalMeta()

@@ -5,7 +5,7 @@ namespace garderel {
 		public static void RVO(IFEBattle room, monsterEmitter emitCfg, int count, int pathId, bool forward) {
 			FEFixed req = FEFixed.Zero;
 			for (int i = 0; i < count; i++) {
-				var m = ActualGen(room, emitCfg, pathId, forward, ref req);
+				ActualGen(room, emitCfg, pathId, forward, ref req);
 			}
 		}
 

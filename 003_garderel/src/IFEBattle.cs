@@ -554,7 +554,7 @@ namespace garderel
         {
             switch (skillCfg.target.scope) {
             case cfg.skill.ScopeType.Circle: {
-                    var radius = (int)skillCfg.target.sparam [0];
+                    var radius = skillCfg.target.sparam [0];
                     // Config sizes are whole numbers scaled by FEFixed.Th2 into fixed-point
                     // distances.
                     FindCircleScope(targets, caster, skillCfg, targetPos, (FEFixed)radius * FEFixed.Th2);
@@ -563,8 +563,8 @@ namespace garderel
             case cfg.skill.ScopeType.Rectangle: {
                     var pos = caster.GetPosition();
                     var dir = targetPos - pos;
-                    var len = (int)skillCfg.target.sparam [0];
-                    var wid = (int)skillCfg.target.sparam [1];
+                    var len = skillCfg.target.sparam [0];
+                    var wid = skillCfg.target.sparam [1];
 
                     var obox = new physic.OrientedBox(pos, dir, (FEFixed)len * FEFixed.Th2, (FEFixed)wid * FEFixed.Th2);
                     FindRectScope(targets, caster, skillCfg, obox);
@@ -572,8 +572,8 @@ namespace garderel
                 break;
             case cfg.skill.ScopeType.Fan: {
                     var pos = caster.GetPosition();
-                    var len = (int)skillCfg.target.sparam [0];
-                    var ang = (int)skillCfg.target.sparam [1];
+                    var len = skillCfg.target.sparam [0];
+                    var ang = skillCfg.target.sparam [1];
 
                     var fan = new physic.Sector(pos, targetPos - pos, (FEFixed)len * FEFixed.Th2, (FEFixed)ang);
                     FindFanScope(targets, caster, skillCfg, fan);

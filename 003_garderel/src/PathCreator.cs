@@ -62,7 +62,6 @@ namespace garderel
             if (lp)
             {
                 var tb = CSingleton<tab.pathPoint>.Inst().Find(pl.entry);
-                var tbl = new List<Grid>();
                 if (tb.coords.Length == 2)
                 {
                     var startGrid = tb.coords[0];

@@ -179,7 +179,6 @@ public class DynamicObject
                     continue;
                 }
 
-                var diff = target.position - position;
                 var v = prefDirection * maxSpeed - target.lastVelocity;
                 // Relative speeds near zero never close the gap, so they are skipped.
                 if (v.sqrMagnitude < FEFixed.Th4)
