@@ -97,9 +97,7 @@ public class FEMath
         // Newton steps stop once a step shrinks by 1 or less, and that last gap is settled by
         // rounding to nearest. 13 runs 13, 7, 4, 3, and 13 > 3*3+3 gives 4. 12 ends the same way
         // but gives 3.
-        if (last == val && x <= val * val + val)
-            return (int)val;
-        else if (x > val * val + val)
+        if (x > val * val + val)
             return (int)val + 1;
         else
             return (int)val;
