@@ -392,7 +392,10 @@ namespace garderel
         }
         public override void BuyHeroLv()
         {
-            m_hero.BuyLv();
+            if (m_hero != null)
+            {
+                m_hero.BuyLv();
+            }
         }
         public override void CastSki(int idx, int coord, int skiOpt)
         {
@@ -401,12 +404,13 @@ namespace garderel
             if (card.type != CardType.Ski || this.IsAttacking()) return;
             skill ski = CSingleton<tab.skill>.Inst().Find(card.value);
             if (ski.isPassive()) return;
-            card.Clear();
-            ClientNotify.card.Fire(this, card, ClientDisplay.Rmv);
             if (ski.target.spec == skill.SpecifyType.SkillManual)
             {
                 ski = CSingleton<tab.skill>.Inst().Find(skiOpt);
+                if (ski == null) return;
             }
+            card.Clear();
+            ClientNotify.card.Fire(this, card, ClientDisplay.Rmv);
             CastToPosition(ski, MapManager.Convert(coord));
         }
         public override void CastHeroSkill(int skiId)

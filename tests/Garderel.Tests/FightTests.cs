@@ -279,6 +279,20 @@ namespace Garderel.Tests
                 // cast and hit times.
                 room.CastSki(Blue, 5, RedBastion, 0);
                 Assert.Equal(CardType.None, blue.cards[5].type);
+                // A card whose skill is picked by option keeps the card for an unknown option.
+                var skills = garderel.tab.skill.Inst();
+                skills.RecordDict.Add(9003, new garderel.cfg.skill { id = 9003, type = garderel.cfg.skill.Type.Dec, target = new garderel.cfg.skill._target { spec = garderel.cfg.skill.SpecifyType.SkillManual } });
+                try
+                {
+                    blue.cards[0].Reset(CardType.Ski, 9003);
+                    room.CastSki(Blue, 0, RedBastion, 9999);
+                    Assert.Equal(CardType.Ski, blue.cards[0].type);
+                    blue.cards[0].Clear();
+                }
+                finally
+                {
+                    skills.RecordDict.Remove(9003);
+                }
                 RunTo(room, room.stepId + 10);
                 Assert.Equal(2900, red.bastion.data.hp.current);
 
@@ -301,6 +315,8 @@ namespace Garderel.Tests
                 room.BuyHeroLv(Red);
                 Assert.Equal(coin - 2, red.coin);
                 Assert.Equal(0, red.hero.exp);
+                room.BuyHeroLv(Blue);
+                Assert.Null(blue.hero);
 
                 // Round 1 pays its 5 coins, plus 1 for every 10 kept (none on 4).
                 RunUntil(room, () => ((FEBattlePvpMulti)room).round == 1);
