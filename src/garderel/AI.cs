@@ -436,7 +436,7 @@ namespace garderel
                     }
                     break;
             }
-            return BehaviorTree.INode.Result.Ended;
+            return BehaviorTree.INode.Result.Running;
         }
     }
     /// <summary>

@@ -680,6 +680,12 @@ namespace Garderel.Tests
             Assert.Same(tree, room.ai.Alloc(red, "fight_alive"));
             Assert.True(tree.Evaluate());
 
+            // A patrol keeps running, so the unit keeps walking between ticks.
+            var patrol = new PatrolLoopAndRestEverySec { param = new List<KeyValuePair<string, string>> { new("patrolTime", "1|2"), new("restTime", "1|2") } };
+            patrol.Bind(red);
+            Assert.Equal(BehaviorTree.INode.Result.Running, patrol.Update(0));
+            Assert.Equal(FEDriveAIObj.MoveType.Move, red.moveType);
+
             Assert.Throws<KeyNotFoundException>(() => room.ai.Alloc(red, "fight_badAction"));
             Assert.Throws<Exception>(() => room.ai.Alloc(red, "fight_badType"));
         }
