@@ -90,14 +90,13 @@ namespace garderel
             }
             List<garderel.cfg.revent._Its> evts = new List<garderel.cfg.revent._Its>();
             QueryEvents(me, evts);
-            // 清理
-            Clear();
             garderel.cfg.revent._Its iti = evts[option];
             int coin = 0, exp = 0;
-            // If the player cannot pay, the card stays emptied, nothing is granted and no removal
-            // is sent.
+            // If the player cannot pay, the card stays open and nothing is granted.
             if(me.coin >= iti.buyCost)
             {
+                // 清理
+                Clear();
                 coin -= iti.buyCost;
                 ClientNotify.reventDrop.Fire(me, this, iti.dp);
                 switch((DropType)iti.dp.type)

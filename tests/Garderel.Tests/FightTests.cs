@@ -293,6 +293,22 @@ namespace Garderel.Tests
                 {
                     skills.RecordDict.Remove(9003);
                 }
+                // An open event card stays open when its option costs more than the player has.
+                var events = garderel.tab.revent.Inst();
+                events.RecordDict.Add(9004, new garderel.cfg.revent { id = 9004, type = garderel.cfg.revent._Dialog, its = new List<garderel.cfg.revent._Its> {
+                    new garderel.cfg.revent._Its { maxT = 9, buyCost = 50, weight = 1, dp = new garderel.cfg.revent._drop { type = (int)DropType.Res, id = 98, count = 1 } } } });
+                try
+                {
+                    blue.cards[0].Reset(CardType.REvent, 9004);
+                    room.OpenEvent(Blue, 0);
+                    room.CloseEvent(Blue, 0, 0);
+                    Assert.Equal(CardType.REvent, blue.cards[0].type);
+                    blue.cards[0].Clear();
+                }
+                finally
+                {
+                    events.RecordDict.Remove(9004);
+                }
                 RunTo(room, room.stepId + 10);
                 Assert.Equal(2900, red.bastion.data.hp.current);
 
