@@ -14,25 +14,24 @@ namespace garderel {
                 soundVolumn = PlayerPrefs.GetInt("soundVolumn");
             }
 
-            // The loaded value is capped at 25, so the default 100 becomes 25 on Load. Only the
-            // upper bound is enforced.
-            if (musicVolumn > 25) {
-                musicVolumn = 25;
+            // The loaded value is capped at 100, the default. Only the upper bound is enforced.
+            if (musicVolumn > 100) {
+                musicVolumn = 100;
             }
 
-            if (soundVolumn > 25) {
-                soundVolumn = 25;
+            if (soundVolumn > 100) {
+                soundVolumn = 100;
             }
         }
 
         public void Save() {
-            // The same cap before writing, so PlayerPrefs never receives a value above 25.
-            if (musicVolumn > 25) {
-                musicVolumn = 25;
+            // The same cap before writing, so PlayerPrefs never receives a value above 100.
+            if (musicVolumn > 100) {
+                musicVolumn = 100;
             }
 
-            if (soundVolumn > 25) {
-                soundVolumn = 25;
+            if (soundVolumn > 100) {
+                soundVolumn = 100;
             }
 
             PlayerPrefs.SetInt("musicVolumn", musicVolumn);

@@ -410,15 +410,15 @@ namespace Garderel.Tests
             Assert.NotNull(SPManager.soundXml.SelectSingleNode("sounds/sound"));
         }
 
-        // Volumes are saved to the player's preferences and loaded back, both capped at 25;
+        // Volumes are saved to the player's preferences and loaded back, both capped at 100;
         // files in persistentDataPath are read whole, a missing one as the empty array.
         [Fact]
         public void SettingsSavedAndLoaded()
         {
-            new Setting() { musicVolumn = 10, soundVolumn = 40 }.Save();
+            new Setting() { musicVolumn = 40, soundVolumn = 140 }.Save();
             var loaded = new Setting();
             loaded.Load();
-            Assert.Equal((10, 25), (loaded.musicVolumn, loaded.soundVolumn));
+            Assert.Equal((40, 100), (loaded.musicVolumn, loaded.soundVolumn));
 
             File.WriteAllBytes(Path.Combine(UnityEngine.Application.persistentDataPath, "note.bin"), new byte[] { 7, 8 });
             Assert.Equal(new byte[] { 7, 8 }, FileReader.Load("note.bin"));
