@@ -20,7 +20,7 @@ namespace garderel
 
         /// <summary>
         /// Records each entry's file name without its directory, cut at the first dot. For example,
-        /// "cut/intro.xml" becomes "intro".
+        /// "cut/intro.xml" becomes "intro"; a directory or a name without a dot is not recorded.
         /// </summary>
         public void SetVideoZip(byte[] videoZip, VideoCreator creator)
         {
@@ -35,17 +35,17 @@ namespace garderel
                     var ss = entry.Name.Split('/');
                     var s = ss[ss.Length - 1];
                     var p = s.IndexOf('.');
-                    videos.Add(s.Substring(0, p));
+                    if (p >= 0) videos.Add(s.Substring(0, p));
                 }
             }
         }
 
         public void Play(string name, Action restore, Action whenFinished = null)
         {
-            // An empty or null name plays nothing.
+            // An empty or null name, or a listed one with no XML entry, plays nothing.
             if (!string.IsNullOrEmpty(name))
             {
-                Find(name).Play(restore, whenFinished);
+                Find(name)?.Play(restore, whenFinished);
             }
         }
 

@@ -287,12 +287,12 @@ namespace Garderel.Tests
             var videos = VideoManager.Inst() ?? new VideoManager();
             var made = new List<(string name, byte[] data)>();
             var clips = new Dictionary<string, Clip>();
-            videos.SetVideoZip(ZipOf(("cut/intro.xml", intro), ("outro.xml", new byte[] { 1 })), (name, data, offset, count) =>
+            videos.SetVideoZip(ZipOf(("cut/", new byte[0]), ("cut/intro.xml", intro), ("notes", new byte[] { 2 }), ("outro.xml", new byte[] { 1 }), ("teaser.txt", new byte[] { 3 })), (name, data, offset, count) =>
             {
                 made.Add((name, data == null ? null : data.Skip(offset).Take(count).ToArray()));
                 return clips[name] = new Clip();
             });
-            Assert.Equal(new[] { "intro", "outro" }, videos.videos);
+            Assert.Equal(new[] { "intro", "outro", "teaser" }, videos.videos);
 
             int finished = 0, restored = 0;
             videos.Play("intro", () => ++restored, () => ++finished);
@@ -303,6 +303,7 @@ namespace Garderel.Tests
             Assert.Equal("intro", Assert.Single(made).name);
             Assert.Equal(intro, made[0].data);
 
+            videos.Play("teaser", null, () => ++finished);
             videos.Play("credits", null);
             videos.Play("", null, () => ++finished);
             Assert.Equal("credits", made[1].name);
