@@ -17,6 +17,10 @@ public struct OrientedBox {
     
     private bool m_init;
 
+    private FEVector2D m_linesCenter;
+
+    private FEVector2D m_linesHalfExtent;
+
     /// <summary>
     /// The rotate angle goes through FEFixed.Cos and FEFixed.Sin, and the local x axis follows dir.
     /// </summary>
@@ -113,14 +117,16 @@ public struct OrientedBox {
     }
 
     /// <summary>
-    /// The edge list is built lazily once per struct value. Copies share m_lines but carry their
-    /// own m_init flag.
+    /// The edge list is built lazily, and again once center or halfExtent has changed. Copies
+    /// share m_lines but carry their own m_init flag.
     /// </summary>
     private List<Line> lines {
         get {
-            if (!m_init)
+            if (!m_init || m_linesCenter != center || m_linesHalfExtent != halfExtent)
             {
                 m_init = true;
+                m_linesCenter = center;
+                m_linesHalfExtent = halfExtent;
 
                 var p1 = center + dir.RotateS(new FEVector2D(-halfExtent.x, -halfExtent.y));
                 var p2 = center + dir.RotateS(new FEVector2D(halfExtent.x, -halfExtent.y));

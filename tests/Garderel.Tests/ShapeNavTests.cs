@@ -290,6 +290,11 @@ namespace Garderel.Tests
             Assert.False(Collision.CheckRayOrientedBox(beside, box));
             Assert.False(Collision.Ray(beside, box).hit);
             Assert.True(Collision.CheckRayOrientedBox(new Ray(local(0, 0), local(0.5, 0)), box));
+
+            // A box used and then moved tests rays against its new edges.
+            Assert.False(box.CollidingRay(beside));
+            box.center = local(0, 1);
+            Assert.True(box.CollidingRay(beside));
         }
 
         // Sector points within radius and half-angle; circles overlapping either edge count.
