@@ -340,14 +340,14 @@ public struct FEFixed : IComparable<FEFixed>
 
     public int CeilToInt()
     {
-        // Rounding up is only correct for positive values; for -1.5 this returns 0.
-        return (int)(value / (__ONE)) + ((value % __ONE == 0) ? 0 : 1);
+        // The arithmetic shift floors, so -1.5 gives -2 and then -1.
+        return (int)(value >> B16) + ((value % __ONE == 0) ? 0 : 1);
     }
 
     public int FloorToInt()
     {
-        // Truncates toward zero, so negative fractions round up.
-        return (int)(value / (__ONE));
+        // The arithmetic shift floors, so -1.5 gives -2.
+        return (int)(value >> B16);
     }
 
     public static int Round(FEFixed value)
@@ -380,12 +380,12 @@ public struct FEFixed : IComparable<FEFixed>
 
     public static int CeilToInt(FEFixed value)
     {
-        return (int)(value.value / (__ONE)) + ((value.value % __ONE == 0) ? 0 : 1);
+        return (int)(value.value >> B16) + ((value.value % __ONE == 0) ? 0 : 1);
     }
 
     public static int FloorToInt(FEFixed value)
     {
-        return (int)(value.value / (__ONE));
+        return (int)(value.value >> B16);
     }
 
     public static FEFixed Abs(FEFixed value)

@@ -60,6 +60,8 @@ namespace Garderel.Tests
             Assert.Equal(-1, (int)F(-1.5));
             Assert.Equal(3, F(2.5).RoundToInt());
             Assert.Equal(-3, F(-2.5).RoundToInt());
+            Assert.Equal((-1, -2), (F(-1.5).CeilToInt(), F(-1.5).FloorToInt()));
+            Assert.Equal((-1, -2), (FEFixed.CeilToInt(F(-1.5)), FEFixed.FloorToInt(F(-1.5))));
         }
 
         // Sqrt below, inside and above the 2^47 raw switch; roots of 32768..46341 once
