@@ -38,7 +38,7 @@ public struct Sector {
         // A center nearly on the apex is accepted, which also avoids dividing by a tiny d.
         if (d < FEFixed.Th4) return true;
         if (d >= circle.radius + radius) return false;
-        var deltaAngle = angle + circle.radius / radius * FEFixed.Rad2Deg;
+        var deltaAngle = angle + circle.radius / d * FEFixed.Rad2Deg;
         if (deltaAngle < 180)
         {
             return dir.Dot(diff / d) > FEFixed.Cos(deltaAngle);

@@ -320,6 +320,9 @@ namespace Garderel.Tests
             Assert.False(sector.CollidingCircle(new Circle(upper, F(0.8))));
             Assert.True(sector.CollidingCircle(new Circle(lower, F(1.5))));
             Assert.False(sector.CollidingCircle(new Circle(lower, F(0.8))));
+
+            // The rough test widens the half-angle by the circle's size seen from its distance.
+            Assert.True(sector.AboutColliding(new Circle(P(11, 10 + Math.Sqrt(3)), F(1.5))));
         }
 
         // A counter-clockwise convex polygon: points, circles and the first facing edge a ray
