@@ -380,12 +380,12 @@ public struct FEFixed : IComparable<FEFixed>
 
     public static int CeilToInt(FEFixed value)
     {
-        return (int)(value.value >> B16) + ((value.value % __ONE == 0) ? 0 : 1);
+        return value.CeilToInt();
     }
 
     public static int FloorToInt(FEFixed value)
     {
-        return (int)(value.value >> B16);
+        return value.FloorToInt();
     }
 
     public static FEFixed Abs(FEFixed value)
