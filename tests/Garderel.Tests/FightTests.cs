@@ -279,26 +279,18 @@ namespace Garderel.Tests
                 // cast and hit times.
                 room.CastSki(Blue, 5, RedBastion, 0);
                 Assert.Equal(CardType.None, blue.cards[5].type);
-                // A card whose skill is picked by option keeps the card for an unknown option.
+                // A card whose skill is picked by option keeps the card for an unknown option, and
+                // an open event card stays open when its option costs more than the player has.
                 var skills = garderel.tab.skill.Inst();
+                var events = garderel.tab.revent.Inst();
                 skills.RecordDict.Add(9003, new garderel.cfg.skill { id = 9003, type = garderel.cfg.skill.Type.Dec, target = new garderel.cfg.skill._target { spec = garderel.cfg.skill.SpecifyType.SkillManual } });
+                events.RecordDict.Add(9004, new garderel.cfg.revent { id = 9004, type = garderel.cfg.revent._Dialog, its = new List<garderel.cfg.revent._Its> {
+                    new garderel.cfg.revent._Its { maxT = 9, buyCost = 50, weight = 1, dp = new garderel.cfg.revent._drop { type = (int)DropType.Res, id = 98, count = 1 } } } });
                 try
                 {
                     blue.cards[0].Reset(CardType.Ski, 9003);
                     room.CastSki(Blue, 0, RedBastion, 9999);
                     Assert.Equal(CardType.Ski, blue.cards[0].type);
-                    blue.cards[0].Clear();
-                }
-                finally
-                {
-                    skills.RecordDict.Remove(9003);
-                }
-                // An open event card stays open when its option costs more than the player has.
-                var events = garderel.tab.revent.Inst();
-                events.RecordDict.Add(9004, new garderel.cfg.revent { id = 9004, type = garderel.cfg.revent._Dialog, its = new List<garderel.cfg.revent._Its> {
-                    new garderel.cfg.revent._Its { maxT = 9, buyCost = 50, weight = 1, dp = new garderel.cfg.revent._drop { type = (int)DropType.Res, id = 98, count = 1 } } } });
-                try
-                {
                     blue.cards[0].Reset(CardType.REvent, 9004);
                     room.OpenEvent(Blue, 0);
                     room.CloseEvent(Blue, 0, 0);
@@ -307,6 +299,7 @@ namespace Garderel.Tests
                 }
                 finally
                 {
+                    skills.RecordDict.Remove(9003);
                     events.RecordDict.Remove(9004);
                 }
                 RunTo(room, room.stepId + 10);
